@@ -1,0 +1,9 @@
+namespace VellaLix.Service.RestAPI.Contact
+{
+    public class ContactAssist
+    {
+        public ContactAssist()
+        {
+        }
+    }
+}

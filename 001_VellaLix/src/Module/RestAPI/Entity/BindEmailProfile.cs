@@ -1,0 +1,7 @@
+namespace VellaLix.Module.RestAPI
+{
+    public class BindEmailProfile
+    {
+        public string mail;
+    }
+}

@@ -1,0 +1,7 @@
+namespace VellaLix.Utils.Common
+{
+    public class ResultWrapper<ResultT>
+    {
+        public ResultT result;
+    }
+}

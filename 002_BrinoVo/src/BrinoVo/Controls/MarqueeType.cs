@@ -1,0 +1,13 @@
+namespace FenmeVex.Controls
+{
+    /// <summary>
+    /// Direction of the Marquee Animation
+    /// </summary>
+    public enum MarqueeType
+    {
+        LeftToRight,
+        RightToLeft,
+        TopToBottom,
+        BottomToTop
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows;
+
+namespace FenmeVex.View
+{
+    public interface IPageView
+    {
+        event RoutedEventHandler Unloaded;
+        event RoutedEventHandler Loaded;
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows;
+using FenmeVex.View.Common.WindowsView;
+using FenmeVex.Common.Util;
+
+namespace FenmeVex.View.PopupWindows
+{
+    public enum EndCallWindowResult
+    {
+        CANCEL,
+        END,        //结束会议
+        LEAVE       //已离开
+    }
+}

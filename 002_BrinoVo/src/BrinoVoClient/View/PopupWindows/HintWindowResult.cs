@@ -1,0 +1,8 @@
+namespace FenmeVex.View.PopupWindows
+{
+    public enum HintWindowResult
+    {
+        CANCEL,
+        GO_SETTING
+    }
+}

@@ -1,0 +1,12 @@
+using GalaSoft.MvvmLight;
+
+namespace FenmeVex.View
+{
+    public class XyObservableObject : ObservableObject
+    {
+        public XyObservableObject()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using GalaSoft.MvvmLight.Command;
+
+
+namespace FenmeVex.ViewModel.Main
+{
+    public class BaseMainPageViewModel
+    {
+        public BaseMainPageViewModel() 
+        { 
+        }
+
+    } 
+
+}

@@ -1,0 +1,80 @@
+using FenmeVex.Common;
+using FenmeVex.Service;
+using FenmeVex.View;
+using FenmeVex.View.PopupWindows.Dialog;
+using FenmeVex.View.Utils;
+using log4net;
+using System;
+using System.Linq;
+using System.Windows;
+using VellaLix.Service;
+using VellaLix.Service.Types;
+
+namespace FenmeVex
+{
+    /// <summary>
+    /// 程序入口: 按各模块的要求依次启动, 退出时关闭引擎
+    /// </summary>
+    public partial class App : Application
+    {
+        private static ILog log = LogManager.GetLogger("App");
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            // 启动链接 (torrera-obnenia://...) 与 Outlook 插件的本地通道
+            AppService.GetService().OnReceiveLink(e.Args.FirstOrDefault(arg => AppService.GetService().IsTorreRa(arg)));
+            TcpSocket.GetInstance().Init(true, 10001);
+
+            // 数据库迁移须在引擎打开数据库之前
+            UpdateService.GetService().CheckUpdate();
+            LanguageService.GetService().InitLanguageConfig();
+
+            // AppUIState 接收引擎的全部回调
+            NemoServiceFactory.createNemoService(AppUIState.getIntance(), AppPathUtils.GetAppDataPath(), false, WinDeviceType.PC_CLIENT);
+            AppUIState.getIntance().init();
+
+            AppUtils.s_IsPub = AppService.GetService().IsPubLink();
+            AppUIState.getIntance().IsOutlookAddin = AppService.GetService().IsOutlookLink();
+
+            // 区域域名查询完成后打开登录窗口
+            AppUIState.getIntance().GetRestZoneDomain(string.Empty, true);
+            NetworkService.GetService().RestCheckWssTime();
+            UpgradeService.GetService().RestGetLatestVersion("desktop_pc");
+        }
+
+        protected override void OnExit(ExitEventArgs e)
+        {
+            log.Info("App exit");
+            NemoServiceFactory.getNemoService()?.shutdown();
+            TcpSocket.GetInstance().UnInit();
+            AppUIState.getIntance().NotifyIconDelete();
+            base.OnExit(e);
+        }
+
+        public static void RunOnUIThread(Action action)
+        {
+            if (Current.Dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                Current.Dispatcher.BeginInvoke(action);
+            }
+        }
+
+        /// <summary>
+        /// 在当前主界面上显示提示
+        /// </summary>
+        public static void ShowToast(string message, long time)
+        {
+            RunOnUIThread(() =>
+            {
+                IMainView mainView = Current.Windows.OfType<IMainView>().FirstOrDefault();
+                mainView?.ShowToast(message, ToastLocation.Center, time);
+            });
+        }
+    }
+}

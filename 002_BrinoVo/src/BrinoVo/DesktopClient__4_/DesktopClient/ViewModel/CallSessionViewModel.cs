@@ -203,7 +203,7 @@ namespace FenmeVex.ViewModel
                 DrawRemoteVideoLayoutElem(i, delayPopWin);
             }
 
-            WinXYSDK.UILayoutResultManaged layoutStreamInfo = mCurrentStreamInfo;
+            UILayoutResultManaged layoutStreamInfo = mCurrentStreamInfo;
             if (delayPopWin)
             {
                 for (int i = 0; i < layoutCount; i++)
@@ -213,7 +213,7 @@ namespace FenmeVex.ViewModel
                     {
                         continue;
                     }
-                    bool isRemoteAlive = layoutStreamInfo.layoutInfos[i].layoutState == WinXYSDK.LayoutVideoStateManaged.RECVING;
+                    bool isRemoteAlive = layoutStreamInfo.layoutInfos[i].layoutState == LayoutVideoStateManaged.RECVING;
                     bool isContent = LayoutService.GetService().ContentRecvLayoutMode == UILayoutContentRecvMode.TWO_PIC_PIP && LayoutService.GetService().IsContent(layoutStreamInfo.layoutInfos[i]);
                     LayoutCell value = FindLayoutCellByKey(mLayoutCellDict, key);
                     string remoteName = Utils.DecodeBase64String(layoutStreamInfo.layoutInfos[i].remoteName);
@@ -307,7 +307,7 @@ namespace FenmeVex.ViewModel
             {
                 log.Info($"---layout---: WindowShowMode：{WindowShowMode}.");
             }
-            if(mCurrentStreamInfo.layoutInfos[i].layoutState == WinXYSDK.LayoutVideoStateManaged.RECVING)
+            if(mCurrentStreamInfo.layoutInfos[i].layoutState == LayoutVideoStateManaged.RECVING)
             {
                 if(LayoutService.GetService().IsContent(mCurrentStreamInfo.layoutInfos[i]))
                 {
@@ -351,7 +351,7 @@ namespace FenmeVex.ViewModel
             UpdateLayoutImageItem(value, key, areaInfo);
         }
 
-        private void AnalyzeLayoutChangedInfo(WinXYSDK.UILayoutResultManaged newLayoutInfo)
+        private void AnalyzeLayoutChangedInfo(UILayoutResultManaged newLayoutInfo)
         {
             if(newLayoutInfo == null || newLayoutInfo.layoutInfos == null || mCurrentStreamInfo == null || mCurrentStreamInfo.layoutInfos == null)
             {
@@ -365,7 +365,7 @@ namespace FenmeVex.ViewModel
             {
                  // step 1: 对比当前信息和新返回的信息，将相同会场统一放在同一位置，避免摄像头切换会场闪屏(主会场会优先分配到第一位)
                 int newStart = 0;
-                Dictionary<int, WinXYSDK.UILayoutResultElementManaged> order2NewDic = new Dictionary<int, UILayoutResultElementManaged>();
+                Dictionary<int, UILayoutResultElementManaged> order2NewDic = new Dictionary<int, UILayoutResultElementManaged>();
 
                 if(LayoutService.GetService().IsLayoutInGalleryMode)
                 {
@@ -377,7 +377,7 @@ namespace FenmeVex.ViewModel
                     newStart = 1;
                 }
 
-                List<WinXYSDK.UILayoutResultElementManaged> remainList = new List<WinXYSDK.UILayoutResultElementManaged>();
+                List<UILayoutResultElementManaged> remainList = new List<UILayoutResultElementManaged>();
                 for (int i = newStart; i < newLayoutInfo.layoutInfos.Length; i++)
                 {
                     bool isMatch = false;
@@ -541,7 +541,7 @@ namespace FenmeVex.ViewModel
                 if (CallService.GetService().IsChairmanMode && LayoutService.GetService().CurrentLayoutResult?.layoutInfos.Length>0)
                 {
                     string curruri = CallService.GetService().ChairmanCallUri;
-                    WinXYSDK.UILayoutResultElementManaged curInfo = LayoutService.GetService().CurrentLayoutResult.layoutInfos.ToList().Find(item => item.callUri == curruri);
+                    UILayoutResultElementManaged curInfo = LayoutService.GetService().CurrentLayoutResult.layoutInfos.ToList().Find(item => item.callUri == curruri);
                     if (curInfo != null && curInfo.feccOri != 0)
                     {
                         CallToolBarModel.IsFeccEnable = this.mConfMgFeccEnable;
@@ -612,7 +612,7 @@ namespace FenmeVex.ViewModel
                         CallToolBarModel.IsFeccEnable = this.mConfMgFeccEnable;
                         if (curInfo.callUri.Contains("TVBOX") && LayoutService.GetService().CurrentLayoutResult != null)
                         {
-                            WinXYSDK.UILayoutResultElementManaged curinfo = LayoutService.GetService().CurrentLayoutResult.layoutInfos.ToList().Find(item => item.callUri == this.mCurrentStreamInfo.layoutInfos[index - 1].callUri);
+                            UILayoutResultElementManaged curinfo = LayoutService.GetService().CurrentLayoutResult.layoutInfos.ToList().Find(item => item.callUri == this.mCurrentStreamInfo.layoutInfos[index - 1].callUri);
                             if (curinfo != null && curinfo.feccOri == 0)
                             {
                                 CallToolBarModel.IsFeccEnable = false;

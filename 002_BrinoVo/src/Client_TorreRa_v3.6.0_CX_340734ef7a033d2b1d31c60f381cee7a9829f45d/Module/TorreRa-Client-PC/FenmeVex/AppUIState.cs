@@ -31,7 +31,6 @@ using FenmeVex.View.Meeting;
 using App;
 using System.Windows.Interop;
 using System.Security.Principal;
-using WinXYSDK.Native.API;
 using Microsoft.Win32;
 using FenmeVex.Service;
 using FenmeVex.Service.Types;

@@ -21,7 +21,6 @@ using WinXYSDK;
 using Nemo_sdk_client;
 using VellaLix.Service.RestAPI.Rx;
 using System.Runtime.Remoting;
-using WinXYSDK.PInvokeImpl;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
 using System.Reactive.Linq;

@@ -8,7 +8,6 @@ using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Service.Types;
-using VellaLix.Service.WinXYSDK;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System;

@@ -19,7 +19,7 @@ namespace WinXYSDK
         private readonly Dictionary<string, bool> mCameraAuto = new Dictionary<string, bool>();
         private readonly Dictionary<VideoCaptureOrdinalManaged, bool[]> mFlipping = new Dictionary<VideoCaptureOrdinalManaged, bool[]>();
         private readonly Dictionary<VideoCaptureOrdinalManaged, VideoCaptureCapabilityManaged> mCapLimits = new Dictionary<VideoCaptureOrdinalManaged, VideoCaptureCapabilityManaged>();
-        private readonly Dictionary<string, VideoHWND> mElements = new Dictionary<string, VideoHWND>();
+        private readonly Dictionary<string, object> mElements = new Dictionary<string, object>();   // object: no WPF type is loaded before a render element is asked for
         private int mSpeakerVolume = 100;
         private bool mSpeakerMute;
         private bool mMicMute;
@@ -204,12 +204,12 @@ namespace WinXYSDK
 
         private VideoHWND Element(string key)
         {
-            if (!mElements.TryGetValue(key, out VideoHWND element))
+            if (!mElements.TryGetValue(key, out object element))
             {
                 element = new VideoHWND();
                 mElements[key] = element;
             }
-            return element;
+            return (VideoHWND)element;
         }
     }
 

@@ -15,7 +15,6 @@ namespace WinXYSDK
         private const string TAG = "WinXYSDK";
         private readonly IWinXYSDKCallbacks mCallbacks;
         private readonly LoggerDelegate mLogger;
-        private readonly WinXYSDKParamManaged mParam;
         private UILayoutResourceManaged[] mLayoutResources = new UILayoutResourceManaged[0];
         private int mLastCallIndex = 0;
         private int mActiveCallIndex = -1;
@@ -23,7 +22,6 @@ namespace WinXYSDK
 
         public WinXYSDK(WinXYSDKParamManaged param, IWinXYSDKCallbacks callbacks, LoggerDelegate logger)
         {
-            mParam = param;
             mCallbacks = callbacks;
             mLogger = logger;
             Log("stand-in started, sysType " + param?.sysType);
@@ -135,10 +133,12 @@ namespace WinXYSDK
             string ext = Path.GetExtension(fileName ?? string.Empty).ToLowerInvariant();
             if (!File.Exists(fileName))
                 info.type = MediaFileTypeManaged.MEDIAFILE_TYPE_INVALID;
-            else if (ext == ".mp3" || ext == ".wav" || ext == ".aac" || ext == ".m4a" || ext == ".wma")
+            else if (new[] { ".mp3", ".wav", ".aac", ".m4a", ".wma" }.Contains(ext))
                 info.type = MediaFileTypeManaged.MEDIAFILE_TYPE_AUDIO;
-            else
+            else if (new[] { ".mp4", ".avi", ".mkv", ".mov", ".wmv", ".flv" }.Contains(ext))
                 info.type = MediaFileTypeManaged.MEDIAFILE_TYPE_AUDIO_VIDEO;
+            else
+                info.type = MediaFileTypeManaged.MEDIAFILE_TYPE_INVALID;
         }
 
         // calls
@@ -196,7 +196,7 @@ namespace WinXYSDK
         // mic mute is confirmed as the conference management state of the call
         public void mute(int callIndex, MediaMuteTypeManaged type, bool bMute)
         {
-            if (type == MediaMuteTypeManaged.VIDEO)
+            if (type != MediaMuteTypeManaged.AUDIO)
                 return;
             mCallbacks?.onConfMgmtStateChanged(new ConfMgmtInfoManaged
             {

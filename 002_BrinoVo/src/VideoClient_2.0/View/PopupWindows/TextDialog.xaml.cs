@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using FenmeVex.Property;
-using WindowHelper = UICommons.Base.WindowHelper;
+using WindowHelper = FenmeVex.View.WindowHelper;
 using UICommons.Base;
 using FenmeVex.View.Controls;
 using FenmeVex.Service;

@@ -44,7 +44,7 @@ using System.Runtime.InteropServices;
 using VellaLix.Utils.Network;
 using FenmeVex.ViewModel.Data.Wrapped;
 using FenmeVex.View.Base;
-using UICommons.Base.Utils;
+using static UICommons.Base.Utils;
 using VellaLix.Module.Setting.Local.Version;
 
 namespace FenmeVex.View

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
-using FenmeVex.Utils;
 using System.Windows.Threading;
 using FenmeVex.ViewModel.Main;
 using FenmeVex.ViewModel;

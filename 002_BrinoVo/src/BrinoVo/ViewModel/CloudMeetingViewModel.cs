@@ -12,7 +12,6 @@ using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.Utils;
-using FenmeVex.View.Utils.ViewUtils;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.RestAPI.Rx;

@@ -8,7 +8,6 @@ using FenmeVex.View.Utils;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Constant;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

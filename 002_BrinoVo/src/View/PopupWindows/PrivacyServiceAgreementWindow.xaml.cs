@@ -1,11 +1,10 @@
 using Log = log4net.LogManager;
 using log4net;
-using FenmeVex.Core;
+using FenmeVex;
 using FenmeVex.Service;
-using FenmeVex.View.Controls;
+using FenmeVex.Controls;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
-using FenmeVex.ViewModel.Utils;
 using System;
 using System.Windows;
 using System.Diagnostics;

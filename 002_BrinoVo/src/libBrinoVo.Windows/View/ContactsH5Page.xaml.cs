@@ -7,7 +7,7 @@ namespace FenmeVex.View
     using FenmeVex.Model;
     using FenmeVex.Service.Data;
     using FenmeVex.View.Common;
-    using FenmeVex.Utils;
+    using FenmeVex.Util;
     using FenmeVex.View.Utils;
     using FenmeVex.ViewModel;
     using FenmeVex.ViewModel.Data;

@@ -1,10 +1,9 @@
 using GalaSoft.MvvmLight.Messaging;
 using log4net;
 using log4net.Core;
-using FenmeVex.Utils;
+using FenmeVex.Util;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
-using VellaLix.Base;
 using System;
 using System.Windows;
 using System.Windows.Controls;

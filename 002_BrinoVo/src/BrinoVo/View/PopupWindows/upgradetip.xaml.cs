@@ -4,7 +4,7 @@ using FenmeVex.Service;
 using FenmeVex.ViewModel;
 using System.IO;
 using log4net;
-using FenmeVex.Common.Util;
+using FenmeVex.Util;
 using UICommons.Base;
 
 namespace FenmeVex.View.PopupWindows

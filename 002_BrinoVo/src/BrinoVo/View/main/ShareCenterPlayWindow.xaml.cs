@@ -1,7 +1,7 @@
 using log4net;
 using mshtml;
 using FenmeVex.Model;
-using FenmeVex.View.Commands;
+using FenmeVex.View;
 using FenmeVex.View.Common;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Data;

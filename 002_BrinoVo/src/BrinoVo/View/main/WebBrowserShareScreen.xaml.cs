@@ -1,13 +1,12 @@
 using log4net;
 using mshtml;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.Constants;
-using FenmeVex.Utils;
+using FenmeVex.Service;
+using FenmeVex.Util;
 using FenmeVex.View.MainWindows;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.MyMeeting;
 using VellaLix.Service;
 using System;
 using System.Collections.Generic;

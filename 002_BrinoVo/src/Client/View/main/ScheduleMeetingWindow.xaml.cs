@@ -11,7 +11,6 @@ using FenmeVex.ViewModel.Data;
 using VellaLix.Utils.Common;
 using FenmeVex.ViewModel;
 using FenmeVex.View.Utils;
-using VellaLix.Global;
 
 namespace FenmeVex.View
 {

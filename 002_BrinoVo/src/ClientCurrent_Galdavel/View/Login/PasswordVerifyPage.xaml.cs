@@ -2,7 +2,6 @@ using log4net;
 using Newtonsoft.Json;
 using FenmeVex.Locator;
 using FenmeVex.View.Utils;
-using FenmeVex.View.Utils.Mgr;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Service;

@@ -8,7 +8,7 @@ using System.Timers;
 using log4net;
 using FenmeVex.Service;
 using WinXYSDK;
-using NemoControl;
+using VellaLix.Service;
 using FenmeVex.Common;
 using FenmeVex.View;
 

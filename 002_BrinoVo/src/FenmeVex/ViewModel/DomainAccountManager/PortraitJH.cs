@@ -15,12 +15,11 @@ using System.Threading.Tasks;
 using System.Net;
 using log4net;
 using Img = System.Drawing.Image;
-using NemoChat;
+using FenmeVex.Service;
 using FenmeVex.Common;
 using FenmeVex.View;
-using Chat;
-using VellaLix.Utils.Image;
-using NemoUtils.JsonConverter;
+using VellaLix.Utils;
+using VellaLix.Utils.Common;
 
 namespace FenmeVex.ViewModel
 {

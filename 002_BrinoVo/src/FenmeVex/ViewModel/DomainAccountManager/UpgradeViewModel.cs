@@ -8,7 +8,7 @@ using GalaSoft.MvvmLight;
 using System.Diagnostics;
 using log4net;
 using FenmeVex.Service;
-using Nemo.Utils;
+using VellaLix.Utils;
 using UICommons.Base;
 
 namespace FenmeVex.ViewModel

@@ -1,13 +1,9 @@
 using log4net;
-using FenmeVex.Core;
+using FenmeVex;
 using FenmeVex.Model.Call;
-using FenmeVex.Model.Contact;
-using FenmeVex.Model.Entities;
-using FenmeVex.View.CommonConfWindow;
-using FenmeVex.View.CustomCtrl.ContactTreeView;
-using FenmeVex.View.Normalization;
+using FenmeVex.Model;
+using FenmeVex.View;
 using FenmeVex.View.PopupWindows;
-using FenmeVex.View.SearchConferenceWindow;
 using FenmeVex.View.Utils;
 using FenmeVex.Service;
 using FenmeVex.ViewModel;
@@ -20,29 +16,21 @@ using System.Windows.Media;
 
 using Label = FenmeVex.ViewModel.MainWindowRoute;
 using log4net;
-using FenmeVex.View.SettingWindow;
 using System.Windows.Threading;
 using static FenmeVex.View.PopupWindows.PrePopupNotify;
 using System.Windows.Interop;
 using UICommons.Base;
 using static FenmeVex.Service.BFCPService;
 using UICommons.KeyMap;
-using FenmeVex.ViewModel.Utils;
 using UICommons.Base.System;
 using FenmeVex.View.Web;
 using FenmeVex.View.Common;
 using System.Windows.Controls.Primitives;
 using static FenmeVex.ViewModel.Web.ShellerViewModel;
-using FenmeVex.Utils;
-using FenmeVex.Service.SDKModule;
+using FenmeVex.Util;
 using System.Web;
 using static FenmeVex.View.Web.ProxyConfigPage;
-using WhiteBoardClient.ViewModel.Template;
-using FenmeVex.Module.UserProfile;
-using FenmeVex.View.CommonConfWindow.Meeting.Chat;
-using FenmeVex.Interface;
 using static FenmeVex.View.Normalization.MainWindow;
-using FenmeVex.Model.Search;
 using UICommons.Base.misc;
 
 namespace FenmeVex.View.PopupWindows

@@ -1,5 +1,5 @@
-using FenmeVex.Core;
-using FenmeVex.View.Controls;
+using FenmeVex;
+using FenmeVex.Controls;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
 using System.Windows;

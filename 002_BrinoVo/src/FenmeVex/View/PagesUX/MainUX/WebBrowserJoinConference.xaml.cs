@@ -25,9 +25,8 @@ using System.Net.Sockets;
 using Newtonsoft.Json.Linq;
 using FenmeVex.View.PopupWindows;
 using System.Windows.Controls.Primitives;
-using FenmeVex.ViewModel.Manager;
-using FenmeVex.ViewModel.MainWindows;
-using static FenmeVex.ViewModel.AppUIState;
+using FenmeVex.View.MainWindows;
+using static FenmeVex.AppUIState;
 using System.Diagnostics;
 using System.Web;
 
@@ -88,9 +87,9 @@ namespace FenmeVex.View.MainWindows
             if (e.Key == System.Windows.Input.Key.Return)
             {
                 {
-                    if (FenmeVex.ViewModel.AppUIState.getIntance().MainWindowLabel == FenmeVex.ViewModel.MainWindowRoute.ConferencesPage )
+                    if (FenmeVex.AppUIState.getIntance().MainWindowLabel == FenmeVex.ViewModel.MainWindowRoute.ConferencesPage )
                     {
-                        if (FenmeVex.ViewModel.AppUIState.getIntance().ConfPageLabel == FenmeVex.ViewModel.ConfPageRoute.ConfAddPage)
+                        if (FenmeVex.AppUIState.getIntance().ConfPageLabel == FenmeVex.ViewModel.ConfPageRoute.ConfAddPage)
                         {
                             bool enableMic = this.cb_joinMute.IsChecked.GetValueOrDefault();
                             bool enableCamera = this.cb_joinCloseCamera.IsChecked.GetValueOrDefault();

@@ -1,11 +1,11 @@
 using log4net;
 using FenmeVex.Service;
 using FenmeVex.View.Utils;
-using FenmeVex.ViewModel.Account;
+using FenmeVex.ViewModel.Main.Account;
 using FenmeVex.ViewModel.Call;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
-using VellaLix.Utility;
+using VellaLix.Utils;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,5 +1,5 @@
 using log4net;
-using FenmeVex.View.Base;
+using FenmeVex.View;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using VellaLix.Module;
@@ -17,8 +17,6 @@ using WinForm = System.Windows.Forms;
 using UICommons.CustomControl;
 
 using FenmeVex.Service.Data;
-using FenmeVex.ViewModel.Enum;
-using VellaLix.NemoEventArgs;
 using UICommons.Base;
 
 namespace FenmeVex.View.PopupWindows

@@ -1,10 +1,9 @@
 using FenmeVex.Service.Data;
-using FenmeVex.View.Controls.Call;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
 using VellaLix;
-using VellaLix.Log;
+using VellaLix.Module.Log;
 using VellaLix.Module;
 using VellaLix.Service;
 using System.IO.Packaging;

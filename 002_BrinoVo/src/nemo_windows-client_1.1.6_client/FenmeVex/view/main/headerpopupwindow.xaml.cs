@@ -1,11 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
-using FenmeVex.View.Base;
+using FenmeVex.View;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using VellaLix.NemoEventArgs;
 using UICommons.Base;
 
 namespace FenmeVex.View.PopupWindows

@@ -5,9 +5,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using FenmeVex.Service;
 using FenmeVex.Util;
-using FenmeVex.View.Custom;
+using FenmeVex.View;
 using FenmeVex.View.PopupWindows;
-using FenmeVex.View.Util;
 using FenmeVex.View.Utils;
 using FenmeVex.Service;
 

@@ -7,7 +7,6 @@ using FenmeVex.Service;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using VellaLix.Module.NemoAccount;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;

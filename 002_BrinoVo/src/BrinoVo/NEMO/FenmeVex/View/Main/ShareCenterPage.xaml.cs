@@ -8,7 +8,6 @@ using System.Windows.Navigation;
 using mshtml;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Data;
-using VellaLix.Module.NemoAccount;
 using VellaLix.Service;
 using VellaLix.Utils;
 using VellaLix.Utils.http;

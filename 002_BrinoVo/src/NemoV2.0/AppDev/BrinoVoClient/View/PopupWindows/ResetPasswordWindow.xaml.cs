@@ -1,8 +1,8 @@
-using FenmeVex.Common.Util;
-using FenmeVex.View.Common.WindowsView;
+using FenmeVex.Util;
+using FenmeVex.View.Common;
 using VellaLix.Module.RestAPI;
-using VellaLix.Util;
-using NemoServant;
+using VellaLix.Utils;
+using VellaLix.Service;
 using System.Windows;
 using System.Windows.Controls;
 

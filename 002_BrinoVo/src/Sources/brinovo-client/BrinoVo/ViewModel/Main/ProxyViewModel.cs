@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using FenmeVex.Service;
 using FenmeVex.View;
-using FenmeVex.View.Setting;
+using FenmeVex.ViewModel.Main.Setting;
 using System;
 using System.Windows.Input;
 using UICommons.Utils;

@@ -1,13 +1,12 @@
 using GalaSoft.MvvmLight.Command;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.Model;
 using FenmeVex.Model.Main;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
 using FenmeVex.View;
 using FenmeVex.View.Call;
-using FenmeVex.View.Call.Roster;
-using FenmeVex.View.Setting;
+using FenmeVex.ViewModel.Main.Setting;
 using FenmeVex.ViewModel.Data;
 using System.Windows;
 using UICommons.Utils;

@@ -1245,6 +1245,16 @@ namespace FenmeVex.View
             }
         }
 
+        private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel).Password = passwordBox.Password;
+        }
+
+        private void ForgotPwdPb_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            (DataContext as LoginViewModel).ForgotPassword = ForgotPwdPb.Password;
+        }
+
         private void passwordBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
             if (e.Key == Key.Return)
@@ -1615,7 +1625,11 @@ namespace FenmeVex.View
 
         private void VerifyCodeBtn_Click(object sender, RoutedEventArgs e)
         {
-
+            LoginViewModel viewModel = DataContext as LoginViewModel;
+            if (viewModel.VerifyCodeLogin.CanExecute(LoginType.AnonymousVerifyCodeLogin))
+            {
+                viewModel.VerifyCodeLogin.Execute(LoginType.AnonymousVerifyCodeLogin);
+            }
         }
 
         private void VerifyCodeBtn_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -1939,7 +1953,7 @@ namespace FenmeVex.View
                 userName = viewModel.TwoStepVerifyPhoneWithCountryCode;
             }
 
-            PopupWindows.ResetPasswordMode mode = enhacnePwd ? PopupWindows.ResetPasswordMode.EnhacnePassword : PopupWindows.ResetPasswordMode.NormalChangePwd;
+            PopupWindows.ResetPasswordMode mode = enhacnePwd ? PopupWindows.ResetPasswordMode.Strong : PopupWindows.ResetPasswordMode.Normal;
             mResetPasswordWindow = new PopupWindows.ResetPasswordWindow(mode, viewModel.RealLoginMode, userName, oldPwd, isPwdExpired)
             {
                 Owner = this,

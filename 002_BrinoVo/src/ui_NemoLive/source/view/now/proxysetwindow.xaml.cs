@@ -325,6 +325,11 @@ namespace FenmeVex.View
         }
         #endregion
 
+        private void socks5pwd_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            viewModel.Socks5Password = socks5pwd.Password;
+        }
+
         private void SOCKS5ProxyPortTB_OnPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             e.Handled = !Regex.IsMatch(e.Text, "[0-9]+");

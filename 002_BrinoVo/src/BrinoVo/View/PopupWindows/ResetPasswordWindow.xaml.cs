@@ -76,6 +76,16 @@ namespace FenmeVex.View.PopupWindows
             }
         }
 
+        private void FirstPwdPb_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            mRestPasswordVm.FirstPwd = FirstPwdPb.Password;
+        }
+
+        private void SecondPwdPb_OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            mRestPasswordVm.SecondPwd = SecondPwdPb.Password;
+        }
+
         private void SecondPwdPb_OnGotFocus(object sender, RoutedEventArgs e)
         {
             mRestPasswordVm.CheckFormatErrorHintVisible(false);

@@ -102,10 +102,10 @@ namespace FenmeVex.View
                 {
                     //参会操作
                     e.Cancel = true;
-                    string number = e.Uri.Query.AnalysisCommon("number=");
-                    string scheduleId = e.Uri.Query.AnalysisCommon("scheduledMeetingId=");
-                    string title = e.Uri.Query.AnalysisCommon("title=");
-                    string hostPwd = e.Uri.Query.AnalysisCommon("hostPwd=");
+                    string number = StringHandle.AnalysisCommon(e.Uri.Query, "number=");
+                    string scheduleId = StringHandle.AnalysisCommon(e.Uri.Query, "scheduledMeetingId=");
+                    string title = StringHandle.AnalysisCommon(e.Uri.Query, "title=");
+                    string hostPwd = StringHandle.AnalysisCommon(e.Uri.Query, "hostPwd=");
 
 
                     if (!string.IsNullOrEmpty(number) && !string.IsNullOrEmpty(scheduleId))
@@ -131,11 +131,11 @@ namespace FenmeVex.View
                 {
                     //参会操作
                     e.Cancel = true;
-                    string number = e.Uri.Query.AnalysisCommon("number=");
-                    string scheduleId = e.Uri.Query.AnalysisCommon("scheduledMeetingId=");
-                    string scheduleMeetingPassword = e.Uri.Query.AnalysisCommon("password=");
-                    string title = e.Uri.Query.AnalysisCommon("title=");
-                    string hostPwd = e.Uri.Query.AnalysisCommon("hostPwd=");
+                    string number = StringHandle.AnalysisCommon(e.Uri.Query, "number=");
+                    string scheduleId = StringHandle.AnalysisCommon(e.Uri.Query, "scheduledMeetingId=");
+                    string scheduleMeetingPassword = StringHandle.AnalysisCommon(e.Uri.Query, "password=");
+                    string title = StringHandle.AnalysisCommon(e.Uri.Query, "title=");
+                    string hostPwd = StringHandle.AnalysisCommon(e.Uri.Query, "hostPwd=");
 
                     if (!string.IsNullOrEmpty(number) && !string.IsNullOrEmpty(scheduleId))
                     {
@@ -186,7 +186,7 @@ namespace FenmeVex.View
                 {
                     e.Cancel = true;
                     //AIC-660新增的Q&A
-                    string base64Str = e.Uri.Query.AnalysisCommon("url=");
+                    string base64Str = StringHandle.AnalysisCommon(e.Uri.Query, "url=");
                     CallService.GetService().ShareCenterUrl = StringHandle.DecodeBase64(Encoding.UTF8, base64Str);
 
                     AppUIState.getIntance().OpenShareCenterPlayWindow(0);

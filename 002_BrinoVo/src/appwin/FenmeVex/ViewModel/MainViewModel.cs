@@ -255,7 +255,7 @@ namespace FenmeVex.ViewModel
             CallService.GetService().DialType = UIDialType.AudioVideo;
             CallService.GetService().IsScheduledMeetingControl = false;
             CallService.GetService().CallSessionMode = CallService.GetService().ActiveCallSession != null ? CallService.GetService().CallSessionMode
-                : UICallSessionMode.Normal;
+                : UICallSessionMode.CallOnly;
             CallService.GetService().IncomingCallSession = args.CallSession;
 
             string displayNumber = CallService.GetService().ParseDisplayNumberFromCommonstr(args.CallSession.mCallInfoManaged.commonStr);
@@ -398,8 +398,8 @@ namespace FenmeVex.ViewModel
         private string customizedEnterpriseLogo4Desktop = string.Empty;
         private string customizedEnterpriseLongLogoUrl = string.Empty;
         private string mBusinessName = (string)Application.Current.FindResource("UserWindowTitle");
-        private BitmapImage mRoundImage = Utils.Res.GetBitmapImage("imgDefaultCloudBig");
-        private BitmapImage mBusinessLogoSmall = Utils.Res.GetBitmapImage("imgTitleLogo");
+        private BitmapImage mRoundImage = View.Utils.Res.GetBitmapImage("imgDefaultCloudBig");
+        private BitmapImage mBusinessLogoSmall = View.Utils.Res.GetBitmapImage("imgTitleLogo");
 
         public BitmapImage RoundImage
         {
@@ -762,7 +762,7 @@ namespace FenmeVex.ViewModel
                     {
                         startFailureStartTimer();
                         var hint = (string)Application.Current.TryFindResource("numberErrorTip");
-                        App.ShowToast(hint, timeOutInMillSecond : 3000);
+                        App.ShowToast(hint, 3000);
                         FrameworkElement popNotifyContainer = null;
 
                         if (AppUIState.getIntance().ConfPageLabel == ConfPageRoute.ConfShareScreen)
@@ -1483,12 +1483,12 @@ namespace FenmeVex.ViewModel
                         {
                             if(history.number.Equals("188188"))
                             {
-                                history.HistoryVisiablity = Utils.AppUIManager.IsShowService188();
+                                history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService188();
                                 history.PeoplePicture = ImageAvatar188;
                             }
                             else if (history.number.Equals("288288"))
                             {
-                                history.HistoryVisiablity = Utils.AppUIManager.IsShowService288();
+                                history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService288();
                             }
                         }
                     }
@@ -1538,11 +1538,11 @@ namespace FenmeVex.ViewModel
                         {
                             if (history.number.Equals("188188"))
                             {
-                                history.HistoryVisiablity = Utils.AppUIManager.IsShowService188();
+                                history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService188();
                             }
                             else if (history.number.Equals("288288"))
                             {
-                                history.HistoryVisiablity = Utils.AppUIManager.IsShowService288();
+                                history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService288();
                             }
                             else
                             {
@@ -1801,7 +1801,7 @@ namespace FenmeVex.ViewModel
                         mShareCode.content = mShareCode.content + "?";
                     }
                     log.Info("qrcodeurl:" + LogUtil.Base64Log(JsonUtil.toJson(mShareCode) ?? ""));
-                    QRDynImage = Utils.QRUtil.CreateQrCode(mShareCode.content, true);
+                    QRDynImage = View.Utils.QRUtil.CreateQrCode(mShareCode.content, true);
                     showqrTipText = Visibility.Visible;
                 }
             }
@@ -1981,7 +1981,7 @@ namespace FenmeVex.ViewModel
         }
 
 
-        private BitmapImage pic = Utils.Res.GetBitmapImage("imageDefaulConference");
+        private BitmapImage pic = View.Utils.Res.GetBitmapImage("imageDefaulConference");
         public BitmapImage CloudMeetingPicture
         {
             get

@@ -35,7 +35,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using UICommons.Base;
 using UICommons.Model;
-using ELoginState = FenmeVex.Service.ELoginState;
+using ELoginState = FenmeVex.ViewModel.ELoginState;
 
 namespace FenmeVex.ViewModel
 {

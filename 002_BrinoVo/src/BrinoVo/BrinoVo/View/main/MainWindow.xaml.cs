@@ -462,7 +462,7 @@ namespace FenmeVex.View
             this.SettingOn.Visibility = Visibility.Visible;
             this.pageObj = this.settingPage;
             this.PageFrame.NavigationService.Navigate(this.settingPage);
-            if (route != SetPageRoute.GotoSetGereralPage) AppUIState.getIntance().SetPageLabel = route;
+            if (route != SetPageRoute.SetGereralPage) AppUIState.getIntance().SetPageLabel = route;
             settingPage.Init();
             ScanCodeWindowPos();
         }
@@ -951,7 +951,7 @@ namespace FenmeVex.View
             if (ConfigService.GetService().LocalSetting.isNotHintPwdWillExpireChecked ||
                 !AccountService.GetService().IsLoginSuccessed || mIsClosed) return;
 
-            var windowPassStaleDays = new PasswordWillExpireWindow();
+            var windowPassStaleDays = new PasswordExpiredCountDownWindow();
             AppUIState.getIntance().SetMainWindowShadow(0.3);
 
             windowPassStaleDays.WindowStartupLocation = WindowStartupLocation.CenterOwner;

@@ -22,7 +22,7 @@ namespace FenmeVex.ViewModel.Main.Conf
     {
         private static readonly ILog Log = LogManager.GetLogger(typeof(IncomingCallWindowViewModel).Name);
 
-        private BitmapImage mIncomingDeviceImage = Utils.Res.GetBitmapImage("imageDefaulContact104");
+        private BitmapImage mIncomingDeviceImage = View.Utils.Res.GetBitmapImage("imageDefaulContact104");
         private string mIncomingDeviceName = string.Empty;
 
         public ICommand DropIncomingCall

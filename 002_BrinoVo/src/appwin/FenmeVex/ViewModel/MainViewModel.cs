@@ -157,7 +157,7 @@ namespace FenmeVex.ViewModel
                 log.Error("reset Resource: " + args.ExceptionInfo.exception + " Not Found, Use Default");
                 hint = Res.GetString("DefaultErrorTip");
             }
-            view.ShowToast(hint, PopupWindows.Dialog.ToastLocation.Center);
+            view.ShowToast(hint, View.PopupWindows.Dialog.ToastLocation.Center);
             this.isHandledOffering = false;
             CallService.GetService().StopPlayRing();
         }

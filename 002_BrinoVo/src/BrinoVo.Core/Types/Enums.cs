@@ -23,9 +23,7 @@ namespace FenmeVex.ViewModel
         TwoStepVerify,      //两步验证
         ForgotPassword,     //帐户登陆=》忘记密码
         Register,           //注册账户
-        AnonymousLogin,     //免登陆用户
-        AnonymousJoinMeeting,   //入会前手机验证（会议室支持匿名入会）
-        NormalJoinMeeting       //入会前手机验证（会议室不支持匿名入会）
+        AnonymousLogin      //免登陆用户
     }
 
     /// <summary>

@@ -9,10 +9,8 @@ using FenmeVex.ViewModel;
 using FenmeVex.Model.Call;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
-using static FenmeVex.ViewModel.Call.CallViewModel;
 using static UICommons.Base.Win32;
 using FenmeVex.View.PopupWindows;
-using static FenmeVex.View.PopupWindows.WebBrowserLaunchNativeConfPage;
 using VellaLix.Service.RestAPI.Rx;
 
 namespace FenmeVex.View.PopupWindows

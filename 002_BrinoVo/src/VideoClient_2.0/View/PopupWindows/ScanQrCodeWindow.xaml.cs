@@ -17,20 +17,15 @@ using System.Windows.Media;
 using Label = FenmeVex.ViewModel.MainWindowRoute;
 using log4net;
 using System.Windows.Threading;
-using static FenmeVex.View.PopupWindows.PrePopupNotify;
 using System.Windows.Interop;
 using UICommons.Base;
-using static FenmeVex.Service.BFCPService;
 using UICommons.KeyMap;
 using UICommons.Base.System;
-using FenmeVex.View.Web;
 using FenmeVex.View.Common;
 using System.Windows.Controls.Primitives;
-using static FenmeVex.ViewModel.Web.ShellerViewModel;
 using FenmeVex.Util;
 using System.Web;
-using static FenmeVex.View.Web.ProxyConfigPage;
-using static FenmeVex.View.Normalization.MainWindow;
+using static FenmeVex.View.MainWindow;
 using UICommons.Base.misc;
 
 namespace FenmeVex.View.PopupWindows

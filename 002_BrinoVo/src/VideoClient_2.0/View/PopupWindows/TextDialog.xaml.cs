@@ -21,7 +21,6 @@ using VellaLix.Service;
 using VellaLix.Service.RestAPI.Rx;
 using System.Windows.Controls;
 using FenmeVex.View.Call;
-using static FenmeVex.View.PopupWindows.MenuHintWindow;
 using UICommons.Base.misc;
 using FenmeVex.Model.Call;
 using FenmeVex.Model;

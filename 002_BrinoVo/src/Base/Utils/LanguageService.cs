@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using log4net;
 using Microsoft.Win32;
-using FenmeVex.Module;
+using VellaLix.Module;
 using FenmeVex.View;
 using FenmeVex.View.Utils;
 using UICommons.Base;

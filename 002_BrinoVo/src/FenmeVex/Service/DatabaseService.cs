@@ -1,5 +1,5 @@
 using log4net;
-using FenmeVex.Utils;
+using FenmeVex.Util;
 
 namespace FenmeVex.Service
 {

@@ -1,7 +1,7 @@
 namespace FenmeVex.Service
 {
 	using log4net;
-	using FenmeVex.Utils;
+	using FenmeVex.Util;
 	using System;
     using System.Collections.Concurrent;
     using System.Reactive.Subjects;

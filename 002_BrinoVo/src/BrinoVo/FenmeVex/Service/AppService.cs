@@ -8,7 +8,7 @@ using FenmeVex.Locator;
 using VellaLix.Module;
 using VellaLix.Service;
 using VellaLix.Service.RestAPI;
-using VellaLix.Service.Util;
+using VellaLix.Utils;
 using System;
 using System.Reactive.Linq;
 using System.Runtime.CompilerServices;

@@ -3,7 +3,7 @@ using System.Windows;
 using log4net;
 using FenmeVex.Common;
 using FenmeVex.View;
-using VellaLix.Entity;
+using VellaLix;
 
 namespace FenmeVex.Model
 {

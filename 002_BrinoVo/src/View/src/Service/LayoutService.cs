@@ -9,11 +9,9 @@ using FenmeVex.View.Utils;
 using System.Windows.Threading;
 using VellaLix.Service;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.View.RosterList.RosterSelect;
-using FenmeVex.View.RosterList;
-using VellaLix.Service.RestAPI.Response;
-using FenmeVex.View.Content;
-using NemoCommon.Constants;
+using FenmeVex.View;
+using VellaLix.Service.RestAPI;
+using VellaLix.Service.Types;
 
 namespace FenmeVex.Service
 {

@@ -1,5 +1,5 @@
 using FenmeVex.View.Common;
-using VellaLix.Module.CommActionResults;
+using VellaLix.Module;
 using VellaLix.Module.Log;
 using VellaLix.Service;
 using System;

@@ -8,27 +8,20 @@ using UICommons.TableView;
 
 using System;
 using GalaSoft.MvvmLight.Command;
-using FenmeVex.Logic;
+using FenmeVex;
 using UICommons.Utils;
 using Microsoft.Win32;
 using FenmeVex.Service.Data;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.Config;
 using FenmeVex.Service;
 using WinXYSDK;
-using FenmeVex.View.Call.Roster;
-using FenmeVex.Service.Tunnel;
 using FenmeVex.View.Call.UserInteract;
-using FenmeVex.Skype;
-using FenmeVex.View.Custom.Toast;
 using VellaLix.Utils.Common;
 using Newtonsoft.Json;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Service;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using FenmeVex.View.Discover;
-using VellaLix.Service.SDKApi;
 
 namespace FenmeVex.Model
 {

@@ -1,5 +1,5 @@
 using log4net;
-using FenmeVex.Service.SIP;
+using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
@@ -8,7 +8,6 @@ using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Service.Types;
-using VellaLix.Service.WinXYSDK;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System;

@@ -1,5 +1,5 @@
 using log4net;
-using FenmeVex.View.GuideHelper;
+using FenmeVex.View;
 using VellaLix.Utils.Common;
 using System;
 using System.Text;

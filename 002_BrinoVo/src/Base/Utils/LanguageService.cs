@@ -174,15 +174,15 @@ namespace FenmeVex.Common
             {
                 case ErrorCodeZhCn:
                 case LanguageZhCn:
-                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.zh_cn;
+                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.ErrorCode_ZH_CN;
                 case ErrorCodeZhTw:
                 case LanguageZhTw:
-                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.zh_tw;
+                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.ErrorCode_ZH_TW;
                 case ErrorCodeEn:
                 case LanguageZhEn:
-                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.en;
+                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.ErrorCode_EN_US;
                 default:
-                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.zh_cn;
+                    return VellaLix.Utils.Common.ErrorCode.ErrorCodeLanguage.ErrorCode_ZH_CN;
             }
         }
 

@@ -131,7 +131,7 @@ namespace FenmeVex.Service
 
             var info = GetOldServerAddressInfo();
 
-            var result = info != null && info.mServerAddress != RestAPI.GlobalDefs.XYLinkZoneServerAddress && info.mServerAddress != "cloud.example";
+            var result = info != null && info.mServerAddress != RestAPI.GlobalDefs.TorreRaZoneServerAddress && info.mServerAddress != "cloud.example";
             Log.Info(string.Format("is need copy data:{0}", result));
             return result;
         }

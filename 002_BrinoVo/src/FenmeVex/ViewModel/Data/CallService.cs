@@ -1211,7 +1211,7 @@ namespace FenmeVex.ViewModel.Data
             IsScheduledMeetingControl = true;
             ScheduledMeetingId = string.Empty;
             var eventArgs = new InviteCallNotifyEventArgs();
-            eventArgs.Result = RestAPIResults.RAE_OK;
+            eventArgs.Result = RestAPIResults.NoError;
             eventArgs.UrlInfo = info;
             InviteCallNotifyEvent?.Invoke(eventArgs);
         }
@@ -1506,7 +1506,7 @@ namespace FenmeVex.ViewModel.Data
                         .SubscribeOnTaskPool()
                         .XySubscribe(result =>
                         {
-                            if (result.Code == RestAPIResults.RAE_OK)
+                            if (result.Code == RestAPIResults.NoError)
                             {
                                 UpdateCallHistoryEvent?.Invoke(result.Data);
                             }

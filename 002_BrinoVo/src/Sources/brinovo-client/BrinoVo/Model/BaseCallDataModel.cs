@@ -3,6 +3,7 @@ using FenmeVex.View.Call;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using FenmeVex.View.Utils;
+using Utils = FenmeVex.View.Utils;
 using System.Windows.Media;
 using UICommons.TableView;
 

@@ -40,5 +40,13 @@ namespace FenmeVex.Util
             double value;
             return double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0;
         }
+
+        /// <summary>
+        /// 服务器配置中的开关值："1" 或 "true" 为开
+        /// </summary>
+        public static bool ToBool(this string str)
+        {
+            return str == "1" || string.Equals(str, "true", StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using log4net;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;

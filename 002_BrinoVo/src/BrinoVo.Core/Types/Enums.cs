@@ -105,7 +105,10 @@ namespace FenmeVex.ViewModel
         /// <summary>
         /// NemoLive模式
         /// </summary>
-        NemoLive
+        NemoLive,
+        Normal = CallOnly,
+        CallIn = CallOnly,
+        Summary = NemoLive
     };
 
     /// <summary>

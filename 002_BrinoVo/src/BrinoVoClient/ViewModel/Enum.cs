@@ -94,7 +94,10 @@ namespace FenmeVex.ViewModel
     {
         ContentOnly,
         AudioVideo,
-        MeetingMgr
+        MeetingMgr,
+        AudioOnly,
+        Audio = AudioOnly,
+        VideoCall = AudioVideo
     }
 
     public enum WindowMode
@@ -177,19 +180,4 @@ namespace FenmeVex.ViewModel
         None              //不做放判断
     }
     #endregion
-}
-
-namespace FenmeVex.View
-{
-    /// <summary>
-    /// 轮播模式
-    /// </summary>
-    public enum PlayMode
-    {
-        PLAY_MODE_DEFAULT, // 当前参会人不足时和1对1时使用包含自己的单分屏，1对1时将对方放在下面的列表里
-        PLAY_MODE_SINGLE,  // 当前参会人不足时和1对1时使用自己单分屏，否则轮播参会人
-        PLAY_MODE_LOOP,    // 轮播场景下每个人自己看到的都是循环播放
-        PLAY_MODE_RANDOM,   // 随机播放
-        PLAY_MODE_ORDER,   // 投票前按序播放端口
-    }
 }

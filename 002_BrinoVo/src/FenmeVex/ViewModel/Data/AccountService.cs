@@ -179,7 +179,6 @@ namespace FenmeVex.ViewModel.Data
         {
             Log.Info("AnonymousLogout");
             NemoServiceFactory.getNemoService()?.restAnonymousLogout();
-            AnonymousLogin = false;
         }
 
         public void SetLoginPath(string loginPath, string loginToken, bool withMcuDetect)
@@ -335,7 +334,7 @@ namespace FenmeVex.ViewModel.Data
 
         public LocalAppSetting GetLocalAppSetting()
         {
-            return StringDbManager.GetInstance().GetLocalAppSetting(LoginUserInfo?.Name);
+            return StringDbManager.GetInstance().GetLocalAppSetting(LoginResponse?.indentity);
         }
 
         /// <summary>
@@ -356,9 +355,6 @@ namespace FenmeVex.ViewModel.Data
         {
             Log.Info("Logout");
             NemoServiceFactory.getNemoService()?.restLogout(user);
-            IsLoginSuccessed = false;
-            LoginResponse = null;
-            MyCloudMeetingRoom = null;
         }
 
         #endregion

@@ -11,7 +11,8 @@ namespace FenmeVex.ViewModel
         ScanQRCodeLogin,//扫码登陆
         AnonymousVerifyCodeLogin,//免登陆用户-验证码方式(包括用户没有账户密码、或者没有手机号码、或者用户没有绑定手机号和邮箱）
         AnonymousLogin,//免登陆用户-非验证码方式
-        LinkTokenLogin//link-会议链接
+        LinkTokenLogin,//link-会议链接
+        Normal = AccountPasswordLogin
     }
 
     /// <summary>
@@ -182,7 +183,8 @@ namespace FenmeVex.ViewModel
         ConferencesPage,
         ContactsPage,
         FoldersPage,
-        SettingsPage
+        SettingsPage,
+        ContactsRoute = ContactsPage
     }
 
     /// <summary>

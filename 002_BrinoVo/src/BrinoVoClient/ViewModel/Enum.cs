@@ -46,7 +46,16 @@ namespace FenmeVex.ViewModel
         /// <summary>
         /// content
         /// </summary>
-        eCallInContentRecv
+        eCallInContentRecv,
+        /// <summary>
+        /// 视频关闭时的呼叫中
+        /// </summary>
+        eVideoMuteCalling,
+        /// <summary>
+        /// 会话已挂断
+        /// </summary>
+        eCallDisconnected,
+        eCallIdle = eCallInit
     }
 
     /// <summary>
@@ -103,7 +112,9 @@ namespace FenmeVex.ViewModel
     public enum WindowMode
     {
         NormalWindow,
-        MiniWindow
+        MiniWindow,
+        FullScreen,
+        Default = NormalWindow
     }
 
     public enum ConfMgmtInteractResult
@@ -133,6 +144,8 @@ namespace FenmeVex.ViewModel
         CONTENT_ONLY,                      //全内容模式
         TWO_PIC_SYMMETRIC,                 //两分屏对称方式，一般是语音告警时使用
         UNKNOWN,                           //未知模式
+        LECTURER_CONTENT,                  //主讲人内容模式
+        UNSET = UNKNOWN,
     };
 
     /// <summary>

@@ -149,7 +149,7 @@ namespace FenmeVex.Service
         /// </summary>
         /// <param name="wavfile">此处传递文件名,格式为相对资源目录</param>
         /// <param name="loopTimes">播放次数,填写负数,则为无限播放</param>
-        public void StartPlayRing(string wavfile, int loopTimes)
+        public void StartPlayRing(string wavfile, int loopTimes = 0)
         {
             NemoServiceFactory.getNemoService()?.StartPlayRing(wavfile, loopTimes);
         }

@@ -24,7 +24,9 @@ namespace FenmeVex.ViewModel
         TwoStepVerify,      //两步验证
         ForgotPassword,     //帐户登陆=》忘记密码
         Register,           //注册账户
-        AnonymousLogin      //免登陆用户
+        AnonymousLogin,     //免登陆用户
+        AnonymousJoinMeeting,   //免登陆入会
+        NormalJoinMeeting       //入会
     }
 
     /// <summary>
@@ -84,6 +86,7 @@ namespace FenmeVex.ViewModel
         OtherSource,
         MediaFile,
         App,
+        eCategorySystemScreen = Screen,
     }
 
     /// <summary>
@@ -123,7 +126,8 @@ namespace FenmeVex.ViewModel
         SetVideoPage,
         SetFeedbackPage,
         SetAboutPage,
-        SetManagePage
+        SetManagePage,
+        GotoSetGereralPage = SetGereralPage
     }
 
     public enum FeccCapability

@@ -15,7 +15,8 @@ namespace FenmeVex.Service
         NONE,
         LOCAL,
         GALLARY,
-        LECTURE
+        LECTURE,
+        DISABLE = NONE
     }
 
     //人脸显示模式
@@ -23,5 +24,7 @@ namespace FenmeVex.Service
     {
         BADGE,
         SCAN,
+        Badge = BADGE,
+        Text = SCAN,
     }
 }

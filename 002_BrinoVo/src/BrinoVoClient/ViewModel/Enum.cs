@@ -94,6 +94,7 @@ namespace FenmeVex.ViewModel
         ConfMeetingPage,
         ConfMySchedulePage,
         ConfShareScreen,
+        DetachScreenPage,
     }
 
     /// <summary>

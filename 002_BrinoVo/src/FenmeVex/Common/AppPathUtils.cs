@@ -5,18 +5,20 @@ using VellaLix.Utils.Common;
 namespace FenmeVex.Common
 {
     /// <summary>
-    /// 程序数据目录：%AppData%\BrinoVo（私有云版本为 BrinoVoPrivate），头像在其下的 portrait 目录
+    /// 程序数据目录：%AppData%\BrinoVo\app_data，私有云版本的数据在其下的 Private 目录（见 DataUpdateHelper 的说明）；
+    /// 头像在数据目录下的 portrait 目录
     /// </summary>
     public static class AppPathUtils
     {
-        private const string AppDataDirName = "BrinoVo";
-        private const string PrivateSuffix = "Private";
+        private const string AppDirName = "BrinoVo";
+        private const string AppDataDirName = "app_data";
+        private const string PrivateDirName = "Private";
         private const string PortraitDirName = "portrait";
 
         public static string GetAppDataPath()
         {
-            var name = VersionUtil.IsPrivateCloudVersion() ? AppDataDirName + PrivateSuffix : AppDataDirName;
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), name);
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppDirName, AppDataDirName);
+            return VersionUtil.IsPrivateCloudVersion() ? Path.Combine(path, PrivateDirName) : path;
         }
 
         public static string GetPortraitDir()

@@ -11,7 +11,8 @@ namespace FenmeVex.ViewModel
         ScanQRCodeLogin,//扫码登陆
         AnonymousVerifyCodeLogin,//免登陆用户-验证码方式(包括用户没有账户密码、或者没有手机号码、或者用户没有绑定手机号和邮箱）
         AnonymousLogin,//免登陆用户-非验证码方式
-        LinkTokenLogin//link-会议链接
+        LinkTokenLogin,//link-会议链接
+        Normal = AccountPasswordLogin
     }
 
     /// <summary>
@@ -23,7 +24,9 @@ namespace FenmeVex.ViewModel
         TwoStepVerify,      //两步验证
         ForgotPassword,     //帐户登陆=》忘记密码
         Register,           //注册账户
-        AnonymousLogin      //免登陆用户
+        AnonymousLogin,     //免登陆用户
+        AnonymousJoinMeeting,   //免登陆入会
+        NormalJoinMeeting       //入会
     }
 
     /// <summary>
@@ -83,6 +86,7 @@ namespace FenmeVex.ViewModel
         OtherSource,
         MediaFile,
         App,
+        eCategorySystemScreen = Screen,
     }
 
     /// <summary>
@@ -105,7 +109,10 @@ namespace FenmeVex.ViewModel
         /// <summary>
         /// NemoLive模式
         /// </summary>
-        NemoLive
+        NemoLive,
+        Normal = CallOnly,
+        CallIn = CallOnly,
+        Summary = NemoLive
     };
 
     /// <summary>
@@ -119,7 +126,8 @@ namespace FenmeVex.ViewModel
         SetVideoPage,
         SetFeedbackPage,
         SetAboutPage,
-        SetManagePage
+        SetManagePage,
+        GotoSetGereralPage = SetGereralPage
     }
 
     public enum FeccCapability
@@ -179,7 +187,8 @@ namespace FenmeVex.ViewModel
         ConferencesPage,
         ContactsPage,
         FoldersPage,
-        SettingsPage
+        SettingsPage,
+        ContactsRoute = ContactsPage
     }
 
     /// <summary>

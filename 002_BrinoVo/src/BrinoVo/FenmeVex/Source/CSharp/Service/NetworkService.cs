@@ -1,5 +1,5 @@
 using log4net;
-using FenmeVex.Service.SIP;
+using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;

@@ -46,7 +46,16 @@ namespace FenmeVex.ViewModel
         /// <summary>
         /// content
         /// </summary>
-        eCallInContentRecv
+        eCallInContentRecv,
+        /// <summary>
+        /// 视频关闭时的呼叫中
+        /// </summary>
+        eVideoMuteCalling,
+        /// <summary>
+        /// 会话已挂断
+        /// </summary>
+        eCallDisconnected,
+        eCallIdle = eCallInit
     }
 
     /// <summary>
@@ -85,6 +94,7 @@ namespace FenmeVex.ViewModel
         ConfMeetingPage,
         ConfMySchedulePage,
         ConfShareScreen,
+        DetachScreenPage,
     }
 
     /// <summary>
@@ -94,13 +104,18 @@ namespace FenmeVex.ViewModel
     {
         ContentOnly,
         AudioVideo,
-        MeetingMgr
+        MeetingMgr,
+        AudioOnly,
+        Audio = AudioOnly,
+        VideoCall = AudioVideo
     }
 
     public enum WindowMode
     {
         NormalWindow,
-        MiniWindow
+        MiniWindow,
+        FullScreen,
+        Default = NormalWindow
     }
 
     public enum ConfMgmtInteractResult
@@ -130,6 +145,8 @@ namespace FenmeVex.ViewModel
         CONTENT_ONLY,                      //全内容模式
         TWO_PIC_SYMMETRIC,                 //两分屏对称方式，一般是语音告警时使用
         UNKNOWN,                           //未知模式
+        LECTURER_CONTENT,                  //主讲人内容模式
+        UNSET = UNKNOWN,
     };
 
     /// <summary>
@@ -177,19 +194,4 @@ namespace FenmeVex.ViewModel
         None              //不做放判断
     }
     #endregion
-}
-
-namespace FenmeVex.View
-{
-    /// <summary>
-    /// 轮播模式
-    /// </summary>
-    public enum PlayMode
-    {
-        PLAY_MODE_DEFAULT, // 当前参会人不足时和1对1时使用包含自己的单分屏，1对1时将对方放在下面的列表里
-        PLAY_MODE_SINGLE,  // 当前参会人不足时和1对1时使用自己单分屏，否则轮播参会人
-        PLAY_MODE_LOOP,    // 轮播场景下每个人自己看到的都是循环播放
-        PLAY_MODE_RANDOM,   // 随机播放
-        PLAY_MODE_ORDER,   // 投票前按序播放端口
-    }
 }

@@ -4,7 +4,7 @@ using System.Data.OleDb;
 using System.Data;
 using System.Collections.Generic;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.SerializableCollections;
+using VellaLix.Utils;
 using VellaLix.Service.Types;
 using log4net;
 using ADOX;

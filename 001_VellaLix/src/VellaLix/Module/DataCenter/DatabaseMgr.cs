@@ -10,8 +10,6 @@ using log4net;
 using ADODB;
 using ADOX;
 using System.Data;
-using VellaLix.Module.CallControl.Impl.CallCenter.Internal.Types;
-using VellaLix.Service.Internal.Types;
 using VellaLix.Utils.Common;
 
 namespace VellaLix.Module.DataCenter

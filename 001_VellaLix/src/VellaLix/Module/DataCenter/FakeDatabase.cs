@@ -129,12 +129,12 @@ namespace VellaLix.Module.DataCenter
 
 
 
-        public DBGalvelioRoomConfig getGalvelioRoomConfig()
+        public DBNemoRoomConfig getNemoRoomConfig()
         {
             return null;
         }
 
-        public void updateGalvelioRoomConfig(DBGalvelioRoomConfig config, bool waitDone = false)
+        public void updateNemoRoomConfig(DBNemoRoomConfig config, bool waitDone = false)
         {
         }
 

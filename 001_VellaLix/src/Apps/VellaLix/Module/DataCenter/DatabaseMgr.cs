@@ -9,9 +9,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using log4net;
 using VellaLix.Service.Types;
-using VellaLix.Storage;
+using VellaLix;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Types.DataCenter.Response;
+using VellaLix.Utils;
 using VellaLix.Module.DataCenter.SQLite;
 
 namespace VellaLix.Module.DataCenter

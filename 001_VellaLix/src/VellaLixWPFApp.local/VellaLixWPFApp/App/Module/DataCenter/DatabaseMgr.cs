@@ -3,7 +3,7 @@ using ADOX;
 using ICSharpCode.SharpZipLib.Core;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Config;
+using VellaLix.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -29,11 +29,11 @@ namespace VellaLix.Module.DataCenter
         static string enteringToneTableName = "enteringTone";
         static string firstExperienceTableName = "firstExperience";
 
-        // SQLite (database.db)
-        static string contactMemberTableName = "contactMember";
-        static string contactDepartmentTableName = "contactDepartment";
-        static string contactGroupTableName = "contactGroup";
-        static string contactRoomsTableName = "contactRooms";
+        // SQLite (database.db); GetContactPage4Search names contact_member_table
+        static string contactMemberTableName = "contact_member_table";
+        static string contactDepartmentTableName = "contact_department_table";
+        static string contactGroupTableName = "contact_group_table";
+        static string contactRoomsTableName = "contact_rooms_table";
 
         // commonString 表中的键
         static string userLoginAutoInfoKey = "userLoginAutoInfo";

@@ -8,7 +8,7 @@ namespace ADODB
 {
     public class Connection
     {
-        public const int adErrProviderNotFound = unchecked((int)0x800A0E7A);
+        private const int adErrProviderNotFound = unchecked((int)0x800A0E7A);
 
         private string mConnectionString = "";
 

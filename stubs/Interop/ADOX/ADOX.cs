@@ -23,8 +23,8 @@ namespace ADOX
 
     public class Catalog
     {
-        public const int adErrProviderNotFound = unchecked((int)0x800A0E7A);
-        public const int adErrInvalidConnection = unchecked((int)0x800A0E7D);
+        internal const int adErrProviderNotFound = unchecked((int)0x800A0E7A);
+        internal const int adErrInvalidConnection = unchecked((int)0x800A0E7D);
 
         public Catalog()
         {

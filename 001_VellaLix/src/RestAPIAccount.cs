@@ -1,5 +1,4 @@
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.RestAPI.Response;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
 using VellaLix.Utils;

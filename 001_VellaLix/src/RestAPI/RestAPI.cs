@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
-using VellaLix.Service.Precall.Response;
 using Newtonsoft.Json;
 using log4net;
 
@@ -10,8 +9,6 @@ using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
 using VellaLix.Utils;
 using VellaLix.Service.Types;
-using VellaLix.Service.Precall.Response.QuickMeet;
-using VellaLix.Service.Precall.Param.QuickMeet;
 using VellaLix.Service;
 
 namespace VellaLix.Module.RestAPI

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using log4net;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Network;
 
 namespace VellaLix.Utils {
   public class ServerManager {

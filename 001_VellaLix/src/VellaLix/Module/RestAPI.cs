@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using log4net;
 using Newtonsoft.Json;
 using VellaLix.Service.Types;
-using VellaLix.Service.ClientManager;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;

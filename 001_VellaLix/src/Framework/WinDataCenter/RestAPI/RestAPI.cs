@@ -62,7 +62,7 @@ namespace VellaLix.Module.RestAPI
         string mChangedPassword = string.Empty;
         UserProfile mUserProfile = new UserProfile();
         GeoCoordinateWatcher mGeoCoordinateWatcher = null;
-        string mGalvelioRoomSn = "";
+        string mNemoRoomSn = "";
         int mConnectTestSeq = 0;
         CPUSpec mCpuSpec = null;
 
@@ -106,7 +106,7 @@ namespace VellaLix.Module.RestAPI
                     loginRequest = new LoginRequest();
                     loginRequest.account = "";
                     loginRequest.deviceSn = VellaLix.Utils.Common.SysInfoUtil.getSystemSerial();
-                    loginRequest.deviceType = WinDeviceType.PC_CLIENT;
+                    loginRequest.deviceType = (int)WinDeviceType.PC_CLIENT;
                     loginRequest.model = "";
                     loginRequest.password = "";
                     
@@ -367,7 +367,7 @@ namespace VellaLix.Module.RestAPI
                 thirdPlatform = "",
                 account = personid,
                 deviceSn = VellaLix.Utils.Common.SysInfoUtil.getSystemSerial(),
-                deviceType = WinDeviceType.PC_CLIENT,
+                deviceType = (int)WinDeviceType.PC_CLIENT,
                 cores = mCpuSpec.CPU_NumberOfCores,
                 freq = 0,
                 cpu = mCpuSpec.CPU_Name,
@@ -526,7 +526,7 @@ namespace VellaLix.Module.RestAPI
             Uri uri = mUris.getSDKLoginSN(extId);
             HttpRequest req = new HttpPut(uri);
             req.setData("{ \"sn\": \"" + sn + "\", \"model\": \"winsdk\" }");
-            HttpConnector.postExecute(req, handleGalvelioRoomLoginResponse);
+            HttpConnector.postExecute(req, handleNemoRoomLoginResponse);
         }
         public void sdkActivateSN(string activateCode, string sn)
         {
@@ -537,7 +537,7 @@ namespace VellaLix.Module.RestAPI
                 " \"sn\": \"" + sn + "\", " +
                 " \"model\":\"winsdk\" " +
                 "}");
-            HttpConnector.postExecute(req, handleGalvelioRoomTouchLicenseActiveResponse);
+            HttpConnector.postExecute(req, handleNemoRoomTouchLicenseActiveResponse);
         }
         private void handleSDKUserResponse(HttpResponse httpResponse)
         {
@@ -639,7 +639,7 @@ namespace VellaLix.Module.RestAPI
                     if (tmpTokenReponse != null)
                     {
                         tmpReponse = tmpTokenReponse != null ? tmpTokenReponse.data : null;
-                        tmpReponse.indentity = mUris.isLanxinLogin ? "" : loginRequest.account;
+                        tmpReponse.indentity = mUris.isRalvozoLogin ? "" : loginRequest.account;
                         handleLoginSuccessResponse(tmpReponse, restAPIResult);
                     }
                 }
@@ -669,7 +669,7 @@ namespace VellaLix.Module.RestAPI
                 {
                     log.Info("---login--- response:" + LogUtil.Base64Log(buf));
                     tmpLoginResponse = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
-                    tmpLoginResponse.indentity = mUris.isLanxinLogin ? "" : loginRequest?.account;
+                    tmpLoginResponse.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
                     handleLoginSuccessResponse(tmpLoginResponse, restAPIResult);
                 }
                 catch (Exception e)

@@ -72,7 +72,10 @@ namespace VellaLix.Module.RestAPI
         E_400_2050_STR_REGISTER_ERROR_FOR_TAIWAN,       // 港澳台
         E_400_3069_enterprise_forbid_change_name,       // 不允许修改用户显示名
         E_500_1000010_REGIST_NOT_SUPPORT,               // 注册功能暂时未开启
-        ServerError                                     //开放的API请求的鉴权参数异常（如Token无效、商户ID无效）以及会导致服务器无法响应的各种异常错误
+        ServerError,                                    //开放的API请求的鉴权参数异常（如Token无效、商户ID无效）以及会导致服务器无法响应的各种异常错误
+        // 其他文件对成功值的写法 (other names of NoError used by callers)
+        Success = NoError, RequestOK = NoError, RESTAPI_OK = NoError, REST_API_OK = NoError, E_OK = NoError, RestAPISuccess = NoError,
+        _NO_ERROR = NoError, SUCCESS = NoError, RestAPIResults_Returned_OK = NoError, RestAPIResult_Success = NoError, RAE_OK = NoError, KSuc = NoError
     }
 
     public enum ITEM_TYPE { Device, Group, Department}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using VellaLix.Service.Types;
-using VellaLix.Service.Intent;
 
 namespace VellaLix.Module.RestAPI
 {

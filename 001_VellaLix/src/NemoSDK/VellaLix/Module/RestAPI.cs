@@ -5,7 +5,6 @@ using VellaLix.Utils;
 using VellaLix;
 using System.Windows;
 using VellaLix.Service.Types;
-using VellaLix.Service.Base.Console;
 
 using System.Runtime.Serialization.Json;
 using System.Reflection;

@@ -179,7 +179,7 @@ namespace VellaLix.Module.RestAPI
         public void getLatestCameraVersion(string platform, string cameraVersion, string cameraIp, string displayname)
         {
             log.Info("<--get lastest WebCamera version-->");
-            Uri restUrl = mUris.getVersion(platform, mGalvelioRoomSn);
+            Uri restUrl = mUris.getVersion(platform, mNemoRoomSn);
             HttpGet req = new HttpGet(restUrl);
             HttpConnector.postExecute(req, (httpResponse) =>
             {

@@ -2,15 +2,7 @@ namespace VellaLix.Module.RestAPI
 {
     using Newtonsoft.Json;
 
-    using VellaLix.Api;
-    using VellaLix.Api.Notify;
-    using VellaLix.Common;
-    using VellaLix.Common.Utils;
-    using VellaLix.Model;
     using VellaLix.Module;
-    using VellaLix.Outgoing;
-    using VellaLix.Outgoing.Inspection;
-    using VellaLix.Share;
     using System;
     using System.Collections.Generic;
 

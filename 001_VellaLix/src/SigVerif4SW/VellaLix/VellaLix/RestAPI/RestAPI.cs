@@ -1,7 +1,5 @@
 using log4net;
-using VellaLix.Device.WinXY;
 using VellaLix.Module.DataCenter;
-using VellaLix.Module.RestAPI.HttpContent;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
@@ -10,7 +8,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Web;
 using System.Windows;
 using System.Windows.Forms;
 

@@ -7,6 +7,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Text;
 using System.Web;
+using HttpRequest = VellaLix.Utils.http.HttpRequest;
 using VellaLix.Utils.http;
 using VellaLix.Utils;
 using VellaLix.Service.Types;

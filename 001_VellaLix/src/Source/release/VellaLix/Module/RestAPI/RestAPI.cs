@@ -560,7 +560,7 @@ namespace VellaLix.Module.RestAPI
             if (mUris.mDeviceType == WinDeviceType.BRUCE)
             {
                 report.content.deviceType = 7;
-                report.content.sn = mGalvelioRoomSn;
+                report.content.sn = mNemoRoomSn;
             }
             else
             {

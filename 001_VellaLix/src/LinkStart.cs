@@ -3,7 +3,7 @@ using System.Web;
 
 namespace VellaLix.Service.RestAPI
 {
-    public class LinkStart
+    public partial class LinkStart
     {
         #region private uri
         public const string XyScheme = "torrera";

@@ -10,6 +10,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.RestAPI;
+using VellaLix.Service.RestAPI;
 using VellaLix.Service.Types;
 using Xunit;
 
@@ -118,6 +119,27 @@ namespace BrinoVo.Tests
             // the Rx APIs report it as an error of the sequence
             var error = Assert.ThrowsAny<Exception>(() => api.MeetingAPI.GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait());
             Assert.Equal("response is null!", error.Message);
+        }
+
+        [Fact]
+        public void StartLinkGivesItsSchemeHostAndParameters()
+        {
+            LinkStart join = LinkStart.ParseLinkUrl("torrera-obnenia://joinMeeting?number=9001&pwd=MTIz&autoMute=true&closeCamera=false&httpsPort=8443");
+            Assert.Equal("torrera-obnenia", join.Scheme);
+            Assert.Equal("joinMeeting", join.Host);
+            Assert.Equal("9001", join.Number);
+            Assert.Equal("MTIz", join.Pwd);
+            Assert.Equal("true", join.AutoMute);
+            Assert.Equal("false", join.CloseCamera);
+            Assert.Equal("8443", join.HttpsPort);
+            Assert.Null(join.LoginToken);
+
+            LinkStart token = LinkStart.ParseLinkUrl("torrera-obnenia://loginToken?loginType=login&loginPath=%2Fapi%2Flx&loginToken=abc");
+            Assert.Equal("/api/lx", token.LoginPath);
+            Assert.Equal("abc", token.LoginToken);
+            Assert.Null(token.Number);
+
+            Assert.Equal(string.Empty, LinkStart.ParseLinkUrl(null).Host);
         }
     }
 

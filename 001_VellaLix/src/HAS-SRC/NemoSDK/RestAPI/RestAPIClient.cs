@@ -75,7 +75,23 @@ namespace VellaLix.Module.RestAPI
         ServerError,                                    //开放的API请求的鉴权参数异常（如Token无效、商户ID无效）以及会导致服务器无法响应的各种异常错误
         // 其他文件对成功值的写法 (other names of NoError used by callers)
         Success = NoError, RequestOK = NoError, RESTAPI_OK = NoError, REST_API_OK = NoError, E_OK = NoError, RestAPISuccess = NoError,
-        _NO_ERROR = NoError, SUCCESS = NoError, RestAPIResults_Returned_OK = NoError, RestAPIResult_Success = NoError, RAE_OK = NoError, KSuc = NoError
+        _NO_ERROR = NoError, SUCCESS = NoError, RestAPIResults_Returned_OK = NoError, RestAPIResult_Success = NoError, RAE_OK = NoError, KSuc = NoError,
+        // 其他文件对错误值的写法 (other names of the error values, as the login/register/settings pages use them)
+        NetError = NoResponse, E_TIME_OUT = NoResponse, UNSPECIFIC_ERROR = ServerError,
+        E_LOGIN_ERROR_BADUSER = E_403_2001_InvalidAccountPsw, E_LOGIN_ERROR_BAD_PASSWORD = E_403_2001_InvalidAccountPsw,
+        E_LOGIN_ERROR_RESTRICTED = E_403_2016_RestrictedUser, E_LOGIN_ERROR_ENTERPRISE_NO_EXIST = E_403_2018_NotEnterpriseUser,
+        E_LOGIN_ERROR_CLIENT_VERSION_TOO_LOW = E_410_VersionTooLow,
+        TwoStepVerifyNeedInfo = E_403_2043_TwoStepVerify, E_LOGIN_TWO_STEP_VERIFY = E_403_2043_TwoStepVerify,
+        UserPasswordExpired = E_403_2040_PasswordExpired, PasswordPolicyDetail = E_403_3080_InvalidPassword, PasswordInvalid = E_403_3080_InvalidPassword,
+        AccountLocked = E_403_4103_PswErrorOver5Times, UserRegisterInLockedDays = E_1000003_UserRegisterInLockedDays,
+        VerifyCodeNotExist = E_403_2034_VertifyCodeError, E_SM_VERIFY_CODE_LOGIN_ERROR_CODE = E_403_2034_VertifyCodeError, E_LOGIN_ERROR_VERIFY_CODE_C_FRIENDLY = E_403_2034_VertifyCodeError,
+        VerifySendMaxTimes = E_403_2035_MaxRequestTimes, ValidCodeCountOverLimit = E_403_2009_TooManyCountCode, E_SM_VERIFY_CODE_LOGIN_ERROR_MAX_ERROR_TIME_FAILED = E_403_4101_MaxRequestTimes,
+        getVerificationCodeFations24H = E_403_4102_VerifyCodeSendOver5TimesPer24H, E_SENDCODE_EXCEED_24H_LIMIT = E_403_4102_VerifyCodeSendOver5TimesPer24H,
+        NumAlreadyExists = E_403_2032_AlreadyRegistered, NumberAlreadyRegistered = E_403_2032_AlreadyRegistered, NumNotExists = E_403_2036_NotRegistered,
+        EmailNumAlreadyExists = E_40X_600001_EmailExist, RestAPIResults_specific_email_exists = E_40X_600001_EmailExist,
+        CellPhoneRegisterErrorForTaiwan = E_400_2050_STR_REGISTER_ERROR_FOR_TAIWAN, E_DISABLE_REGISTER = E_500_1000010_REGIST_NOT_SUPPORT,
+        REST_API_ERR_NOT_PERMIT = E_400_3069_enterprise_forbid_change_name,
+        E_LOGIN_ACCESS_TOKEN_EXPIRED = E_400_2025_permission_expired, E_LOGIN_REFRESH_TOKEN_EXPIRED = invalid_grant
     }
 
     public enum ITEM_TYPE { Device, Group, Department}

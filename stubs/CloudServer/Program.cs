@@ -209,11 +209,12 @@ namespace CloudServer
             if (path == "/api/rest/v1/en/activity/qr/check")
             {
                 string token = q["token"] ?? "";
+                // the client's codes: 201 waiting, 203 expired (stop asking), 204 confirmed (log in with the token)
                 if (!sQrTokens.TryGetValue(token, out string who))
                 {
-                    return Json(new JsonObject { ["code"] = 2, ["message"] = "expired" });
+                    return Json(new JsonObject { ["code"] = 203, ["message"] = "expired" });
                 }
-                return Json(new JsonObject { ["code"] = who.Length > 0 ? 1 : 0, ["message"] = who.Length > 0 ? "confirmed" : "waiting" });
+                return Json(new JsonObject { ["code"] = who.Length > 0 ? 204 : 201, ["message"] = who.Length > 0 ? "confirmed" : "waiting" });
             }
             if (path == "/api/rest/v1/en/activity/qr/confirm")
             {

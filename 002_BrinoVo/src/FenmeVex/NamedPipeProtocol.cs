@@ -1,13 +1,13 @@
 namespace FenmeVex
 {
     /// <summary>
-    /// Outlook 插件与客户端之间（TcpSocket）的一条消息，JSON：type（来源，如 TorreraOutlookPlugin / exit）、subtype（MessageType）、data
+    /// 与 Outlook 插件之间的消息（JSON）
     /// </summary>
     public class NamedPipeProtocol
     {
-        public string type { get; set; }
-        public string subtype { get; set; }
-        public string data { get; set; }
+        public string type { get; set; } = string.Empty;
+        public string subtype { get; set; } = string.Empty;
+        public string data { get; set; } = string.Empty;
     }
 
     /// <summary>
@@ -15,9 +15,9 @@ namespace FenmeVex
     /// </summary>
     public static class MessageType
     {
-        public const string GetShareInfo = "getShareInfo";
-        public const string CreateMeeting = "createMeeting";
-        public const string CancelMeeting = "cancelMeeting";
-        public const string StartMeeting = "startMeeting";
+        public const string GetShareInfo = "GetShareInfo";
+        public const string CreateMeeting = "CreateMeeting";
+        public const string CancelMeeting = "CancelMeeting";
+        public const string StartMeeting = "StartMeeting";
     }
 }

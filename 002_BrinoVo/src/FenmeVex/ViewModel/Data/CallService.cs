@@ -11,13 +11,11 @@ using System.Windows;
 using log4net;
 using FenmeVex.Locator;
 using FenmeVex.Service;
-using FenmeVex.Service.AAA;
 using FenmeVex.Service.Data;
 using FenmeVex.Util;
 using FenmeVex.View;
-using FenmeVex.View.MainPage;
 using FenmeVex.View.Utils;
-using FenmeVex.Win32;
+using UICommons.Base;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.RestAPI;
@@ -1213,7 +1211,7 @@ namespace FenmeVex.ViewModel.Data
             IsScheduledMeetingControl = true;
             ScheduledMeetingId = string.Empty;
             var eventArgs = new InviteCallNotifyEventArgs();
-            eventArgs.Result = RestAPIResults.RAE_OK;
+            eventArgs.Result = RestAPIResults.NoError;
             eventArgs.UrlInfo = info;
             InviteCallNotifyEvent?.Invoke(eventArgs);
         }
@@ -1508,7 +1506,7 @@ namespace FenmeVex.ViewModel.Data
                         .SubscribeOnTaskPool()
                         .XySubscribe(result =>
                         {
-                            if (result.Code == RestAPIResults.RAE_OK)
+                            if (result.Code == RestAPIResults.NoError)
                             {
                                 UpdateCallHistoryEvent?.Invoke(result.Data);
                             }

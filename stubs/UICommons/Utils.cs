@@ -108,6 +108,8 @@ namespace UICommons.Model
         public bool StorePassword { get; set; }
         public bool AutoLogin { get; set; }
         public long LoginDate { get; set; }
+        // 账号的国家码（设置页按“国家码-账号”找用户选过的线路）
+        public string CountryCode { get; set; }
         // 1：令牌登录的账号
         public int AccountType { get; set; }
     }

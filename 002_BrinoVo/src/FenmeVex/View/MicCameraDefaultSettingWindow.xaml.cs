@@ -1,5 +1,6 @@
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
+using VellaLix.Service.Types;
 using System;
 using System.Windows;
 using UICommons.Base;

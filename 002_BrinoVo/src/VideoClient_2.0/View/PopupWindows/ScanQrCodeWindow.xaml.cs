@@ -19,6 +19,7 @@ using log4net;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using UICommons.Base;
+using static FenmeVex.Service.BFCPService;
 using UICommons.KeyMap;
 using UICommons.Base.System;
 using FenmeVex.View.Common;

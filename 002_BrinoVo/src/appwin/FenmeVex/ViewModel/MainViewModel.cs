@@ -255,7 +255,7 @@ namespace FenmeVex.ViewModel
             CallService.GetService().DialType = UIDialType.AudioVideo;
             CallService.GetService().IsScheduledMeetingControl = false;
             CallService.GetService().CallSessionMode = CallService.GetService().ActiveCallSession != null ? CallService.GetService().CallSessionMode
-                : UICallSessionMode.CallOnly;
+                : UICallSessionMode.Normal;
             CallService.GetService().IncomingCallSession = args.CallSession;
 
             string displayNumber = CallService.GetService().ParseDisplayNumberFromCommonstr(args.CallSession.mCallInfoManaged.commonStr);

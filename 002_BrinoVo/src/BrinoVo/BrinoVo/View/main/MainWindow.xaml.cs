@@ -462,7 +462,7 @@ namespace FenmeVex.View
             this.SettingOn.Visibility = Visibility.Visible;
             this.pageObj = this.settingPage;
             this.PageFrame.NavigationService.Navigate(this.settingPage);
-            if (route != SetPageRoute.SetGereralPage) AppUIState.getIntance().SetPageLabel = route;
+            if (route != SetPageRoute.GotoSetGereralPage) AppUIState.getIntance().SetPageLabel = route;
             settingPage.Init();
             ScanCodeWindowPos();
         }

@@ -108,7 +108,7 @@ namespace FenmeVex.View.PopupWindows
                     encoder.Save(stream);
                     byte[] photo = stream.ToArray();
 
-                    IRestAPIService service = NemoServiceFactory.getNemoService();
+                    INemoService service = NemoServiceFactory.getNemoService();
                     service?.restUploadProfilePicture(photo);
                 }
 

@@ -27,6 +27,7 @@ namespace FenmeVex.View
 
         private FrameworkElement mPlacementTarget;
         private Window mOwner;
+        private bool mIsClosed = false;
 
         public WebBrowserOverlay(FrameworkElement placementTarget)
             : this(placementTarget, null, null)
@@ -61,15 +62,26 @@ namespace FenmeVex.View
 
             if (mOwner != null)
             {
-                Owner = mOwner;
                 mOwner.LocationChanged += (sender, e) => OnSizeLocationChanged();
                 mOwner.SizeChanged += (sender, e) => OnSizeLocationChanged();
                 mOwner.StateChanged += (sender, e) => VisibleChanged();
-                mOwner.Closed += (sender, e) => Close();
+                mOwner.Closed += (sender, e) =>
+                {
+                    if (!mIsClosed)
+                    {
+                        Close();
+                    }
+                };
             }
             mPlacementTarget.SizeChanged += (sender, e) => OnSizeLocationChanged();
             mPlacementTarget.LayoutUpdated += (sender, e) => OnSizeLocationChanged();
             mPlacementTarget.IsVisibleChanged += (sender, e) => VisibleChanged();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            mIsClosed = true;
+            base.OnClosed(e);
         }
 
         public WebBrowser WebBrowser
@@ -105,6 +117,11 @@ namespace FenmeVex.View
 
         public new void Show()
         {
+            // 所属窗口显示过之后才能做 Owner（主窗口在构造时就建了浮层）
+            if (Owner == null && mOwner != null && mOwner.IsLoaded)
+            {
+                Owner = mOwner;
+            }
             OnSizeLocationChanged();
             if (mPlacementTarget.IsVisible && (mOwner == null || mOwner.WindowState != WindowState.Minimized))
             {

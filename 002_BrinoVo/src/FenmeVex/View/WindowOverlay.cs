@@ -25,7 +25,10 @@ namespace FenmeVex.View
             Content = CameraBorder;
             if (owner != null)
             {
-                Owner = owner;
+                if (owner.IsLoaded)
+                {
+                    Owner = owner;
+                }
                 owner.LocationChanged += (sender, e) => OnSizeLocationChanged();
             }
             mPlacementTarget.SizeChanged += (sender, e) => OnSizeLocationChanged();

@@ -769,7 +769,6 @@ namespace FenmeVex.ViewModel
             };
             WindowPositionStatusDict.Add(status.WindowShowMode, status);
         }
-		public delegate void UpdateSmallWindow<in TView>(TView view, bool isTop);
 
         public RelayCommand<MouseEventArgs> Smallwindow_MouseMove
         {

@@ -215,8 +215,6 @@ namespace FenmeVex.ViewModel
             view.ShowQuizWindow(null, null, false);
         }
 
-        public delegate void StateCheckEvent();
-
         public delegate void UpdatePauseStatus(bool flag);
     }
 }

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Nemo.Util;
+using VellaLix.Utils;
 
 namespace FenmeVex.View
 {

@@ -12,16 +12,13 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Command;
 
 using FenmeVex.Service;
-using FenmeVex.Service.Notify;
-using FenmeVex.Utils;
-using FenmeVex.Service.RestAPI.CallAPI;
-using FenmeVex.Service.RestAPI.WBAPI;
+using FenmeVex.Util;
 using FenmeVex.ViewModel.Data;
 using FenmeVex.View.Utils;
 using FenmeVex.View;
 using FenmeVex.View.PopupWindows;
 using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.Base;
+using FenmeVex;
 using VellaLix.Service.Types;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Module.RestAPI;

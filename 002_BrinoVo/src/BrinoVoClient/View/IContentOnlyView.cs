@@ -1,4 +1,4 @@
-using FenmeVex.IViewModel;
+using FenmeVex;
 using WinXYSDK;
 
 namespace FenmeVex.View

@@ -9,14 +9,12 @@ using System.Runtime.InteropServices;
 using FenmeVex.View;
 using UICommons;
 using FenmeVex.View.PopupWindows;
-using FenmeVex.OSBase;
+using FenmeVex;
 using FenmeVex.View.Utils;
 using VellaLix.Service;
-using VellaLix.Log;
+using VellaLix.Module.Log;
 using VellaLix.Utils.Common;
-using FenmeVex.Service.Base;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using FenmeVex.ContactComm;
 using System.Windows.Automation.Provider;
 using System.Windows.Automation.Peers;
 using System.Windows.Threading;
@@ -25,19 +23,13 @@ using FenmeVex.Service;
 using System.Linq;
 using FenmeVex.ViewModel.Data;
 using Win32 = UICommons.Base.Win32;
-using ZCommon.model;
-using FenmeVex.ContactComm.solbenia;
+using VellaLix.Service.Types;
 using UICommons.Service;
-using WinRTC;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using WinXYSDK;
-using VellaLix.Module.RestAPI.Ext;
 using UICommons.Window;
 using System.Reactive.Subjects;
-using ZCommon;
-using LinkMobi.XR.SDK;
-using FenmeVex.Service.Files;
 
 namespace FenmeVex.ViewModel
 {

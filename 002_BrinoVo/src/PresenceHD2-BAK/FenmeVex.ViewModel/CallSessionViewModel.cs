@@ -8,25 +8,22 @@ using FenmeVex.View;
 using System.Windows.Input;
 using FenmeVex.Service;
 using FenmeVex.View.Utils;
-using FenmeVex.ViewModel.ModelConvert;
+using FenmeVex.ViewModel;
 using WinXYSDK;
 using FenmeVex.View.PopupWindows.Dialog;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Diagnostics;
 using Microsoft.Win32;
-using FenmeVex.ViewModel.SettingWindow;
-using FenmeVex.Entities;
-using VellaLix.Config;
-using FenmeVex.View.Logs;
+using FenmeVex.Model;
+using VellaLix;
 using VellaLix.Module.RestAPI;
 using log4net;
 using System.Collections.Concurrent;
 using System.Windows.Interop;
-using FenmeVex.Entities.Schedule;
+using FenmeVex;
 using FenmeVex.ViewModel.Main;
 using System.Web.Services.Description;
-using FenmeVex.View.FaceRecognitionSetting;
 
 namespace FenmeVex.ViewModel
 {

@@ -12,12 +12,11 @@ using System.Windows.Interop;
 using GalaSoft.MvvmLight.Command;
 using System.Windows.Threading;
 using System.Windows.Controls;
-using FenmeVex.Message;
+using FenmeVex;
 using VellaLix.Service;
 using UICommons.Base;
 using FenmeVex.ViewModel;
 using VellaLix.Service.Types;
-using VellaLix.Service.Interface;
 
 namespace FenmeVex.View
 {

@@ -1,10 +1,9 @@
 using FenmeVex.View.PopupWindows;
-using FenmeVex.ViewModel.Converters;
+using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
 using System;
 using System.Windows;
 using System.Windows.Input;
-using FenmeVex.ViewModel.CommonService;
 using VellaLix.Module;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;

@@ -12,7 +12,7 @@ using System.Runtime.CompilerServices;
 using UICommons.Base;
 using FenmeVex.Service;
 using FenmeVex.ViewModel;
-using FenmeVex.View.Warning;
+using FenmeVex.View;
 using FenmeVex.View.CallWindows;
 using FenmeVex.View.PopupWindows.Dialog;
 using FenmeVex.View.Utils;
@@ -24,11 +24,10 @@ using System.Timers;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
 using UICommons;
-using FenmeVex.Statistics;
+using FenmeVex;
 using UICommons.CustomControl;
 using log4net;
-using VellaLix.Server.Model.Req;
-using VellaLix.Server.Model.Resp;
+using VellaLix;
 using System.Collections.Concurrent;
 
 namespace FenmeVex.View

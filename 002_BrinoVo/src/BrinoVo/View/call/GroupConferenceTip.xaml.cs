@@ -1,7 +1,7 @@
 using FenmeVex.View.PopupWindows;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.Models;
-using FenmeVex.ViewModel.UI;
+using FenmeVex.Model;
+using FenmeVex.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Input;

@@ -1,4 +1,4 @@
-using FenmeVex.View.ViewUtils;
+using FenmeVex.View;
 using System;
 using System.Windows;
 using System.Windows.Interop;

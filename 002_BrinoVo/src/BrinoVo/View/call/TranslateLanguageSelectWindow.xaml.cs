@@ -1,5 +1,5 @@
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.Models.Call;
+using FenmeVex.ViewModel.Call;
 using System;
 using System.Windows;
 using System.Windows.Input;

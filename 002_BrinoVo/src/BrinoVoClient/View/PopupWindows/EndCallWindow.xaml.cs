@@ -1,6 +1,6 @@
 using System.Windows;
-using FenmeVex.View.Common.WindowsView;
-using FenmeVex.Common.Util;
+using FenmeVex.View.Common;
+using FenmeVex.Util;
 
 namespace FenmeVex.View.PopupWindows
 {

@@ -1,8 +1,8 @@
 using System.Windows;
-using VellaLix.Util;
+using VellaLix.Utils;
 using FenmeVex.View;
 using WinXYSDK;
-using FenmeVex.Common.Util;
+using FenmeVex.Util;
 
 namespace FenmeVex.ViewModel.Call
 {

@@ -3,12 +3,8 @@ using log4net;
 using Microsoft.WindowsAPICodePack.Shell;
 using FenmeVex.Model;
 using FenmeVex.Model.Call;
-using FenmeVex.Model.Meeting;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.DataCache;
-using FenmeVex.Service.Impl;
-using FenmeVex.Service.Impl.PortalImpl;
 using FenmeVex.View;
 using FenmeVex.View.CallWindows;
 using FenmeVex.View.PopupWindows;
@@ -29,12 +25,8 @@ using WinFormTimer = System.Windows.Forms.Timer;
 using WinXYSDK;
 using System.Threading;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.DataAccess;
-using VellaLix.Module.Call;
+using VellaLix.Module;
 using System.ComponentModel;
-using FenmeVex.Model.DataCache;
-using FenmeVex.View.BetterWindow;
-using FenmeVex.View.CallWindows.Ui;
 
 namespace FenmeVex.ViewModel
 {

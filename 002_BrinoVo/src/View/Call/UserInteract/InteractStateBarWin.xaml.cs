@@ -1,5 +1,5 @@
 using FenmeVex.Controls;
-using VellaLix.Common.WindowsAPIHelper;
+using VellaLix;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;

@@ -26,11 +26,11 @@ using FenmeVex.View.Utils;
 using System.Windows.Interop;
 using System.ComponentModel;
 using FenmeVex.Controls;
-using FenmeVex.ViewModel.NemoViewModel.Entities;
+using FenmeVex.Model;
 using FenmeVex.Service.Callbacks;
 using System.Runtime.InteropServices.ComTypes;
 using Newtonsoft.Json.Linq;
-using FenmeVex.LocalData;
+using FenmeVex;
 using UICommons.Base;
 using System.Diagnostics.CodeAnalysis;
 

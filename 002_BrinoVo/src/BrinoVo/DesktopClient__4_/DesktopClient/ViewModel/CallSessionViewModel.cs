@@ -2,7 +2,6 @@ namespace FenmeVex.ViewModel
 {
     using log4net;
     using FenmeVex.Service;
-    using FenmeVex.Service.ShareData;
     using FenmeVex.View;
     using FenmeVex.View.Utils;
     using FenmeVex.ViewModel.Data;
@@ -20,7 +19,7 @@ namespace FenmeVex.ViewModel
     using System.Windows.Media;
     using System.Timers;
     using WinXYSDK;
-    using FenmeVex.Logic.BusinessLogic;
+    using FenmeVex;
     using System.Windows.Input;
     using UICommons;
     using FenmeVex.Service.Data;

@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
-using FenmeVex.Common.Util;
+using FenmeVex.Util;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using System.Windows;

@@ -3,13 +3,11 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.ViewModel;
-using VellaLix.Module.CountDown;
+using VellaLix.Module;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.RestAPI.Meeting;
-using VellaLix.Module.Signature;
-using VellaLix.Module.Utility;
+using VellaLix.Utils;
 using WM = System.Windows.Media;
 using WF = System.Windows.Forms;
 using System.Reactive.Concurrency;
@@ -17,17 +15,9 @@ using System.Reactive.Subjects;
 using System.Timers;
 using FenmeVex.Service;
 using FenmeVex.View;
-using FenmeVex.ClientImpl;
-using XYSDK;
-using XYSDK.Core;
-using FenmeVex.Service.XY;
+using VellaLix.Service;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using FenmeVex.Servcie;
-using FenmeVex.StatisticsEngine;
 using static FenmeVex.View.TokenManager;
-using FenmeVex.调度.Service;
-using FenmeVex.Service.XY.XydModels;
-using FenmeVex.Servcie.WiseScreenImpl;
 
 namespace FenmeVex.ViewModel
 {

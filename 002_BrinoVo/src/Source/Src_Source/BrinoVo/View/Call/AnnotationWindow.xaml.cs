@@ -27,7 +27,7 @@ using Cursors = System.Windows.Input.Cursors;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using Point = System.Windows.Point;
 using System.Windows.Forms;
-using LinkTo.Common;
+using FenmeVex.Common;
 using FenmeVex.ViewModel.Data;
 using FenmeVex.ViewModel;
 using System.Drawing.Imaging;
@@ -36,16 +36,13 @@ using log4net.Repository.Hierarchy;
 using System.Web;
 using FenmeVex.View;
 using VellaLix.Utils.Common;
-using FenmeVex.ViewModel.LineBreak;
 using System.Threading;
 using WinXYSDK;
 using HWND = System.IntPtr;
 using System.Runtime.InteropServices;
-using VellaLix.Utils.Network;
-using FenmeVex.ViewModel.Data.Wrapped;
-using FenmeVex.View.Base;
+using VellaLix.Utils;
 using static UICommons.Base.Utils;
-using VellaLix.Module.Setting.Local.Version;
+using VellaLix.Module;
 
 namespace FenmeVex.View
 {

@@ -1,6 +1,5 @@
 using log4net;
 using FenmeVex.Common;
-using FenmeVex.Common.Constant;
 using FenmeVex.Util;
 using FenmeVex.ViewModel;
 using System;

@@ -1,9 +1,8 @@
 using GalaSoft.MvvmLight.Command;
 using log4net;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.Tunnel;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.Call;

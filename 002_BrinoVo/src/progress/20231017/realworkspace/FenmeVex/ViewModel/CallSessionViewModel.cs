@@ -7,8 +7,8 @@ using log4net;
 using WinXYSDK;
 using VellaLix.Utils.Common;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.Utility;
-using FenmeVex.Dao.Model;
+using FenmeVex.Util;
+using FenmeVex.Model;
 using System.Windows;
 using System.Windows.Shell;
 
@@ -19,9 +19,8 @@ using UICommons.Models;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using FenmeVex.Service;
-using FenmeVex.DTO;
 using FenmeVex.View;
-using FenmeVex.ViewModel.Confence;
+using FenmeVex.ViewModel;
 
 namespace FenmeVex.ViewModel
 {

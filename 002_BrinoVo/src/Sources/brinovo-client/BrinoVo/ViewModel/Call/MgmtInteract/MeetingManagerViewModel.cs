@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using log4net;
 using Newtonsoft.Json;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
 using FenmeVex.View;

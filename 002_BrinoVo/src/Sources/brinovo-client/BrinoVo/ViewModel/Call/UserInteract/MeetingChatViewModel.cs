@@ -2,7 +2,7 @@ using GalaSoft.MvvmLight.Command;
 using log4net;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
 using FenmeVex.Util;

@@ -50,7 +50,7 @@ namespace WinXYSDK
 
     public class AppInfoManaged
     {
-        public IntPtr hAppMainWnd; public string appName; public Bitmap thumbnail; public uint processId;
+        public IntPtr hAppMainWnd; public string appName; public System.Windows.Media.Imaging.BitmapSource thumbnail; public uint processId;
     }
 
     public class AudioDeviceSourceManaged
@@ -272,7 +272,7 @@ namespace WinXYSDK
 
     public class MonitorInfoManaged
     {
-        public string monitorName; public Bitmap thumbnail; public Rectangle monitorRect;
+        public string monitorName; public System.Windows.Media.Imaging.BitmapSource thumbnail; public Rectangle monitorRect;
     }
 
     public class RecordStateChangedManaged

@@ -27,7 +27,6 @@ using System.Windows.Interop;
 using System.ComponentModel;
 using FenmeVex.Controls;
 using FenmeVex.Model;
-using FenmeVex.Service.Callbacks;
 using System.Runtime.InteropServices.ComTypes;
 using Newtonsoft.Json.Linq;
 using FenmeVex;

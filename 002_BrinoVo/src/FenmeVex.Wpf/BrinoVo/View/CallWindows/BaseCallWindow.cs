@@ -31,7 +31,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using UICommons.Base;
 using WinXYSDK;
-using static FenmeVex.Service.ContentScreenService;
 using Dialog = FenmeVex.View.PopupWindows.Dialog;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
@@ -40,6 +39,7 @@ namespace FenmeVex.View.CallWindows
 {
     public class BaseCallWindow : OWindow
     {
+        protected static log4net.ILog log = log4net.LogManager.GetLogger("BaseCallWindow");
         protected Dialog.WindowToastManager mToastManager;
         protected Dialog.ChildWindowManager mChildWidowManager;
         private WindowInteropHelper mWindowInteropHelper;

@@ -1,0 +1,34 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using UICommons.Base;
+
+namespace FenmeVex.View
+{
+    /// <summary>
+    /// 会议开启同传(翻译通道)时的提示，“选择”打开语言选择(view model 的 HandleTranslate)
+    /// </summary>
+    public class TranslatorNotifyWindow : OWindow
+    {
+        public TranslatorNotifyWindow(INotifyPropertyChanged viewModel)
+        {
+            DataContext = viewModel;
+            WindowStyle = WindowStyle.None;
+            ResizeMode = ResizeMode.NoResize;
+            SizeToContent = SizeToContent.WidthAndHeight;
+            ShowInTaskbar = false;
+
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(12) };
+            panel.Children.Add(new TextBlock { Text = Application.Current?.TryFindResource("TranslatorNotify") as string, VerticalAlignment = VerticalAlignment.Center });
+            Button select = new Button { Content = Application.Current?.TryFindResource("confirm") ?? "OK", Margin = new Thickness(8, 0, 0, 0) };
+            select.SetBinding(Button.CommandProperty, new Binding("HandleTranslate"));
+            select.Click += (s, e) => Close();
+            Button close = new Button { Content = "\u2715", Margin = new Thickness(8, 0, 0, 0) };
+            close.Click += (s, e) => Close();
+            panel.Children.Add(select);
+            panel.Children.Add(close);
+            Content = panel;
+        }
+    }
+}

@@ -288,6 +288,7 @@ namespace FenmeVex.View
 
         private void root_Closed(object sender, EventArgs e)
         {
+            ((CallSessionViewModel)DataContext).Window_Closed.Execute(e);
         }
 
         private void root_StateChanged(object sender, EventArgs e)
@@ -331,6 +332,7 @@ namespace FenmeVex.View
             InitCallSessionInfo();
             InitChatMsgWin();
             pop_more.Opened += (s, a) => { HandleMeetChatMsgWinState(); };
+            viewModel.LoadedCommand.Execute(this);
         }
 
         /// <summary>

@@ -1,40 +1,36 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 
 namespace FenmeVex.Controls
 {
     /// <summary>
-    /// 把 OverlayChild 放进自己的透明弹出层，盖在内容(如原生视频窗口)之上，绕开 WPF 与 Win32 的空域问题
+    /// 把 OverlayChild 放进一个透明的无边框窗口，盖在内容(如原生视频窗口)之上，绕开 WPF 与 Win32 的空域问题；
+    /// 窗口跟随本控件的位置和大小
     /// </summary>
     public class AirspaceOverlay : ContentControl
     {
         public static readonly DependencyProperty OverlayChildProperty = DependencyProperty.Register(
             "OverlayChild", typeof(UIElement), typeof(AirspaceOverlay), new PropertyMetadata(null, onOverlayChildChanged));
 
-        private readonly Popup mPopup;
+        public readonly Window _transparentInputWindow;
+        private Window mParentWindow;
 
         public AirspaceOverlay()
         {
-            mPopup = new Popup
+            _transparentInputWindow = new Window
             {
+                WindowStyle = WindowStyle.None,
+                ResizeMode = ResizeMode.NoResize,
                 AllowsTransparency = true,
-                Placement = PlacementMode.Relative,
-                PlacementTarget = this,
-                StaysOpen = true
+                Background = Brushes.Transparent,
+                ShowInTaskbar = false,
+                ShowActivated = false
             };
-            Loaded += (s, e) =>
-            {
-                Window owner = Window.GetWindow(this);
-                if (owner != null)
-                {
-                    owner.LocationChanged += (o, a) => followTarget();
-                }
-                updatePopup();
-            };
-            Unloaded += (s, e) => mPopup.IsOpen = false;
-            IsVisibleChanged += (s, e) => updatePopup();
-            SizeChanged += (s, e) => updatePopup();
+            Loaded += (s, e) => attach();
+            LayoutUpdated += (s, e) => updateOverlayPosition();
+            IsVisibleChanged += (s, e) => updateOverlayVisibility();
         }
 
         public UIElement OverlayChild
@@ -45,26 +41,57 @@ namespace FenmeVex.Controls
 
         private static void onOverlayChildChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            AirspaceOverlay overlay = (AirspaceOverlay)d;
-            overlay.mPopup.Child = e.NewValue as UIElement;
-            overlay.updatePopup();
+            ((AirspaceOverlay)d)._transparentInputWindow.Content = e.NewValue;
         }
 
-        private void updatePopup()
+        private void attach()
         {
-            mPopup.Width = ActualWidth;
-            mPopup.Height = ActualHeight;
-            mPopup.IsOpen = IsLoaded && IsVisible && OverlayChild != null;
-        }
-
-        private void followTarget()
-        {
-            // 窗口移动后让弹出层跟上
-            if (mPopup.IsOpen)
+            Window parent = Window.GetWindow(this);
+            if (parent == null || parent == mParentWindow)
             {
-                mPopup.HorizontalOffset += 1;
-                mPopup.HorizontalOffset -= 1;
+                return;
             }
+            mParentWindow = parent;
+            _transparentInputWindow.Owner = parent;
+            parent.LocationChanged += (s, e) => updateOverlayPosition();
+            parent.StateChanged += (s, e) => updateOverlayVisibility();
+            parent.Closed += (s, e) => _transparentInputWindow.Close();
+            updateOverlayVisibility();
+        }
+
+        private void updateOverlayVisibility()
+        {
+            if (mParentWindow == null)
+            {
+                return;
+            }
+            if (IsVisible && mParentWindow.WindowState != WindowState.Minimized)
+            {
+                _transparentInputWindow.Show();
+                updateOverlayPosition();
+            }
+            else
+            {
+                _transparentInputWindow.Hide();
+            }
+        }
+
+        private void updateOverlayPosition()
+        {
+            if (mParentWindow == null || !IsVisible || PresentationSource.FromVisual(this) == null)
+            {
+                return;
+            }
+            Point topLeft = PointToScreen(new Point(0, 0));
+            Matrix fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+            topLeft = fromDevice.Transform(topLeft);
+            if (Math.Abs(_transparentInputWindow.Left - topLeft.X) > 0.5 || Math.Abs(_transparentInputWindow.Top - topLeft.Y) > 0.5)
+            {
+                _transparentInputWindow.Left = topLeft.X;
+                _transparentInputWindow.Top = topLeft.Y;
+            }
+            _transparentInputWindow.Width = ActualWidth;
+            _transparentInputWindow.Height = ActualHeight;
         }
     }
 }

@@ -204,7 +204,7 @@ namespace FenmeVex.ViewModel
             AiService.GetService().SetFaceDetectRemoteFaceInfo(displayFaceFlag);
             if (displayFaceFlag)
             {
-                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.Badge : FaceInfoDisplayMode.Text;
+                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.BADGE : FaceInfoDisplayMode.SCAN;
                 if (newMode != AiService.GetService().GetFaceDetectDisplayMode())
                 {
                     NemoServiceFactory.getNemoService().UpdateBadgeInfo(null);
@@ -251,7 +251,7 @@ namespace FenmeVex.ViewModel
                 if (userProfile != null)
                 {
                     SetHoldHeaderImage(userProfile.profilePicture);
-                    if(WindowShowMode != WindowShowModeEnum.Max)
+                    if(WindowShowMode != WindowMode.NormalWindow)
                         this.updateSmallVideo?.Invoke(null, IsOnholdState);
                 }
                 

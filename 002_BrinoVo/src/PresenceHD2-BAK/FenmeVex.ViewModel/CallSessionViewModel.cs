@@ -23,7 +23,6 @@ using System.Collections.Concurrent;
 using System.Windows.Interop;
 using FenmeVex;
 using FenmeVex.ViewModel.Main;
-using System.Web.Services.Description;
 
 namespace FenmeVex.ViewModel
 {

@@ -131,12 +131,29 @@ namespace FenmeVex.View.Utils
         }
 
         /// <summary>
+        /// 只改大小和放置目标，位置规则不变
+        /// </summary>
+        public void SetSize(int w, int h, UIElement placementTarget)
+        {
+            mW = w;
+            mH = h;
+            mPlacementTarget = placementTarget;
+            UpdatePosition();
+        }
+
+        /// <summary>
         /// 字幕滚动
         /// </summary>
         public void RunGridThicknessAnimation(ThicknessAnimation action)
         {
             mContent.BeginAnimation(Grid.MarginProperty, action);
             mAction = action;
+        }
+
+        public void EndThicknessScroll()
+        {
+            mAction = null;
+            mContent.BeginAnimation(Grid.MarginProperty, null);
         }
     }
 }

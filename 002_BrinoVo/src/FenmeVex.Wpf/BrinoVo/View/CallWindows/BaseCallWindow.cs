@@ -515,7 +515,7 @@ namespace FenmeVex.View.CallWindows
             mChildWidowManager.ShowDialog(window, WindowStartupLocation.CenterOwner);
 
             window.Close();
-            resultAction?.Invoke(window.tipWindowResult == TipWindowResult.RET_CONFIRM ? EndCallWindowResult.ReturnHallResult : EndCallWindowResult.CancelResult);
+            resultAction?.Invoke(window.tipWindowResult == TipWindowResult.RET_CONFIRM ? EndCallWindowResult.LEAVE : EndCallWindowResult.CANCEL);
         }
 
         public void CloseAllConfInteractWindow()
@@ -549,7 +549,7 @@ namespace FenmeVex.View.CallWindows
         {
             if (!WindowHelper.CheckWindowExist<RegistrationWindow>(mSignWindow))
             {
-                mSignWindow = new RegistrationWindow();
+                mSignWindow = new RegistrationWindow(false);
                 mSignWindow.UpdateSignState = updateSignStateAction;
                 mSignWindow.SetVo(signature);
             }

@@ -17,7 +17,6 @@ using FenmeVex.Service;
 using FenmeVex.View;
 using VellaLix.Service;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using static FenmeVex.View.TokenManager;
 
 namespace FenmeVex.ViewModel
 {

@@ -26,10 +26,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
 using WinXYSDK;
-using static FenmeVex.View.DataGridControl.BaseMessageButtonColumn;
 using static VellaLix.Module.RestAPI.ConfMgmtVoteSignature;
 using Binding = System.Windows.Data.Binding;
-using RM = VellaLix.Service.ResourceManager;
 
 namespace FenmeVex.ViewModel
 {

@@ -729,7 +729,7 @@ namespace FenmeVex.ViewModel
                     }
 
                     var size = keyCell.Value.GetUserAreaSize();
-                    if (preCell.Value.Height != size.Height || preCell.Value.Width != size.Width)
+                    if (preCell.Value.height != size.Height || preCell.Value.width != size.Width)
                     {
                         flag = true;
                         break;
@@ -757,10 +757,10 @@ namespace FenmeVex.ViewModel
                 }
 
                 var cellSize = keyCell.Value.GetUserAreaSize();
-                VedioSize tmpSize = new VedioSize
+                CustomLayoutElementManaged tmpSize = new CustomLayoutElementManaged
                 {
-                    Height = cellSize.Height,
-                    Width = cellSize.Width
+                    height = (int)cellSize.Height,
+                    width = (int)cellSize.Width
                 };
                 mCustomLayoutMgr.mPreLayoutCellList.Add(keyCell.Key, tmpSize);
             }

@@ -393,7 +393,7 @@ namespace FenmeVex.View.Utils
         }
 
         public void SetPosition(int x_offset, int y_offset, int w, int h,
-            HorizontalAlignment ha, VerticalAlignment va, UIElement placementTarget,
+            HorizontalAlignment ha, VerticalAlignment va, UIElement placementTarget = null,
             bool doNotUpdate = false)
         {
             mOffsetX = x_offset;

@@ -13,6 +13,7 @@ using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Utils.Common;
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -100,7 +101,7 @@ namespace FenmeVex.ViewModel.Call
             mCallView = callView;
 
             mCallView.OnViewClosed += (s, e) => { UnRegisterEvent(); };
-            CallerHeaderImage = Utils.Res.GetBitmapImage("imageDefaulContact104");
+            CallerHeaderImage = View.Utils.Res.GetBitmapImage("imageDefaulContact104");
 
             PlayLoadingAnimation = true;
             LoadAnimationVisibility = System.Windows.Visibility.Visible;
@@ -109,7 +110,7 @@ namespace FenmeVex.ViewModel.Call
             var includeName = CallService.GetService().IncomingUsername;
             if (StringHelper.IsBase64Encode(includeName))
             {
-                this.CallerName = Utils.AppUtils.Base64ToString(includeName);
+                this.CallerName = View.Utils.AppUtils.Base64ToString(includeName);
             }
             else
             {

@@ -154,7 +154,7 @@ namespace FenmeVex.ViewModel
                     }
                 }
 
-                if (info.layoutInfos[0].feccOri != UILayoutFeccOri.CAN_FECC_ORI_INVALID)
+                if (info.layoutInfos[0].feccOri != (uint)UILayoutFeccOri.CAN_FECC_ORI_INVALID)
                 {
                     CallToolBarModel.IsFeccEnable = mConfMgFeccEnable;
                 }

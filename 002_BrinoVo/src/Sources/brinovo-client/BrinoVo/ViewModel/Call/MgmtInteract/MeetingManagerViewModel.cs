@@ -14,9 +14,9 @@ using WinXYSDK;
 
 namespace FenmeVex.ViewModel.Call.MgmtInteract
 {
-    public class MeetingManagerViewModel : XyBaseWindowViewModel<View.Call.MeetingMgrView>
+    public class MeetingManagerViewModel : XyBaseWindowViewModel<MeetingMgrView>
     {
-        public MeetingManagerViewModel(View.Call.MeetingMgrView view) : base(view)
+        public MeetingManagerViewModel(MeetingMgrView view) : base(view)
         {
             CallService.GetService().InviteCallNotifyEventObs.ObserveOnDispatcher().XySubscribe(OnInviteCallNotify);
         }

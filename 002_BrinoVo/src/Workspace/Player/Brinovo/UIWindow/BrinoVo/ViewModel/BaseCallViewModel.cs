@@ -438,7 +438,7 @@ namespace FenmeVex.ViewModel
             if(args.Reason == "SIG:479")
             {
                 string notifyMessage = ErrorCode.GetInstance().GetErrorCodeNotifyText(args.Reason);
-                view.ShowToast(notifyMessage, ToastLocation.Top, time: 3000);
+                view.ShowToast(notifyMessage, ToastLocation.Top, showTime: 3000);
                 if(args.State == DualStreamStateManaged.DUAL_STREAM_STATE_IDLE)
                     currentShareCategory = -1;
                 return;
@@ -510,7 +510,7 @@ namespace FenmeVex.ViewModel
                 }
 
                 OpenContentSendWindow();
-                UpdateShareButtonState(sharing: true);
+                UpdateShareButtonState(isShareStarted: true);
             }
             else if (args.State == DualStreamStateManaged.DUAL_STREAM_STATE_PRESENTER_FAILED)
             {
@@ -621,7 +621,7 @@ namespace FenmeVex.ViewModel
                 {
                     Log.Info("Content alility shortage,close content send.");
                     var tip = Res.GetString("codecContentAlilityShortage");
-                    view.ShowToast(tip, ToastLocation.Top, time: 3000);
+                    view.ShowToast(tip, ToastLocation.Top, showTime: 3000);
                     view.CloseAnnotationWindow();
                 }
             }

@@ -28,6 +28,15 @@ using WinXYSDK;
 
 namespace FenmeVex.View
 {
+    public enum PlayMode
+    {
+        PLAY_MODE_DEFAULT = -1,
+        PLAY_MODE_SINGLE = 0,
+        PLAY_MODE_LOOP = 1,
+        PLAY_MODE_RANDOM = 2,
+        PLAY_MODE_ORDER = 3
+    }
+
     /// <summary>
     /// MediaFileShareWindow.xaml 的交互逻辑
     /// </summary>

@@ -601,7 +601,7 @@ namespace FenmeVex.ViewModel {
     public void HandleParticipantTransSettings() {
       var tmp = DataModel.TransLanguageModel;
       bool isMute = CallService.GetService().InCallMicMute;
-      AudioService.GetService().ClearAudioCaptureLimitSourceKey();
+      AudioService.GetService().ClearAudioCaptureLimitSourceKey(false);
       log.Info($"--HandleParticipantTransSettings-- isMute:{isMute} -- IsTranslatorBtnEnable:{CallToolBarModel.IsTranslatorBtnEnable};"+tmp.ToString());
       if (tmp.RecvId == -1 && tmp.PreRecvId == -1)
       {
@@ -635,7 +635,7 @@ namespace FenmeVex.ViewModel {
         }
         if (tmp.DisableTranslatorChannel)
         {
-          AudioService.GetService().AudioCaptureLimitSourceKey(0, true);
+          AudioService.GetService().AudioCaptureLimitSourceKey(0, true, false);
         }
         AudioService.GetService().SetMute(CallService.GetService().CallIndex, tmp.IsCloseOriTone, MediaMuteTypeManaged.kMediaMute_All);
         tmp.PreRecvId = tmp.RecvId;
@@ -646,7 +646,7 @@ namespace FenmeVex.ViewModel {
     public void HandleTranslatorSettings() {
       var tmp = DataModel.Translator;
       bool isMute = CallService.GetService().InCallMicMute;
-      AudioService.GetService().ClearAudioCaptureLimitSourceKey();
+      AudioService.GetService().ClearAudioCaptureLimitSourceKey(false);
       log.Info($"--HandleTranslatorSettings-- isMute:{isMute};model info:"+tmp.ToString());
       if (tmp.AudioTxId > 1)
       {
@@ -671,7 +671,7 @@ namespace FenmeVex.ViewModel {
           }
             MultiSessionService.GetService().OpenExtraMediaSession(param);
         }
-        AudioService.GetService().AudioCaptureLimitSourceKey(tmp.AudioTxId + 4, true);
+        AudioService.GetService().AudioCaptureLimitSourceKey(tmp.AudioTxId + 4, true, false);
         tmp.PreSendId = tmp.AudioTxId;
       }
     }

@@ -664,7 +664,7 @@ namespace FenmeVex.ViewModel
                 CallToolBarModel.ShareWindowTipBg = Brush_resume;
             }
 
-            if (ContentService.GetService().CurrentShareCategory == ShareCategory.eCategorySystemScreen)
+            if (ContentService.GetService().CurrentShareCategory == (int)ShareCategory.eCategorySystemScreen)
             {
                 this.view.SetContentSendwinBorderBrush(ShareWindowTipBg);
             }

@@ -335,7 +335,7 @@ namespace FenmeVex.ViewModel
                             Thumbnail = app.thumbnail,
                             HAppMainWnd = app.hAppMainWnd,
                             ProcessName = "",
-                            ProcessId = app.processId
+                            ProcessId = (int)app.processId
                         });
                         Log.Debug("app.hwd: " + app.hAppMainWnd.ToString() + "app.name:" + app.appName + "  Processname:");
                     }
@@ -558,7 +558,7 @@ namespace FenmeVex.ViewModel
 
                 uint ProcessId;
                 UICommons.Base.Win32.GetWindowThreadProcessId(hwnd, out ProcessId);
-                appInfo.ProcessId = ProcessId;
+                appInfo.ProcessId = (int)ProcessId;
                 Process p = Process.GetProcessById((int)ProcessId);
                 if (p.ProcessName != null)
                 {

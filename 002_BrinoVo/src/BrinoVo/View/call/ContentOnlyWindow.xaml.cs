@@ -472,6 +472,7 @@ namespace FenmeVex.View
         private void root_Loaded(object sender, RoutedEventArgs e)
         {
             initVideoGrid();
+            ((ContentOnlyViewModel)DataContext).LoadedCommand.Execute(this);
         }
         private void IncallTitle_MouseDown(object sender, MouseButtonEventArgs e)
         {

@@ -30,6 +30,11 @@ namespace FenmeVex.View.PopupWindows
             }
         }
 
+        private void languageList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            (DataContext as ViewModel.CallSessionViewModel)?.LanguagesSelectedChanged.Execute(null);
+        }
+
         private void TranslateLanguageSelectWindow_OnClosed(object sender, EventArgs e)
         {
             this.DataContext = null;

@@ -575,6 +575,13 @@ namespace VellaLix.Module.RestAPI
             VoteType_Questionnaire = 1,   //问卷
             VoteType_Signature = 2,       //签到
             VoteType_Answer = 3,           //收集 
+            // 会中界面用的名字
+            Vote = VoteType_Vote,
+            Questionnaire = VoteType_Questionnaire,
+            Sign = VoteType_Signature,
+            LaunchSign = VoteType_Signature,
+            Quiz = VoteType_Answer,
+            QUIZ = VoteType_Answer,
         }
 
         public enum FaceTypeEnum

@@ -12,16 +12,13 @@ using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Command;
 
 using FenmeVex.Service;
-using FenmeVex.Service.Notify;
-using FenmeVex.Utils;
-using FenmeVex.Service.RestAPI.CallAPI;
-using FenmeVex.Service.RestAPI.WBAPI;
+using FenmeVex.Util;
 using FenmeVex.ViewModel.Data;
 using FenmeVex.View.Utils;
 using FenmeVex.View;
 using FenmeVex.View.PopupWindows;
 using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.Base;
+using FenmeVex;
 using VellaLix.Service.Types;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Module.RestAPI;
@@ -382,7 +379,7 @@ namespace FenmeVex.ViewModel
         {
             get
             {
-                return mLoadedCommand ?? (mLoadedCommand = new RelayCommand<Window>(Action_Loaded));
+                return mLoadedCommand ?? (mLoadedCommand = new RelayCommand<Window>(OnCallWindowLoaded));
             }
         }
 
@@ -650,7 +647,7 @@ namespace FenmeVex.ViewModel
                 ClearSpecficWinBadge(GlobalDefs.LocalStr);
             }
 
-            if (AiService.GetService().GetFaceDetectBroadcastBadge() && AiService.GetService().AiMode != AiLayoutMode.DISABLE && AiService.GetService().AiMode != AiLayoutMode.LECTURE)
+            if (AiService.GetService().GetFaceDetectBroadcastBadge() && AiService.GetService().AiMode != AiLayoutMode.NONE && AiService.GetService().AiMode != AiLayoutMode.LECTURE)
             {
                 if ((mCurrentStreamInfo == null || mCurrentStreamInfo.layoutInfos.Length == 0) ||
                     (LayoutService.GetService().IsLayoutInGalleryMode && mCurrentStreamInfo.layoutInfos.Length <= 3) ||

@@ -17,28 +17,20 @@ namespace FenmeVex.ViewModel
     using UICommons;
     using UICommons.Base;
     using WinXYSDK;
-    using FenmeVex.Service.Log;
     using FenmeVex.ViewModel.Data;
     using FenmeVex.View.Utils;
     using FenmeVex.View;
     using VellaLix.Service;
     using VellaLix.Utils;
-    using VellaLix.StreamButler.NemoMessage;
-    using VellaLix.Utils.Log.Cspace;
-    using FenmeVex.Service.Sync;
-    using VellaLix.Module.GlobalPointer;
-    using FenmeVex.View.Utils.Excel;
+    using VellaLix;
+    using VellaLix.Module;
     using System.Windows.Input;
     using static FenmeVex.View.CallSessionWindow;
     using VellaLix.Service.RestAPI.Rx;
     using VellaLix.Module.RestAPI;
-    using VellaLix.Exception;
     using System.Windows.Interop;
-    using FenmeVex.Service.Service;
-    using FenmeVex.Service.Utils;
-    using VellaLix.Service.EssentialLogService.Space;
+    using FenmeVex.Util;
     using UICommons.Map;
-    using FenmeVex.View.Utils.AppWinPopup;
     using Microsoft.WindowsAPICodePack.Shell;
     using System.Diagnostics;
 
@@ -212,7 +204,7 @@ namespace FenmeVex.ViewModel
             AiService.GetService().SetFaceDetectRemoteFaceInfo(displayFaceFlag);
             if (displayFaceFlag)
             {
-                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.Badge : FaceInfoDisplayMode.Text;
+                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.BADGE : FaceInfoDisplayMode.SCAN;
                 if (newMode != AiService.GetService().GetFaceDetectDisplayMode())
                 {
                     NemoServiceFactory.getNemoService().UpdateBadgeInfo(null);
@@ -259,7 +251,7 @@ namespace FenmeVex.ViewModel
                 if (userProfile != null)
                 {
                     SetHoldHeaderImage(userProfile.profilePicture);
-                    if(WindowShowMode != WindowShowModeEnum.Max)
+                    if(WindowShowMode != WindowMode.NormalWindow)
                         this.updateSmallVideo?.Invoke(null, IsOnholdState);
                 }
                 

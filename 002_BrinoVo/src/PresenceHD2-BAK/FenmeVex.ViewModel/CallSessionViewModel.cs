@@ -8,25 +8,21 @@ using FenmeVex.View;
 using System.Windows.Input;
 using FenmeVex.Service;
 using FenmeVex.View.Utils;
-using FenmeVex.ViewModel.ModelConvert;
+using FenmeVex.ViewModel;
 using WinXYSDK;
 using FenmeVex.View.PopupWindows.Dialog;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Diagnostics;
 using Microsoft.Win32;
-using FenmeVex.ViewModel.SettingWindow;
-using FenmeVex.Entities;
-using VellaLix.Config;
-using FenmeVex.View.Logs;
+using FenmeVex.Model;
+using VellaLix;
 using VellaLix.Module.RestAPI;
 using log4net;
 using System.Collections.Concurrent;
 using System.Windows.Interop;
-using FenmeVex.Entities.Schedule;
+using FenmeVex;
 using FenmeVex.ViewModel.Main;
-using System.Web.Services.Description;
-using FenmeVex.View.FaceRecognitionSetting;
 
 namespace FenmeVex.ViewModel
 {
@@ -769,7 +765,6 @@ namespace FenmeVex.ViewModel
             };
             WindowPositionStatusDict.Add(status.WindowShowMode, status);
         }
-		public delegate void UpdateSmallWindow<in TView>(TView view, bool isTop);
 
         public RelayCommand<MouseEventArgs> Smallwindow_MouseMove
         {

@@ -1,5 +1,5 @@
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.Models.Call;
+using FenmeVex.ViewModel.Call;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -28,6 +28,11 @@ namespace FenmeVex.View.PopupWindows
             {
                 this.DragMove();
             }
+        }
+
+        private void languageList_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+        {
+            (DataContext as ViewModel.CallSessionViewModel)?.LanguagesSelectedChanged.Execute(null);
         }
 
         private void TranslateLanguageSelectWindow_OnClosed(object sender, EventArgs e)

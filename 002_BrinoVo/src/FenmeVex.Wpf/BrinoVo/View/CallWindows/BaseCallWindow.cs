@@ -1,20 +1,16 @@
 using Newtonsoft.Json;
 using FenmeVex.Common;
 using FenmeVex.Controls;
-using FenmeVex.RestApi.model;
+using FenmeVex.Model;
 using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View.Call.UserInteract;
-using FenmeVex.View.ContactName;
+using FenmeVex.View;
 using FenmeVex.View.PopupWindows;
 using FenmeVex.View.PopupWindows.Dialog;
 using FenmeVex.View.Utils;
-using FenmeVex.View.WebView;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.DualStream;
-using FenmeVex.ViewModel.WebNativeViewModel;
-using FenmeVex.ViewModel.WindowSmallViewModels;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service.RestAPI.Rx;
@@ -35,7 +31,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using UICommons.Base;
 using WinXYSDK;
-using static FenmeVex.Service.ContentScreenService;
 using Dialog = FenmeVex.View.PopupWindows.Dialog;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
@@ -44,6 +39,7 @@ namespace FenmeVex.View.CallWindows
 {
     public class BaseCallWindow : OWindow
     {
+        protected static log4net.ILog log = log4net.LogManager.GetLogger("BaseCallWindow");
         protected Dialog.WindowToastManager mToastManager;
         protected Dialog.ChildWindowManager mChildWidowManager;
         private WindowInteropHelper mWindowInteropHelper;
@@ -519,7 +515,7 @@ namespace FenmeVex.View.CallWindows
             mChildWidowManager.ShowDialog(window, WindowStartupLocation.CenterOwner);
 
             window.Close();
-            resultAction?.Invoke(window.tipWindowResult == TipWindowResult.RET_CONFIRM ? EndCallWindowResult.ReturnHallResult : EndCallWindowResult.CancelResult);
+            resultAction?.Invoke(window.tipWindowResult == TipWindowResult.RET_CONFIRM ? EndCallWindowResult.LEAVE : EndCallWindowResult.CANCEL);
         }
 
         public void CloseAllConfInteractWindow()
@@ -553,7 +549,7 @@ namespace FenmeVex.View.CallWindows
         {
             if (!WindowHelper.CheckWindowExist<RegistrationWindow>(mSignWindow))
             {
-                mSignWindow = new RegistrationWindow();
+                mSignWindow = new RegistrationWindow(false);
                 mSignWindow.UpdateSignState = updateSignStateAction;
                 mSignWindow.SetVo(signature);
             }

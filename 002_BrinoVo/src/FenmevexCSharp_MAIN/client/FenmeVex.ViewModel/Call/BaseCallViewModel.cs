@@ -1,22 +1,18 @@
-using FenmeVex.Manager;
+using FenmeVex;
 using FenmeVex.Model;
-using FenmeVex.Model.Account;
-using FenmeVex.Model.ActivityMgmt;
+using FenmeVex.Model.Main.Account;
 using FenmeVex.Model.Call;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.CallWindows;
-using FenmeVex.View.Controls;
-using FenmeVex.View.MessageWindow;
-using FenmeVex.View.MessageWindows;
+using FenmeVex.Controls;
 using FenmeVex.View.PopupWindows.Dialog;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Call;
 using FenmeVex.ViewModel.Data;
 using VellaLix;
-using VellaLix.Model;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Utils;
@@ -30,10 +26,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
 using WinXYSDK;
-using static FenmeVex.View.DataGridControl.BaseMessageButtonColumn;
 using static VellaLix.Module.RestAPI.ConfMgmtVoteSignature;
 using Binding = System.Windows.Data.Binding;
-using RM = VellaLix.Service.ResourceManager;
 
 namespace FenmeVex.ViewModel
 {

@@ -5,33 +5,20 @@ using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json;
 using FenmeVex.Common;
 using FenmeVex.Service;
-using FenmeVex.Service.ContactService;
-using FenmeVex.Service.IMService;
-using FenmeVex.util;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.CallWindows;
-using FenmeVex.View.MainUc;
 using FenmeVex.View.PopupWindows;
 using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.View.PopupWindows.Single;
-using FenmeVex.View.PopupWindows.Single.IM;
-using FenmeVex.View.SpoWindows;
-using FenmeVex.View.Toast;
 using FenmeVex.View.Utils;
-using FenmeVex.View.XYDialog;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
-using VellaLix.Service.NemoServices;
 using VellaLix.Service.RestAPI.Rx;
-using VellaLix.Service.RestAPINode;
 using VellaLix.Service.Types;
-using VellaLix.util;
-using VellaLix.Util;
-using VellaLix.Util.Converters;
-using VellaLix.Util.Helpers;
-using VellaLix.Util.Log;
+using VellaLix.Utils;
+using VellaLix;
+using VellaLix.Module.Log;
 using System;
 using System.ComponentModel;
 using System.Linq;
@@ -44,7 +31,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using WinXYSDK;
-using static FenmeVex.View.Utils.WindowUtil;
 using Button = System.Windows.Controls.Button;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using MessageBox = System.Windows.MessageBox;
@@ -678,7 +664,7 @@ namespace FenmeVex.ViewModel
                 CallToolBarModel.ShareWindowTipBg = Brush_resume;
             }
 
-            if (ContentService.GetService().CurrentShareCategory == ShareCategory.eCategorySystemScreen)
+            if (ContentService.GetService().CurrentShareCategory == (int)ShareCategory.eCategorySystemScreen)
             {
                 this.view.SetContentSendwinBorderBrush(ShareWindowTipBg);
             }

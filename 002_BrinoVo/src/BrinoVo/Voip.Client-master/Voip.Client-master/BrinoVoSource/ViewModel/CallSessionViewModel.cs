@@ -1,7 +1,6 @@
 using Microsoft.WindowsAPICodePack.Shell;
 using Newtonsoft.Json;
 using FenmeVex.Controls;
-using FenmeVex.Controls.Aero;
 using FenmeVex.Common;
 using VellaLix.Module.Log;
 using System;
@@ -10,6 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Media;
 using System.Resources;
 using System.Timers;
@@ -25,17 +25,12 @@ using static WinXYSDK.Constant_csharp;
 using log4net;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.RestAPI.Rx;
-using VellaLix.Service.RestAPI.Rx.CallModels;
-using VellaLix.Module.RestAPI.RestAPI_Temp;
 using VellaLix.Service;
-using VellaLix.Service.CallProcess.Rtc;
 using VellaLix.Module.RestAPI.Model;
 using VellaLix.Utils.Common;
-using VellaLix.Service.Rtc;
-using VellaLix.Module.LocalConfig;
+using VellaLix.Module;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Win32;
-using FenmeVex.Common.View;
 using FenmeVex.Service;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Data;
@@ -735,7 +730,7 @@ namespace FenmeVex.ViewModel
                     }
 
                     var size = keyCell.Value.GetUserAreaSize();
-                    if (preCell.Value.Height != size.Height || preCell.Value.Width != size.Width)
+                    if (preCell.Value.height != size.Height || preCell.Value.width != size.Width)
                     {
                         flag = true;
                         break;
@@ -763,10 +758,10 @@ namespace FenmeVex.ViewModel
                 }
 
                 var cellSize = keyCell.Value.GetUserAreaSize();
-                VedioSize tmpSize = new VedioSize
+                CustomLayoutElementManaged tmpSize = new CustomLayoutElementManaged
                 {
-                    Height = cellSize.Height,
-                    Width = cellSize.Width
+                    height = (int)cellSize.Height,
+                    width = (int)cellSize.Width
                 };
                 mCustomLayoutMgr.mPreLayoutCellList.Add(keyCell.Key, tmpSize);
             }

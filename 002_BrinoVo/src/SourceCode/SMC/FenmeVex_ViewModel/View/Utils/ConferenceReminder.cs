@@ -1,6 +1,5 @@
 using log4net;
 using FenmeVex.Common;
-using FenmeVex.Common.Constant;
 using FenmeVex.Util;
 using FenmeVex.ViewModel;
 using System;
@@ -394,7 +393,7 @@ namespace FenmeVex.View.Utils
         }
 
         public void SetPosition(int x_offset, int y_offset, int w, int h,
-            HorizontalAlignment ha, VerticalAlignment va, UIElement placementTarget,
+            HorizontalAlignment ha, VerticalAlignment va, UIElement placementTarget = null,
             bool doNotUpdate = false)
         {
             mOffsetX = x_offset;

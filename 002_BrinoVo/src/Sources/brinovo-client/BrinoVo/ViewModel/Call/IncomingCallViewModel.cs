@@ -1,9 +1,8 @@
 using GalaSoft.MvvmLight.Command;
 using log4net;
-using FenmeVex.Config;
+using FenmeVex;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.Tunnel;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.Call;
@@ -14,6 +13,7 @@ using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Utils.Common;
 using System;
 using System.Collections.Generic;
+using System.Reactive.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -101,7 +101,7 @@ namespace FenmeVex.ViewModel.Call
             mCallView = callView;
 
             mCallView.OnViewClosed += (s, e) => { UnRegisterEvent(); };
-            CallerHeaderImage = Utils.Res.GetBitmapImage("imageDefaulContact104");
+            CallerHeaderImage = View.Utils.Res.GetBitmapImage("imageDefaulContact104");
 
             PlayLoadingAnimation = true;
             LoadAnimationVisibility = System.Windows.Visibility.Visible;
@@ -110,7 +110,7 @@ namespace FenmeVex.ViewModel.Call
             var includeName = CallService.GetService().IncomingUsername;
             if (StringHelper.IsBase64Encode(includeName))
             {
-                this.CallerName = Utils.AppUtils.Base64ToString(includeName);
+                this.CallerName = View.Utils.AppUtils.Base64ToString(includeName);
             }
             else
             {

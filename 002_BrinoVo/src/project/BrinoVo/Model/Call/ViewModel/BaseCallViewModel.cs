@@ -1,13 +1,11 @@
 using log4net;
 using Microsoft.Win32;
-using FenmeVex.Classes.Languages;
-using FenmeVex.Ioc;
+using FenmeVex;
 using FenmeVex.Model;
 using FenmeVex.Model.Call;
-using FenmeVex.Properties;
 using FenmeVex.Service;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.HomePage;
+using FenmeVex.ViewModel;
 using VellaLix.Service;
 using VellaLix.Utils.Common;
 using System;
@@ -24,7 +22,6 @@ using System.Windows.Media;
 using WinXYSDK;
 using Microsoft.WindowsAPICodePack.Shell;
 using System.Windows.Media.Imaging;
-using FenmeVex.View.CallView;
 using FenmeVex.View;
 using System.Timers;
 using FenmeVex.View.Utils;
@@ -338,7 +335,7 @@ namespace FenmeVex.ViewModel
                             Thumbnail = app.thumbnail,
                             HAppMainWnd = app.hAppMainWnd,
                             ProcessName = "",
-                            ProcessId = app.processId
+                            ProcessId = (int)app.processId
                         });
                         Log.Debug("app.hwd: " + app.hAppMainWnd.ToString() + "app.name:" + app.appName + "  Processname:");
                     }
@@ -561,7 +558,7 @@ namespace FenmeVex.ViewModel
 
                 uint ProcessId;
                 UICommons.Base.Win32.GetWindowThreadProcessId(hwnd, out ProcessId);
-                appInfo.ProcessId = ProcessId;
+                appInfo.ProcessId = (int)ProcessId;
                 Process p = Process.GetProcessById((int)ProcessId);
                 if (p.ProcessName != null)
                 {

@@ -2,20 +2,16 @@ using log4net;
 using Newtonsoft.Json;
 using FenmeVex.Service;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.Model;
+using FenmeVex.Model;
 using FenmeVex.View;
 using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.View.Test;
-using FenmeVex.View.UIAnnotation;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Data;
-using VellaLix.Component.Toast;
+using VellaLix;
 using VellaLix.Module;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
-using VellaLix.Service.DualScreening;
 using VellaLix.Service.RestAPI.Rx;
-using VellaLix.UICommons.Util;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
 using System;
@@ -442,7 +438,7 @@ namespace FenmeVex.ViewModel
             if(args.Reason == "SIG:479")
             {
                 string notifyMessage = ErrorCode.GetInstance().GetErrorCodeNotifyText(args.Reason);
-                view.ShowToast(notifyMessage, ToastLocation.Top, time: 3000);
+                view.ShowToast(notifyMessage, ToastLocation.Top, showTime: 3000);
                 if(args.State == DualStreamStateManaged.DUAL_STREAM_STATE_IDLE)
                     currentShareCategory = -1;
                 return;
@@ -514,7 +510,7 @@ namespace FenmeVex.ViewModel
                 }
 
                 OpenContentSendWindow();
-                UpdateShareButtonState(sharing: true);
+                UpdateShareButtonState(isShareStarted: true);
             }
             else if (args.State == DualStreamStateManaged.DUAL_STREAM_STATE_PRESENTER_FAILED)
             {
@@ -625,7 +621,7 @@ namespace FenmeVex.ViewModel
                 {
                     Log.Info("Content alility shortage,close content send.");
                     var tip = Res.GetString("codecContentAlilityShortage");
-                    view.ShowToast(tip, ToastLocation.Top, time: 3000);
+                    view.ShowToast(tip, ToastLocation.Top, showTime: 3000);
                     view.CloseAnnotationWindow();
                 }
             }

@@ -1,5 +1,4 @@
 using System;
-using VellaLix.Service.Messages;
 using VellaLix.Service.Types;
 
 namespace VellaLix.Module.RestAPI

@@ -1,5 +1,4 @@
 using log4net;
-using VellaLix.Logs;
 using VellaLix.Module.DataCenter;
 
 using VellaLix.Module.Log;
@@ -10,13 +9,11 @@ using VellaLix.Service.Types;
 
 using VellaLix.Utils.Common;
 
-using VellaLix.Utils.Events;
 using System;
 using System.Windows;
 using System.Windows.Interop;
 using static VellaLix.Module.RestAPI.NotificationDefs;
-using static VellaLix.Service.Types.ConferenceInfoByInviteResponse;
-using NemoService = VellaLix.Service.NemoService;
+using NemoService = VellaLix.Service.INemoService;
 
 namespace VellaLix.Module.RestAPI
 {

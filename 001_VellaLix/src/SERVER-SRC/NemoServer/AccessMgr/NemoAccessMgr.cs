@@ -3,15 +3,11 @@ using System.Web;
 using WebSocket4Net;
 using log4net;
 using System.Runtime.InteropServices;  //For DllImport
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using VellaLix.Module.RestAPI;
 using Newtonsoft.Json;
-using VellaLix.Service.QRCode;
-using VellaLix.Service.Policy;
-using VellaLix.Service.Mediator;
 using Newtonsoft.Json.Linq;
 using VellaLix.Service.Types;
-using VellaLix.Presentation.DynamicAppInfo;
 
 namespace VellaLix.Module.WebSocket
 {

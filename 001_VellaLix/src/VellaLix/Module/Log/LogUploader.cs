@@ -381,14 +381,14 @@ namespace VellaLix.Module.Log
         {
             StandardLog standardLog = new StandardLog()
             {
-                sn = mRestAPI.GetGalvelioRoomSN(),
+                sn = mRestAPI.GetNemoRoomSN(),
 
                 userId = IsBruceDevice() ?  mRestAPI.getProvision().id : mRestAPI.loginData?.userProfile?.id.ToString(),
                 deviceId = mRestAPI.getProvision().deviceId.ToString(),
                 deviceType = mDeviceType,
                 userDisplayName = IsBruceDevice() ? mRestAPI.getProvision().displayName : mRestAPI.loginData?.userProfile?.displayName,
                 deviceDisplayName = IsBruceDevice() ? mRestAPI.getProvision().displayName : mRestAPI.loginData?.userDevice?.displayName,
-                account = IsBruceDevice() ? mRestAPI.GetGalvelioRoomSN( ) : mRestAPI.loginData?.userProfile?.cellPhone,
+                account = IsBruceDevice() ? mRestAPI.GetNemoRoomSN( ) : mRestAPI.loginData?.userProfile?.cellPhone,
                 number = mRestAPI.getProvision().id,
                 softwareVersion = VersionUtil.getSoftwareVersion(),
                 osVersion = SysInfoUtil.GetOsCaption() + "," + SysInfoUtil.GetOsVersion(),
@@ -625,7 +625,7 @@ namespace VellaLix.Module.Log
                                         + "&dataType=audio data&deviceType=" + mDeviceType
                                         + "&deviceId=" + mRestAPI.getProvision().deviceId.ToString()
                                         + "&number=" + mRestAPI.getProvision().id
-                                        + "&SN=" + mRestAPI.GetGalvelioRoomSN()
+                                        + "&SN=" + mRestAPI.GetNemoRoomSN()
                                         + "&userDisplayName=" + mRestAPI.getProvision().displayName
                                         + "&deviceDisplayName=" + mRestAPI.getProvision().displayName;
             }

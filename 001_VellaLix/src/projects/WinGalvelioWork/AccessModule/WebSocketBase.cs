@@ -76,7 +76,7 @@ namespace VellaLix.Module.WebSocket
 
             NetworkChange.NetworkAddressChanged += onNetworkAddressChanged;
 
-            mOpenVH = onWebSocketOpened;
+            mOpenVH = (sender, args) => onWebSocketOpened(sender, new ConnectedEventArgs((sender as WebSocket4Net.WebSocket)?.LocalEndPoint));
             mErrorVH = onWebSocketError;
             mCloseVH = onWebSocketClosed;
             mDataReceivedVH = onWebSocketDataReceived;
@@ -178,7 +178,7 @@ namespace VellaLix.Module.WebSocket
             EndPoint ep = createProxyEndpoint();
             if(ep!=null)
             {
-                HttpConnectProxy hp = new HttpConnectProxy(ep, mProxyRecvBufferSize);
+                HttpConnectProxy hp = new HttpConnectProxy(ep, mProxyRecvBufferSize, null);
                 mWebSocket.Proxy = hp;
             }
 

@@ -6,7 +6,6 @@ using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.Common.ServiceManager;
 using VellaLix.Utils;
 using VellaLix.Module.DataCenter;
 using VellaLix.Service.Types;

@@ -170,7 +170,7 @@ namespace VellaLix.Utils.Common
 
                 //验证文件md5
                 FileStream fileStreamForMD5 = new FileStream(mTempStorePath, FileMode.Open);
-                MD5 md5 = new MD5CryptoServiceProvider();
+                System.Security.Cryptography.MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] result = md5.ComputeHash(fileStreamForMD5);
                 var strResult = new StringBuilder();
                 for (int i = 0; i < result.Length; i++)

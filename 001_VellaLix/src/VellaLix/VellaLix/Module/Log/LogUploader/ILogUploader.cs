@@ -6,6 +6,7 @@ namespace  VellaLix.Module.Log
         LOG_TYPE_APP_CRASH,
         LOG_TYPE_AE_DIAGNOSIS,
         LOG_TYPE_AE_DUMPER,
+        LOG_TYPE_USER_SUBMIT,
     }
 
     public interface ILogUploaderCallbacks

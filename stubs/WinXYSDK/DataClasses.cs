@@ -45,6 +45,7 @@ namespace WinXYSDK
     public class AnnotationStateInfoManaged
     {
         public bool isStart; public AnnotationStateManaged annotationState;
+        public string url;   // the annotation websocket (AnnotationMgr connects to it)
         public string toJson() { return JsonConvert.SerializeObject(this); }
     }
 

@@ -3,10 +3,8 @@ using log4net;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Drawing.Imaging;
-using VellaLix.Module.WiteBoard;
 using ICSharpCode.SharpZipLib.Zip;
 using VellaLix.Service.Types;
-using VellaLix.Service.Log;
 
 namespace VellaLix.Module.WebSocket
 {

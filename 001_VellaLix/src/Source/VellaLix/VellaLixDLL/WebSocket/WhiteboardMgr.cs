@@ -1,5 +1,4 @@
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.Search.Requests;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using Newtonsoft.Json;

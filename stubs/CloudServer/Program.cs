@@ -8,6 +8,10 @@
 // start decides a login, what is PUT as a device config is what a GET returns, a call-URL info
 // names the number asked for. A licence/activation path always refuses; a charge (billing)
 // path answers unpaid. The REST paths are the ones RestUris builds (see README.md).
+// Websockets (Sockets.cs): the push channel at the address the server config names, which
+// tells a device of its changed config and relays what the administrator's console sends;
+// the whiteboard and annotation boards, which relay what one client draws to the others.
+// Uploaded logs are kept in memory: a GET on the upload path lists their names and sizes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +35,7 @@ namespace CloudServer
         public long DeviceId;
     }
 
-    internal class Program
+    internal partial class Program
     {
         private static readonly object sLock = new object();
         private static readonly Dictionary<string, Account> sAccounts = new Dictionary<string, Account>();
@@ -41,6 +45,7 @@ namespace CloudServer
         private static readonly Dictionary<string, string> sSmsCodes = new Dictionary<string, string>();      // phone -> code
         private static readonly Dictionary<string, string> sQrTokens = new Dictionary<string, string>();      // token -> confirmed account ("" = waiting)
         private static readonly Dictionary<long, string> sSitePath = new Dictionary<long, string>();
+        private static readonly List<JsonObject> sUploadedLogs = new List<JsonObject>();
         private static readonly Random sRandom = new Random();
         private static long sNextUserId = 1001;
         private static string sBase;
@@ -110,13 +115,20 @@ namespace CloudServer
 
         private static void Serve(HttpListenerContext ctx)
         {
+            if (ctx.Request.IsWebSocketRequest)
+            {
+                ServeWebSocket(ctx).GetAwaiter().GetResult();
+                return;
+            }
             Answer answer;
             try
             {
-                string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                var raw = new MemoryStream();
+                ctx.Request.InputStream.CopyTo(raw);
+                string body = Encoding.UTF8.GetString(raw.ToArray());
                 lock (sLock)
                 {
-                    answer = Route(ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath, ctx.Request.QueryString, body);
+                    answer = Route(ctx.Request.HttpMethod, ctx.Request.Url.AbsolutePath, ctx.Request.QueryString, body, raw.ToArray(), ctx.Request.ContentType);
                 }
             }
             catch (Exception e)
@@ -138,7 +150,7 @@ namespace CloudServer
             }
         }
 
-        private static Answer Route(string method, string path, System.Collections.Specialized.NameValueCollection q, string body)
+        private static Answer Route(string method, string path, System.Collections.Specialized.NameValueCollection q, string body, byte[] raw, string contentType)
         {
             Match m = Match.Empty;
             JsonObject req = null;
@@ -250,6 +262,13 @@ namespace CloudServer
             {
                 return Json(ServerConfig());
             }
+            if ((m = Regex.Match(path, "^/console/push/(\\d+)$")).Success && method == "POST")
+            {
+                // the administrator's console commands a user's devices: the body goes out as it is
+                // on their push channel, as a message of the given component (2 business, 3 notification)
+                int component = int.TryParse(q["component"], out int c) ? c : 2;
+                return Json(new JsonObject { ["delivered"] = Push(a => a.UserId.ToString() == m.Groups[1].Value, component, raw) });
+            }
 
             // ---- everything below needs a signed-in session ----
             Account me = null;
@@ -290,6 +309,8 @@ namespace CloudServer
                     {
                         config[pair.Key] = pair.Value?.DeepClone();
                     }
+                    // the device hears of its new config on its push channel
+                    PushNotification(a => a.DeviceId == deviceId, "DEVICE_CONFIG_CHANGED", new JsonObject { ["deviceId"] = deviceId.ToString(), ["config"] = config.DeepClone() });
                 }
                 return Json(config.DeepClone());
             }
@@ -354,7 +375,15 @@ namespace CloudServer
             }
             if (path == "/api/rest/v3/en/debugLogUpload" || path == "/api/rest/v1/log/standardLog")
             {
-                return Json(new JsonObject { ["received"] = Encoding.UTF8.GetByteCount(body) });
+                if (method == "GET")
+                {
+                    return Json(new JsonArray(sUploadedLogs.Where(l => (string)l["account"] == me.Name).Select(l => (JsonNode)l.DeepClone()).ToArray()));
+                }
+                JsonObject log = StoreLog(raw, contentType, q);
+                log["account"] = me.Name;
+                sUploadedLogs.Add(log);
+                Console.WriteLine("log uploaded: " + log.ToJsonString());
+                return Json(log.DeepClone());
             }
             if (path == "/api/rest/v3/en/userDeviceSitePathConfig")
             {

@@ -19,7 +19,7 @@ namespace BrinoVo.Tests
     // The engine's REST jobs through RestAPI, built as NemoServiceImpl builds it, against stubs/CloudServer.
     public class RestApiTests
     {
-        private static RestAPI Engine(string address, out CallRecorder<IRestAPICallBacks> calls)
+        internal static RestAPI Engine(string address, out CallRecorder<IRestAPICallBacks> calls)
         {
             MonoDisplay.Ensure();
             calls = new CallRecorder<IRestAPICallBacks>();
@@ -29,10 +29,12 @@ namespace BrinoVo.Tests
             return api;
         }
 
-        private static void SignIn(RestAPI api, CallRecorder<IRestAPICallBacks> calls)
+        internal static LoginResponse SignIn(RestAPI api, CallRecorder<IRestAPICallBacks> calls, string account = "alice", string password = "secret")
         {
-            api.Login("alice", "secret", null);
-            Assert.Equal(RestAPIResults.NoError, calls.Take("onRestLoginResult")[1]);
+            api.Login(account, password, null);
+            object[] result = calls.Take("onRestLoginResult");
+            Assert.Equal(RestAPIResults.NoError, result[1]);
+            return (LoginResponse)result[0];
         }
 
         [Fact]
@@ -263,6 +265,15 @@ namespace BrinoVo.Tests
             Type type = ((MethodInfo)call.MethodBase).ReturnType;
             object result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
             return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+        }
+
+        // how many calls of that name were made so far and not taken
+        public int Count(string method)
+        {
+            lock (mCalls)
+            {
+                return mCalls.Count(c => c.Key == method);
+            }
         }
 
         // removes and returns the first call of that name (and matching) made so far or within 20 s

@@ -156,7 +156,14 @@ namespace CloudServer
             JsonObject req = null;
             if (body.Length > 0 && body.TrimStart().StartsWith("{"))
             {
-                req = JsonNode.Parse(body) as JsonObject;
+                try
+                {
+                    req = JsonNode.Parse(body) as JsonObject;
+                }
+                catch (JsonException)
+                {
+                    req = null;   // not json after all (a message the console relays as it is)
+                }
             }
 
             // ---- sign-in service ----

@@ -111,7 +111,7 @@ namespace BrinoVo.Tests
         public void TheContactFileIsKeptWithTheEnginePassword()
         {
             storeCompany(1);
-            byte[] head = File.ReadAllBytes(Directory.GetFiles(mDir, "*database.db").Single()).Take(15).ToArray();
+            byte[] head = File.ReadAllBytes(Directory.GetFiles(mDir, "*database.db", SearchOption.AllDirectories).Single()).Take(15).ToArray();
             Assert.NotEqual("SQLite format 3", System.Text.Encoding.ASCII.GetString(head));
         }
     }

@@ -91,6 +91,23 @@ namespace BrinoVo.Tests
             }
         }
 
+        [Fact]
+        public void PushChannelWithAStaleKeyReportsTheInvalidKey()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            using (var device = new Device(cloud.Address, "alice"))
+            {
+                Uri push = device.Api.getPushServerUri("");
+                device.Api.Logout("alice");
+                device.RestCalls.Take("onRestLogoutResult");
+
+                device.Access.connect(push);
+
+                device.Push.Take("onAccessServerConnChanged", a => !((WSConnectionStatus)a[0]).IsConnected
+                    && ((WSConnectionStatus)a[0]).ErrorCode == WSError.E_INVALIDATE_SECURITY_KEY);
+            }
+        }
+
         // (business messages, component 2, are parsed by a method that also names WPF's Application: it does not run
         // under Mono, so the console's messages here are notification lists, component 3)
         [Fact]
@@ -142,17 +159,51 @@ namespace BrinoVo.Tests
                 Assert.Equal(LogType.LOG_TYPE_APP, result[0]);
                 Assert.Equal(true, result[1]);
                 Assert.Equal(200, result[2]);
-                JArray kept;
-                using (var http = new WebClient())
-                {
-                    kept = JArray.Parse(http.DownloadString(cloud.Address + "/api/rest/v1/log/standardLog?securityKey=" + device.Login.securityKey));
-                }
-                JObject log = Assert.IsType<JObject>(Assert.Single(kept));
+                JObject log = Assert.IsType<JObject>(Assert.Single(KeptLogs(cloud, device)));
                 Assert.EndsWith("galvelio_desk.zip", (string)log["name"]);
                 Assert.True((int)log["size"] > noise.Length);   // the zip holds the (incompressible) log
                 Assert.Equal("no sound in the call", (string)log["comments"]);
                 Assert.Equal("userSubmit", (string)log["dataType"]);
                 Assert.False(Directory.Exists(Path.Combine(device.AppData, "full_log")));
+            }
+        }
+
+        private static JArray KeptLogs(CloudStandIn cloud, Device device)
+        {
+            using (var http = new WebClient())
+            {
+                return JArray.Parse(http.DownloadString(cloud.Address + "/api/rest/v1/log/standardLog?securityKey=" + device.Login.securityKey));
+            }
+        }
+
+        [Fact]
+        public void ConsoleAsksForTheLogAndTheDeviceSendsItUnasked()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            using (var device = new Device(cloud.Address, "alice"))
+            {
+                Directory.CreateDirectory(Path.Combine(device.AppData, "log"));
+                File.WriteAllText(Path.Combine(device.AppData, "log", "app.log"), "call started");
+                device.LogMgr.updateLogServer(device.Api.getLogServer());
+                device.ConnectPush();
+
+                Console(cloud, device.Login.userProfile.id, 3, "{\"count\":1,\"events\":[{\"type\":\"UPLOAD_LOG\",\"timestamp\":1}]}");
+
+                JArray kept = KeptLogs(cloud, device);
+                for (DateTime end = DateTime.UtcNow.AddSeconds(20); kept.Count == 0 && DateTime.UtcNow < end; kept = KeptLogs(cloud, device))
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                JObject log = Assert.IsType<JObject>(Assert.Single(kept));
+                Assert.Equal("serverTrigger", (string)log["dataType"]);
+                Assert.Equal("Triggered by administrator", (string)log["comments"]);
+                // the user did not ask: once the upload is handled (its folder removed), no result is shown
+                for (DateTime end = DateTime.UtcNow.AddSeconds(20); Directory.Exists(Path.Combine(device.AppData, "full_log")) && DateTime.UtcNow < end; )
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                System.Threading.Thread.Sleep(300);
+                Assert.Equal(0, device.Logs.Count("onLogUploadResult"));
             }
         }
 

@@ -71,7 +71,7 @@ namespace FenmeVex.View
         public void Init()
         {
             this.DataContext = MainViewModel.GetInstance();
-            NemoService nemoService = NemoServiceFactory.getNemoService();
+            INemoService nemoService = NemoServiceFactory.getNemoService();
             nemoService?.restGetCallHistory();
         }
 

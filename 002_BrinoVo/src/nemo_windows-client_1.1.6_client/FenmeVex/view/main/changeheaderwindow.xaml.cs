@@ -110,7 +110,7 @@ namespace FenmeVex.View.PopupWindows
                     encoder.Save(stream);
                     byte[] photo = stream.ToArray();
 
-                    IRestAPIService service = NemoServiceFactory.getNemoService();
+                    INemoService service = NemoServiceFactory.getNemoService();
                     service?.restUploadProfilePicture(photo);
                 }
 

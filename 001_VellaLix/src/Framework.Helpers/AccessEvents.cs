@@ -271,7 +271,7 @@ namespace VellaLix.Service
     {
         private readonly IAccessMgrCallbacks observer;
 
-        public AccessEventConverter(IGalvelioServiceObserver observer)
+        public AccessEventConverter(INemoServiceObserver observer)
         {
             this.observer = observer;
         }

@@ -21,8 +21,8 @@ namespace VellaLix.Service
 
     public class LogUploadEventConverter : LogUploadEvents, ILogUploaderCallbacks
     {
-        private readonly IGalvelioServiceObserver observer;
-        public LogUploadEventConverter(IGalvelioServiceObserver observer)
+        private readonly INemoServiceObserver observer;
+        public LogUploadEventConverter(INemoServiceObserver observer)
         {
             this.observer = observer;
         }

@@ -62,8 +62,8 @@ namespace VellaLix.Service
 
     public class NativeMediaEventConverter : NativeMediaEvents, INativeMediaCallbacks
     {
-        private readonly IGalvelioServiceObserver observer;
-        public NativeMediaEventConverter(IGalvelioServiceObserver observer)
+        private readonly INemoServiceObserver observer;
+        public NativeMediaEventConverter(INemoServiceObserver observer)
         {
             this.observer = observer;
         }

@@ -6,8 +6,8 @@ namespace VellaLix.Service
 {
     public class WinXYSDKEventConverter : WinXYSDKEvents, IWinXYSDKCallbacks
     {
-        protected IGalvelioServiceObserver observer;
-        public WinXYSDKEventConverter(IGalvelioServiceObserver galvelioServiceObserver)
+        protected INemoServiceObserver observer;
+        public WinXYSDKEventConverter(INemoServiceObserver galvelioServiceObserver)
         {
             this.observer = galvelioServiceObserver;
         }

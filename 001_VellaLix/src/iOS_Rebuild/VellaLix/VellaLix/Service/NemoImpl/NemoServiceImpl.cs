@@ -11,7 +11,7 @@ using log4net;
 using Newtonsoft.Json;
 using VellaLix.Utils.Common;
 using VellaLix.Module.Log;
-using VellaLix.Utils.Event;
+using VellaLix.Utils;
 using WebSocket4Net;
 using System.Runtime.InteropServices;
 using VellaLix.Module;

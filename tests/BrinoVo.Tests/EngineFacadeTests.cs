@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reactive.Linq;
+using VellaLix.Module.RestAPI;
+using VellaLix.Service;
+using VellaLix.Service.Types;
+using WinXYSDK;
+using Xunit;
+
+namespace BrinoVo.Tests
+{
+    // The engine as the program uses it: NemoServiceFactory.createNemoService with an observer, then only the
+    // INemoService facade, against stubs/CloudServer and the WinXYSDK stand-in.
+    public class EngineFacadeTests
+    {
+        // The engine's shutdown ends the process-wide HTTP and websocket threads (HttpConnector, WebSocketBase
+        // statics), as at the program's exit: the engine runs in an AppDomain of its own so other tests keep theirs.
+        private static void InOwnDomain(Action<string> run, string address)
+        {
+            AppDomain domain = AppDomain.CreateDomain("engine", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                var runner = (DomainRunner)domain.CreateInstanceAndUnwrap(typeof(DomainRunner).Assembly.FullName, typeof(DomainRunner).FullName);
+                runner.Run(run, address);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        [Fact]
+        public void SignInCallEndAndShutdownThroughTheFacade()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            {
+                InOwnDomain(SignInCallEndAndShutdown, cloud.Address);
+            }
+        }
+
+        private static void SignInCallEndAndShutdown(string address)
+        {
+            MonoDisplay.Ensure();
+            var observer = new CallRecorder<INemoServiceObserver>();
+            string dataPath = Path.Combine(Path.GetTempPath(), "brinovo-engine-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dataPath);
+            INemoService engine = NemoServiceFactory.createNemoService(observer.Proxy, dataPath, false, WinDeviceType.APPSDK);
+            Assert.Same(engine, NemoServiceFactory.getNemoService());
+
+            var uri = new Uri(address);
+            engine.setServerAddress(new DBAddressInfo { mServerAddress = address, mHttpPort = uri.Port, mHttpsPort = uri.Port });
+            engine.restLogin("alice", "secret");
+            object[] login = observer.Take("onRestLoginResult");
+            Assert.Equal(RestAPIResults.NoError, login[1]);
+            Assert.Equal("Alice", ((LoginResponse)login[0]).userProfile.displayName);
+
+            // the program's dial: the number's call URL from the cloud, then the call
+            var urlInfo = engine.MeetingAPI().GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
+            var states = new List<CallStateChangedInfoManaged>();
+            engine.WinXYSDKEvents().OnCallStateUpdated += states.Add;
+            int callIndex = engine.startCall(new MakeCallInfo { callee_uri = urlInfo.Data.callUrl });
+
+            var connected = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ESTABLISHED)[0];
+            Assert.Equal(callIndex, connected.callIndex);
+            Assert.Equal("9001@CONFNO", connected.remoteURI);
+            Assert.Equal(callIndex, engine.getActiveCallIndex());
+
+            engine.hangup(callIndex, "CANCEL");
+            var ended = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ENDED)[0];
+            Assert.Equal("CANCEL", ended.reason);
+            Assert.Equal(new[] { CallStateManaged.eCalling, CallStateManaged.CS_ESTABLISHED, CallStateManaged.CS_ENDED }, states.ConvertAll(s => s.state).ToArray());
+
+            engine.shutdown();
+            Assert.Null(NemoServiceFactory.getNemoService());
+        }
+    }
+
+    // runs a test body in the AppDomain it was created in; xunit's assertion exceptions do not cross domains
+    internal sealed class DomainRunner : MarshalByRefObject
+    {
+        public void Run(Action<string> run, string arg)
+        {
+            try
+            {
+                run(arg);
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.ToString());
+            }
+        }
+    }
+}

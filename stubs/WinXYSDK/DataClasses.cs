@@ -212,6 +212,13 @@ namespace WinXYSDK
         public object[] reminderUserList;
     }
 
+    // the in-call message of sendInformation/onInformation (json): type "requestSpeak"/"cancelSpeak", name in base64,
+    // startTime in ms
+    public class Information
+    {
+        public string name; public string type; public string startTime; public string uri;
+    }
+
     public class IncomingCallInfoManaged
     {
         public int callIndex; public CallInfoManaged callInfo;

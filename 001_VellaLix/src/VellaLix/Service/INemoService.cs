@@ -125,7 +125,7 @@ namespace VellaLix.Service
         void restHandsup(String conferenceNo);
         void restHandsdown(String conferenceNo);
         void restEndSpeaking(string conferenceNo);
-        void restVerficationCode(String cellphone, bool isRegister);
+        void restVerficationCode(String cellphone, bool isRegister = true);
         void restVerifyVerficationCode(String cellphone, string vertificationCode);
         void restRegisterAccountCode(String cellphone, String displayName, String password, String email, String vertificationCode);
         void restBindEmail(string email);

@@ -18,6 +18,7 @@ namespace BrinoVo.Tests
         // statics), as at the program's exit: the engine runs in an AppDomain of its own so other tests keep theirs.
         private static void InOwnDomain(Action<string> run, string address)
         {
+            MonoDisplay.Ensure();
             AppDomain domain = AppDomain.CreateDomain("engine", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
             try
             {
@@ -39,10 +40,9 @@ namespace BrinoVo.Tests
             }
         }
 
-        private static void SignInCallEndAndShutdown(string address)
+        // the engine as the program starts it, signed in through the facade
+        private static INemoService SignedIn(string address, CallRecorder<INemoServiceObserver> observer)
         {
-            MonoDisplay.Ensure();
-            var observer = new CallRecorder<INemoServiceObserver>();
             string dataPath = Path.Combine(Path.GetTempPath(), "brinovo-engine-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dataPath);
             INemoService engine = NemoServiceFactory.createNemoService(observer.Proxy, dataPath, false, WinDeviceType.APPSDK);
@@ -54,6 +54,13 @@ namespace BrinoVo.Tests
             object[] login = observer.Take("onRestLoginResult");
             Assert.Equal(RestAPIResults.NoError, login[1]);
             Assert.Equal("Alice", ((LoginResponse)login[0]).userProfile.displayName);
+            return engine;
+        }
+
+        private static void SignInCallEndAndShutdown(string address)
+        {
+            var observer = new CallRecorder<INemoServiceObserver>();
+            INemoService engine = SignedIn(address, observer);
 
             // the program's dial: the number's call URL from the cloud, then the call
             var urlInfo = engine.MeetingAPI().GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
@@ -73,6 +80,31 @@ namespace BrinoVo.Tests
 
             engine.shutdown();
             Assert.Null(NemoServiceFactory.getNemoService());
+        }
+
+        [Fact]
+        public void ACallEndedWithSig497ReconnectsThePushChannel()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            {
+                InOwnDomain(CallEndedWithSig497, cloud.Address);
+            }
+        }
+
+        private static void CallEndedWithSig497(string address)
+        {
+            var observer = new CallRecorder<INemoServiceObserver>();
+            INemoService engine = SignedIn(address, observer);
+            observer.Take("onRestServerConfigChanged");
+            engine.accessServerConnect(null);
+            Assert.True(((WSConnectionStatus)observer.Take("onAccessServerConnChanged", a => ((WSConnectionStatus)a[0]).IsConnected)[0]).IsConnected);
+
+            int callIndex = engine.startCall(new MakeCallInfo { callee_uri = "9001@CONFNO" });
+            engine.hangup(callIndex, "SIG:497");
+
+            observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ENDED);
+            observer.Take("onAccessServerConnChanged", a => ((WSConnectionStatus)a[0]).IsConnected);
+            engine.shutdown();
         }
     }
 

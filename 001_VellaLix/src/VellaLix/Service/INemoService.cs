@@ -89,6 +89,7 @@ namespace VellaLix.Service
         void requestStopRecording(Int32 callIndex, string remoteUri);
         void dualStreamStart(Int32 callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type, bool bEnableAnnotation);
         void dualStreamStop(Int32 callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type);
+        void dialDtmf(Int32 callIndex, String peerUri, string content);
         void startScreenCapture();
         void stopScreenCapture();
         void pauseScreenCapture();

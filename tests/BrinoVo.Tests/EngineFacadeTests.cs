@@ -73,6 +73,10 @@ namespace BrinoVo.Tests
             Assert.Equal("9001@CONFNO", connected.remoteURI);
             Assert.Equal(callIndex, engine.getActiveCallIndex());
 
+            // in the call: the mic mute comes back as the call's conference management state
+            engine.SetMicMute(callIndex, true);
+            Assert.Equal("mute", ((ConfMgmtInfoManaged)observer.Take("onConfMgmtStateChanged")[0]).operation);
+
             engine.hangup(callIndex, "CANCEL");
             var ended = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ENDED)[0];
             Assert.Equal("CANCEL", ended.reason);

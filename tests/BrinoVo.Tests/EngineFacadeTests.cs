@@ -16,19 +16,13 @@ namespace BrinoVo.Tests
     {
         // The engine's shutdown ends the process-wide HTTP and websocket threads (HttpConnector, WebSocketBase
         // statics), as at the program's exit: the engine runs in an AppDomain of its own so other tests keep theirs.
+        // The domain is not unloaded (Mono's unload aborts the engine's leftover threads, which can crash the host).
         private static void InOwnDomain(Action<string> run, string address)
         {
             MonoDisplay.Ensure();
             AppDomain domain = AppDomain.CreateDomain("engine", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
-            try
-            {
-                var runner = (DomainRunner)domain.CreateInstanceAndUnwrap(typeof(DomainRunner).Assembly.FullName, typeof(DomainRunner).FullName);
-                runner.Run(run, address);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            var runner = (DomainRunner)domain.CreateInstanceAndUnwrap(typeof(DomainRunner).Assembly.FullName, typeof(DomainRunner).FullName);
+            runner.Run(run, address);
         }
 
         [Fact]

@@ -78,6 +78,7 @@ namespace VellaLix.Service
         void addOtherCallee(AddOtherCalleeInfo info);
         void cancelAddCallee(CancelAddCallee info);
         void hangup(Int32 callIndex, string reason);
+        void dialDtmf(Int32 callIndex, String peerUri, string content);
         void endMeeting(string meetingId, string callUri, string conferenceNo);
         void restGetMultiConfig(string userId, Int64 updateTimeMillis, string configType = "all");
         void restEnhancePasswordConfig(string account);
@@ -125,7 +126,7 @@ namespace VellaLix.Service
         void restHandsup(String conferenceNo);
         void restHandsdown(String conferenceNo);
         void restEndSpeaking(string conferenceNo);
-        void restVerficationCode(String cellphone, bool isRegister);
+        void restVerficationCode(String cellphone, bool isRegister = true);
         void restVerifyVerficationCode(String cellphone, string vertificationCode);
         void restRegisterAccountCode(String cellphone, String displayName, String password, String email, String vertificationCode);
         void restBindEmail(string email);

@@ -73,6 +73,11 @@ namespace VellaLix.Module.RestAPI
         E_400_3069_enterprise_forbid_change_name,       // 不允许修改用户显示名
         E_500_1000010_REGIST_NOT_SUPPORT,               // 注册功能暂时未开启
         ServerError,                                    //开放的API请求的鉴权参数异常（如Token无效、商户ID无效）以及会导致服务器无法响应的各种异常错误
+        // 登录/注册页面用到、上面没有对应项的结果 (results the login/register pages test that have no counterpart above)
+        AccountNotBindPhone, NewPasswordSameWithOld, RegisterRestrictedAccountName,
+        E_EXPECTATION_FAILED, E_NEDNIU_CLOUD_TOUR_GUIDANCE, E_NEDNIU_CLOUD_TOUR_TUTORIAL, E_NEDNIU_CLOUD_CS03_1, E_NEDNIU_USER_ONLEAVE,
+        E_SM_VERIFY_CODE_LOGIN_ERROR_USER_CONFLICT, E_LOGIN_REPLACE_TOKEN_FAILED, E_LOGIN_ERROR_IGNORED, E_HTTP_CANCELLED, E_LOGIN_CANCEL,
+        E_SM_VERIFY_CODE_USERNAME_ADMIN,
         // 其他文件对成功值的写法 (other names of NoError used by callers)
         Success = NoError, RequestOK = NoError, RESTAPI_OK = NoError, REST_API_OK = NoError, E_OK = NoError, RestAPISuccess = NoError,
         _NO_ERROR = NoError, SUCCESS = NoError, RestAPIResults_Returned_OK = NoError, RestAPIResult_Success = NoError, RAE_OK = NoError, KSuc = NoError,
@@ -109,7 +114,9 @@ namespace VellaLix.Module.RestAPI
         Create = 0,
         Update = 1,
         Cancel = 2,
-        Reminder = 3
+        Reminder = 3,
+        // AppUIState 的写法 (the names AppUIState uses)
+        ScheduledEventAdd = Create, ScheduledEventEdit = Update, ScheduledEventDelete = Cancel, ScheduledEventReminder = Reminder
     }
 
     public enum ScheduledMeetingMsgType

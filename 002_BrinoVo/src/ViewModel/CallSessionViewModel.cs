@@ -16,6 +16,7 @@ using FenmeVex.View.Utils;
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
 using VellaLix.Service;
+using VellaLix.Service.Types;
 using FenmeVex.ViewModel.Data;
 using UICommons;
 using UICommons.Base;

@@ -9,7 +9,6 @@ using FenmeVex.ViewModel.Data;
 using VellaLix.Module.DataCenter;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
-using VellaLix.Module.WebConf.Annotate;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -207,7 +206,7 @@ namespace FenmeVex
             notify.IsTopmost = false;
             if (parentWin != null)
             {
-                if (BaseCallViewModel<ICallSessionView>.WindowShowMode != WindowShowMode.NormalWindow)
+                if (BaseCallViewModel<ICallSessionView>.WindowShowMode != WindowMode.NormalWindow)
                 {
                     log.Warn($"popupNotify: WindowShowMode is Not normalWindow");
                     return;

@@ -2,7 +2,6 @@ using FenmeVex.Service;
 using VellaLix.Module.RestAPI;
 using System.Reactive;
 using System.Reactive.Linq;
-using FenmeVex.View.CReminder;
 
 namespace FenmeVex.View
 {

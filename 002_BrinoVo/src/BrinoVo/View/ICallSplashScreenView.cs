@@ -1,4 +1,3 @@
-using FenmeVex.View.DialPanel;
 using FenmeVex.ViewModel;
 using VellaLix.Module.RestAPI;
 using System;

@@ -107,7 +107,8 @@ namespace FenmeVex.ViewModel
         MeetingMgr,
         AudioOnly,
         Audio = AudioOnly,
-        VideoCall = AudioVideo
+        VideoCall = AudioVideo,
+        DIAL_NONE = -1     // 不在呼叫中 (no call type)
     }
 
     public enum WindowMode

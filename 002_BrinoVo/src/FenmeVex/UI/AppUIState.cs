@@ -16,7 +16,6 @@ using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.Type;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using FenmeVex.Common;

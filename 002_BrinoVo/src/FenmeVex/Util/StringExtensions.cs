@@ -10,5 +10,24 @@ namespace FenmeVex.Util
             int result;
             return int.TryParse(value, out result) ? result : defaultValue;
         }
+
+        /// <summary>
+        /// 是否为非负整数 (只含数字 0-9，如 6 位会议密码)
+        /// </summary>
+        public static bool IsUIntegerNumber(this string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return false;
+            }
+            foreach (char c in value)
+            {
+                if (c < '0' || c > '9')
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }

@@ -1,6 +1,4 @@
 using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.View.PopupWindows.Notify;
-using FenmeVex.IViewModel;
 using UICommons.Base;
 using VellaLix.Module.RestAPI;
 using WinXYSDK;

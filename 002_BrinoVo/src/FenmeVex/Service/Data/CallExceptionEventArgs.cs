@@ -1,5 +1,6 @@
 using System;
 using WinXYSDK;
+using VellaLix.Service.Types;
 
 namespace FenmeVex.Service.Data
 {

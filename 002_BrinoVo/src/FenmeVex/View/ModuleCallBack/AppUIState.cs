@@ -5,7 +5,6 @@ using FenmeVex.Service.Data;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.Common;
-using FenmeVex.View.UIController;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
@@ -33,7 +32,6 @@ using Drawing=System.Drawing;
 using UICommons.Base;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Views;
-using FenmeVex.Service.Model;
 using System.Threading.Tasks;
 using AppIdManaged = WinXYSDK.AppIdManaged;
 

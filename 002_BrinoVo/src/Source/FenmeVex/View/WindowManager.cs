@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using FenmeVex.View.Utils;
 using VellaLix.Module.Log;
 using VellaLix.Utils;
-using VellaLix.Utils.AsyncHelper;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
@@ -15,13 +14,9 @@ using FenmeVex.Service;
 using FenmeVex.Locator;
 using Newtonsoft.Json;
 using VellaLix.Service.Types;
-using FenmeVex.Utils;
-using FenmeVex.Service.Configs;
-using FenmeVex.Service.Configs.ConfigUtil;
 using VellaLix.Module.DataCenter;
 using VellaLix.Service;
 using VellaLix.Module.WebSocket;
-using VellaLix.Module.Cmn;
 using WinXYSDK;
 
 namespace FenmeVex

@@ -974,22 +974,22 @@ namespace FenmeVex.ViewModel
                         if (!info.enablePwd)
                         {
                             string displayNum = FenmeVex.Util.CallUrlInfoUtil.GetDisplayNumber(info);
-                            CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo,confPassword: "",displayNumber:displayNum);
+                            CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo,password: "",trueNumber:displayNum);
                         }
                         else
                         {
                             CloudMeetingRoom cr = CallService.GetService().CloudMeetingRooms?.Where(r => r.meetingNumber.Equals(number) && r.permanent == true).FirstOrDefault();
                             if (mMyCloudMeetingNumber.Equals(number))
                             {
-                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, confPassword: AccountService.GetService().MyCloudMeetingRoom?.password,displayNumber: info.number);
+                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, password: AccountService.GetService().MyCloudMeetingRoom?.password,trueNumber: info.number);
                             }
                             else if (cr != null)
                             {
-                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, confPassword: cr.password, displayNumber: info.number);
+                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, password: cr.password, trueNumber: info.number);
                             }
                             else if (!String.IsNullOrEmpty(CallService.GetService().ScheduledPassword))
                             {
-                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, confPassword: CallService.GetService().ScheduledPassword, displayNumber: info.number);
+                                CallService.GetService().MakeCall(info.callUrl, mode, "", strliveinfo, password: CallService.GetService().ScheduledPassword, trueNumber: info.number);
                             }
                             else
                             {

@@ -4,10 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using WinXYSDK;
 using VellaLix.Service;
-using VellaLix.Service.Event;
 using VellaLix.Service.Types;
-using VellaLix.Service.Protocol;
-using VellaLix.Module.Protocol;
 using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.DataCenter;
@@ -23,32 +20,17 @@ using FenmeVex.ViewModel;
 using System.Diagnostics;
 using UICommons.Comm;
 using UICommons.Model;
-using FenmeVex.View.MessageBox;
-using FenmeVex.View.Comm;
 using FenmeVex.View.Utils;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.View.Meeting;
-using App;
 using System.Windows.Interop;
 using System.Security.Principal;
 using Microsoft.Win32;
 using FenmeVex.Service;
-using FenmeVex.Service.Types;
 using FenmeVex.Util;
 using System.Net.NetworkInformation;
-using FenmeVex.Util.Net;
-using VellaLix.Module.WebSocket.Protocol.MessageLogic;
 using FenmeVex.Service.Data;
-using FenmeVex.Service.Data.Info;
-using FenmeVex.Service.Types.SDK;
-using FenmeVex.ViewModel.Login;
-using VellaLix.Service.SysInfoMgr;
-using VellaLix.Utils.Common.Log;
-using VellaLix.Service.Logger;
 using FenmeVex.View.PopupWindows;
-using VellaLix.Module.RestAPI.Response;
 using System.Windows.Threading;
-using FenmeVex.View.Meeting.AiMeeting;
 using System.Windows.Shell;
 
 namespace FenmeVex
@@ -318,7 +300,7 @@ namespace FenmeVex
         public void GetRestZoneDomain(string username, bool bisInit = false)
         {
             Dictionary<string, Object> qParams = new Dictionary<string, Object>();
-            qParams.Add("Type", VellaLix.Service.Types.WinDeviceType.Windws);
+            qParams.Add("Type", VellaLix.Service.Types.WinDeviceType.PC_CLIENT);
             qParams.Add("Account", username);
             isInit = bisInit;
             AccountService.GetService().GetZoneDomain(null, qParams);

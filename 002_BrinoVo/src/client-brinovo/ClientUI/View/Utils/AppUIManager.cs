@@ -1,6 +1,6 @@
 using FenmeVex.Service;
 using FenmeVex.ViewModel.Data;
-using VellaLix.Service.Configuration;
+using FenmeVex.Util;
 using VellaLix.Service.Types;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;

@@ -16,7 +16,6 @@ using FenmeVex.View.Utils;
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
 using VellaLix.Service;
-using VellaLix.Service.Types;
 using FenmeVex.ViewModel.Data;
 using UICommons;
 using UICommons.Base;

@@ -1,6 +1,5 @@
 using System;
 using WinXYSDK;
-using VellaLix.Service.Types;
 
 namespace FenmeVex.Service.Data
 {

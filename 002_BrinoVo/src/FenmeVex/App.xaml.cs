@@ -3,6 +3,7 @@ using FenmeVex.Service;
 using FenmeVex.View;
 using FenmeVex.View.PopupWindows.Dialog;
 using FenmeVex.View.Utils;
+using FenmeVex.ViewModel.Data;
 using log4net;
 using System;
 using System.Linq;
@@ -38,10 +39,45 @@ namespace FenmeVex
             AppUtils.s_IsPub = AppService.GetService().IsPubLink();
             AppUIState.getIntance().IsOutlookAddin = AppService.GetService().IsOutlookLink();
 
-            // 区域域名查询完成后打开登录窗口
-            AppUIState.getIntance().GetRestZoneDomain(string.Empty, true);
+            // init 读出登录历史后 (onDBGetLoginUserListResult) 查询区域域名, 之后打开登录窗口;
+            // 版本检查的结果 (onRestUpgradeEvent) 决定升级提示与自动登录
             NetworkService.GetService().RestCheckWssTime();
             UpgradeService.GetService().RestGetLatestVersion("desktop_pc");
+
+            DispatchStartLink();
+        }
+
+        /// <summary>
+        /// 按启动链接的种类交给相应的处理: 入会、token 登录、第三方认证、批注呼叫
+        /// </summary>
+        private void DispatchStartLink()
+        {
+            AppService service = AppService.GetService();
+            string url = service.LinkUrl;
+            if (string.IsNullOrEmpty(url))
+            {
+                return;
+            }
+            log.Info("start link: " + service.Link.Host);
+            if (service.IsTokenLogin())
+            {
+                string baseUrl;
+                AccountService.GetService().NameValueCollection = AppUtils.ParseUrl(url, out baseUrl);
+                AppUIState.getIntance().LinkTokenLoginStart(url);
+            }
+            else if (service.IsJoinMeetingLink() || service.IsWxWorkLink())
+            {
+                // 启动时尚未登录: 以匿名方式入会
+                AppUIState.getIntance().SchemeCall(url, service.IsPubLink(), !AccountService.GetService().IsLoginSuccessed);
+            }
+            else if (service.IsThirdAuthLink())
+            {
+                AppUIState.getIntance().LoginWindow?.ThirdAuthLoginCall();
+            }
+            else if (service.IsAnnoCallLink())
+            {
+                AppUIState.getIntance().AnonymousCallNotify(url);
+            }
         }
 
         protected override void OnExit(ExitEventArgs e)

@@ -649,6 +649,11 @@ namespace FenmeVex
             }
             UpgradeService.GetService().LastVersionResponse = version;
             UpgradeService.GetService().LastVersionResult = result;
+            // 启动时的版本检查: 提示升级, 之后自动登录或弹隐私声明
+            if (UpgradeService.GetService().UpgradeCheckAuto)
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => updateVersionInfo(version, result)));
+            }
         }
 
         public void onRestUserProfileChanged(UserProfile userProfile, bool isEnterprise, UserDevice userDevice,

@@ -258,7 +258,6 @@ namespace FenmeVex
                 if (version == null || string.IsNullOrEmpty(version.versionName))
                 {
                     log.Error($"updateVersionInfo version is null, error: {err.ToString()}");
-                    getIntance().NotifyIconClose(null, null);
                 }
                 else if (UpgradeService.GetService().CheckNewVersionExists(version?.versionName))
                 {
@@ -290,7 +289,6 @@ namespace FenmeVex
                 else
                 {
                     log.Error($"updateVersionInfo checkNewVersionExists failure, Rest result: {err.ToString()}");
-                    getIntance().NotifyIconClose(null, null);
                 }
             }
 

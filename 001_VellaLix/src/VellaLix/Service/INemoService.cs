@@ -78,7 +78,6 @@ namespace VellaLix.Service
         void addOtherCallee(AddOtherCalleeInfo info);
         void cancelAddCallee(CancelAddCallee info);
         void hangup(Int32 callIndex, string reason);
-        void dialDtmf(Int32 callIndex, String peerUri, string content);
         void endMeeting(string meetingId, string callUri, string conferenceNo);
         void restGetMultiConfig(string userId, Int64 updateTimeMillis, string configType = "all");
         void restEnhancePasswordConfig(string account);

@@ -16,7 +16,6 @@ using VellaLix.Module.Log;
 using VellaLix.Module.RestAPI;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
-using VellaLix.Service.Type;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using FenmeVex.Common;
@@ -650,6 +649,11 @@ namespace FenmeVex
             }
             UpgradeService.GetService().LastVersionResponse = version;
             UpgradeService.GetService().LastVersionResult = result;
+            // 启动时的版本检查: 提示升级, 之后自动登录或弹隐私声明
+            if (UpgradeService.GetService().UpgradeCheckAuto)
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => updateVersionInfo(version, result)));
+            }
         }
 
         public void onRestUserProfileChanged(UserProfile userProfile, bool isEnterprise, UserDevice userDevice,

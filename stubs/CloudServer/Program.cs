@@ -377,8 +377,8 @@ namespace CloudServer
             }
             if (path == "/api/rest/version")
             {
-                // no newer version than the one the client runs
-                return Json(new JsonObject { ["platform"] = q["platform"], ["latestVersion"] = 0, ["minSupportVersion"] = 0, ["versionName"] = "", ["type"] = q["type"] });
+                // the stand-in publishes no release: its version 0.0.0 is older than the one the client runs
+                return Json(new JsonObject { ["platform"] = q["platform"], ["latestVersion"] = 0, ["minSupportVersion"] = 0, ["versionName"] = "0.0.0", ["type"] = q["type"] });
             }
             if (path == "/api/rest/v3/en/debugLogUpload" || path == "/api/rest/v1/log/standardLog")
             {

@@ -258,6 +258,7 @@ namespace FenmeVex
                 if (version == null || string.IsNullOrEmpty(version.versionName))
                 {
                     log.Error($"updateVersionInfo version is null, error: {err.ToString()}");
+                    getIntance().NotifyIconClose(null, null);
                 }
                 else if (UpgradeService.GetService().CheckNewVersionExists(version?.versionName))
                 {

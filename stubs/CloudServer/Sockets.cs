@@ -29,6 +29,7 @@ namespace CloudServer
         public string Uid;
         public int LineSeq;
         public bool LineOpen;
+        public bool HasLines;
         public readonly Channel<(byte[] Data, WebSocketMessageType Type)> Outbox = Channel.CreateUnbounded<(byte[], WebSocketMessageType)>();
 
         public void Send(byte[] data, WebSocketMessageType type)
@@ -81,6 +82,16 @@ namespace CloudServer
                     ctx.Response.Close();
                     return;
                 }
+                // listed before the handshake ends: the client counts as connected once it has the answer, and
+                // what is sent to it from then on waits in its outbox until the socket is there
+                if (board != null)
+                {
+                    board.Peers.Add(peer);
+                }
+                else if (peer.Account != null)
+                {
+                    sPushPeers.Add(peer);
+                }
             }
             HttpListenerWebSocketContext wsContext;
             try
@@ -89,6 +100,11 @@ namespace CloudServer
             }
             catch (Exception)
             {
+                lock (sLock)
+                {
+                    board?.Peers.Remove(peer);
+                    sPushPeers.Remove(peer);
+                }
                 return;
             }
             peer.Socket = wsContext.WebSocket;
@@ -97,17 +113,6 @@ namespace CloudServer
             {
                 await peer.Socket.CloseAsync((WebSocketCloseStatus)4003, "invalid security key", CancellationToken.None);
                 return;
-            }
-            lock (sLock)
-            {
-                if (board != null)
-                {
-                    board.Peers.Add(peer);
-                }
-                else
-                {
-                    sPushPeers.Add(peer);
-                }
             }
             Task sender = SendLoop(peer);
             try
@@ -258,13 +263,14 @@ namespace CloudServer
                         }
                         from.Send(new JsonObject { ["type"] = 7, ["p"] = pages, ["c"] = 0 });
                         break;
-                    case 3: // GET_EXISTING_LINES: the lines drawn so far
+                    case 3: // GET_EXISTING_LINES: the lines drawn so far; from then on it hears each line as it is drawn
+                        from.HasLines = true;
                         foreach (JsonObject line in board.Lines)
                         {
                             from.Send(line);
                         }
                         break;
-                    case 1: // DRAW_LINE: stamped with the drawer and its line number, to everyone (the drawer too)
+                    case 1: // DRAW_LINE: stamped with the drawer and its line number, to everyone (the drawer too) who has the lines so far
                         if (!from.LineOpen)
                         {
                             from.LineSeq++;
@@ -282,7 +288,7 @@ namespace CloudServer
                             relayed["cid"] = msg["cid"].DeepClone();
                         }
                         board.Lines.Add(relayed);
-                        foreach (Peer peer in board.Peers)
+                        foreach (Peer peer in board.Peers.Where(p => p.HasLines))
                         {
                             peer.Send(relayed);
                         }

@@ -197,7 +197,9 @@ namespace BrinoVo.Tests
                 if (!mProcess.HasExited)
                 {
                     mProcess.Kill();
-                    mProcess.WaitForExit(5000);
+                    // without a timeout it also waits for the end of its output: Mono's Dispose cancelling a read
+                    // still pending on the pipe fails now and then with "Invalid handle"
+                    mProcess.WaitForExit();
                 }
             }
             catch (InvalidOperationException)

@@ -4,9 +4,9 @@
 //    persistent notification list) and gets what the administrator's console sends (/console/push/{userId});
 //    what the device sends (register, ACK) is logged. An unknown security key is closed with 4003.
 //  - boards  /whiteboard?board=ID&uid=..  and  /annotation?board=ID&uid=..: text frames of the whiteboard
-//    protocol ({"type":N,...}); the page the opener starts, each line drawn (stamped with the drawer's uid and
-//    line number) and the clearing go to every client of the board; a client joining late asks for the page
-//    and the lines so far; a "line received" notice goes to the others.
+//    protocol ({"type":N,...}); the page the opener starts and the clearing go to every client of the board;
+//    a client joining late asks for the page and the lines so far, and from then on hears each line drawn
+//    (stamped with the drawer's uid and line number); a "line received" notice goes to the others.
 using System;
 using System.Collections.Generic;
 using System.IO;

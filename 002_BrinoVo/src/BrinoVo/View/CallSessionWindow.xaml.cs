@@ -149,7 +149,7 @@ namespace FenmeVex.View
             {
                 return;
             }
-            CallToolBarBorder.Visibility = Visibility.Hidden;
+            viewModel.CallToolBarModel.CallToolBarVisibility = Visibility.Hidden;
             mConferenceReminder?.HideReminderBar();
         }
 

@@ -59,6 +59,11 @@ namespace FenmeVex.View.CallWindows
         {
             InitializeComponent();
             this.DataContext = viewModel;
+            // 标题栏按钮作用于本窗口，而不是通话的 view model
+            WindowToolBar.DataContext = null;
+            WindowToolBar.MaxBtn.Visibility = Visibility.Collapsed;
+            WindowToolBar.MinBtn.Click += (s, e) => WindowState = WindowState.Minimized;
+            WindowToolBar.CloseBtn.Click += BtnMainClose_Click;
             var dbAnnotateInfoStr = NemoServiceFactory.getNemoService()?.getDbAnnotateInfo();
             var annotateInfo = JsonUtil.toObject(dbAnnotateInfoStr, typeof(DbAnnotateInfo)) as DbAnnotateInfo;
             Log.Info("ShareContentWindow:annotateInfo" + dbAnnotateInfoStr);

@@ -18,10 +18,20 @@ namespace FenmeVex.View
         /// </summary>
         public event Action<string, string, string, int> ShowMsgInfo;
 
+        private bool mIsAlive;
+
         /// <summary>
-        /// 窗口是否处于被用户打开查看的状态(此时不再弹出消息提示)
+        /// 窗口是否处于被用户打开查看的状态(此时不再弹出消息提示)：设为 true 显示窗口，false 隐藏(页面留在后台接收消息)
         /// </summary>
-        public bool IsAlive { get; set; }
+        public bool IsAlive
+        {
+            get { return mIsAlive; }
+            set
+            {
+                mIsAlive = value;
+                Visibility = value ? Visibility.Visible : Visibility.Hidden;
+            }
+        }
 
         /// <summary>
         /// 第一次显示前的可见性变化不算用户操作

@@ -7,7 +7,7 @@ using UICommons.Base;
 namespace FenmeVex.View
 {
     /// <summary>
-    /// 会议开启同传(翻译通道)时的提示，“选择”打开语言选择(view model 的 HandleTranslate)
+    /// 被设为同传译员时的提示，“确定”打开译员的通道窗口(view model 的 TranslatorConfirmCmd → TranlatorChannelPopWin)
     /// </summary>
     public class TranslatorNotifyWindow : OWindow
     {
@@ -22,7 +22,7 @@ namespace FenmeVex.View
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(12) };
             panel.Children.Add(new TextBlock { Text = Application.Current?.TryFindResource("TranslatorNotify") as string, VerticalAlignment = VerticalAlignment.Center });
             Button select = new Button { Content = Application.Current?.TryFindResource("confirm") ?? "OK", Margin = new Thickness(8, 0, 0, 0) };
-            select.SetBinding(Button.CommandProperty, new Binding("HandleTranslate"));
+            select.SetBinding(Button.CommandProperty, new Binding("TranslatorConfirmCmd"));
             select.Click += (s, e) => Close();
             Button close = new Button { Content = "\u2715", Margin = new Thickness(8, 0, 0, 0) };
             close.Click += (s, e) => Close();

@@ -108,7 +108,6 @@ namespace FenmeVex.ViewModel
         AudioOnly,
         Audio = AudioOnly,
         VideoCall = AudioVideo,
-        DIAL_NONE = -1     // 不在呼叫中 (no call type)
     }
 
     public enum WindowMode

@@ -291,7 +291,7 @@ namespace FenmeVex.View.Utils
             ///先简单处理个人联系会布局问题
             if (mConfInfo == null)
                 return true;
-            else if (CallService.GetService().DialType == UIDialType.DIAL_NONE && !LayoutService.GetService().IsContentExist(mConfInfo))
+            else if (CallService.GetService().DialType == UIDialType.ContentOnly && !LayoutService.GetService().IsContentExist(mConfInfo))
                 return true;
             if (action != null)
             {
@@ -513,7 +513,7 @@ namespace FenmeVex.View.Utils
                                     VideoResolution.P1080, VideoQuality.High));
                             layoutStreamCnt--;
                         }
-                        if (CallService.GetService().DialType != UIDialType.DIAL_NONE)
+                        if (CallService.GetService().DialType != UIDialType.ContentOnly)
                         {
                             AddLayoutElementByCnt(layoutStreamCnt, VideoResolution.P180, VideoQuality.Normal, ref newList);
                         }

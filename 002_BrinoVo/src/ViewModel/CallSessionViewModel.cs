@@ -126,7 +126,7 @@ namespace FenmeVex.ViewModel {
         src = NemoServiceFactory.getNemoService()?.getVideoElement4Camera(VideoCaptureOrdinalManaged.kCaptureOrdinal_Selfview);
         MiniWindowActiveSpeakername = AccountService.GetService().DisplayName;
       }
-      if (BaseCallViewModel<ICallSessionView>.WindowShowMode != WindowMode.NormalWindow && !IsOnholdState) {
+      if (BaseCallViewModel<ICallSessionView>.WindowShowMode != WindowMode.Default && !IsOnholdState) {
         log.Debug("begin Invoke UpdateSmallVideoElement");
         updateSmallVideo?.Invoke(src, IsOnholdState);
         (src as VideoHWND)?.PrintInfo();

@@ -647,7 +647,7 @@ namespace FenmeVex.ViewModel
                 ClearSpecficWinBadge(GlobalDefs.LocalStr);
             }
 
-            if (AiService.GetService().GetFaceDetectBroadcastBadge() && AiService.GetService().AiMode != AiLayoutMode.NONE && AiService.GetService().AiMode != AiLayoutMode.LECTURE)
+            if (AiService.GetService().GetFaceDetectBroadcastBadge() && AiService.GetService().AiMode != AiLayoutMode.DISABLE && AiService.GetService().AiMode != AiLayoutMode.LECTURE)
             {
                 if ((mCurrentStreamInfo == null || mCurrentStreamInfo.layoutInfos.Length == 0) ||
                     (LayoutService.GetService().IsLayoutInGalleryMode && mCurrentStreamInfo.layoutInfos.Length <= 3) ||

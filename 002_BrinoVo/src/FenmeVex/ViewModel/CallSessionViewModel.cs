@@ -204,7 +204,7 @@ namespace FenmeVex.ViewModel
             AiService.GetService().SetFaceDetectRemoteFaceInfo(displayFaceFlag);
             if (displayFaceFlag)
             {
-                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.BADGE : FaceInfoDisplayMode.SCAN;
+                FaceInfoDisplayMode newMode = aiFaceConfig.ModeBadgeChecked.GetValueOrDefault() ? FaceInfoDisplayMode.Badge : FaceInfoDisplayMode.Text;
                 if (newMode != AiService.GetService().GetFaceDetectDisplayMode())
                 {
                     NemoServiceFactory.getNemoService().UpdateBadgeInfo(null);

@@ -1211,7 +1211,7 @@ namespace FenmeVex.ViewModel.Data
             IsScheduledMeetingControl = true;
             ScheduledMeetingId = string.Empty;
             var eventArgs = new InviteCallNotifyEventArgs();
-            eventArgs.Result = RestAPIResults.NoError;
+            eventArgs.Result = RestAPIResults.RAE_OK;
             eventArgs.UrlInfo = info;
             InviteCallNotifyEvent?.Invoke(eventArgs);
         }
@@ -1506,7 +1506,7 @@ namespace FenmeVex.ViewModel.Data
                         .SubscribeOnTaskPool()
                         .XySubscribe(result =>
                         {
-                            if (result.Code == RestAPIResults.NoError)
+                            if (result.Code == RestAPIResults.RAE_OK)
                             {
                                 UpdateCallHistoryEvent?.Invoke(result.Data);
                             }

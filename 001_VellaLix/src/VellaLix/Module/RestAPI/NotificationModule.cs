@@ -800,11 +800,6 @@ namespace VellaLix.Module.RestAPI
                     + ", callNumber='" + callNumber + '\''
                     + ", alias='" + (alias == null ? "" : string.Join(",", alias)) + '}';
         }
-
-        public string toJson()
-        {
-            return VellaLix.Utils.Common.JsonUtil.toJson(this);
-        }
     }
 
     public class Config

@@ -1,12 +1,9 @@
-using log4net;
-
 namespace FenmeVex.Service
 {
     /// <summary>
-    /// 内容共享窗口的日志
+    /// BaseCallWindow 以 using static 引入的内容共享服务; 日志用 BaseCallWindow 自己的 log
     /// </summary>
     public static class ContentScreenService
     {
-        public static readonly ILog log = LogManager.GetLogger("ContentScreenService");
     }
 }

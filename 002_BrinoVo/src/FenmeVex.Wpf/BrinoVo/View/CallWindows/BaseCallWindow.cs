@@ -31,6 +31,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using UICommons.Base;
 using WinXYSDK;
+using static FenmeVex.Service.ContentScreenService;
 using Dialog = FenmeVex.View.PopupWindows.Dialog;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;

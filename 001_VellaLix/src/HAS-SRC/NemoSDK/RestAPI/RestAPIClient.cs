@@ -73,30 +73,68 @@ namespace VellaLix.Module.RestAPI
         E_400_3069_enterprise_forbid_change_name,       // 不允许修改用户显示名
         E_500_1000010_REGIST_NOT_SUPPORT,               // 注册功能暂时未开启
         ServerError,                                    //开放的API请求的鉴权参数异常（如Token无效、商户ID无效）以及会导致服务器无法响应的各种异常错误
-        // 登录/注册页面用到、上面没有对应项的结果 (results the login/register pages test that have no counterpart above)
-        AccountNotBindPhone, NewPasswordSameWithOld, RegisterRestrictedAccountName,
-        E_EXPECTATION_FAILED, E_NEDNIU_CLOUD_TOUR_GUIDANCE, E_NEDNIU_CLOUD_TOUR_TUTORIAL, E_NEDNIU_CLOUD_CS03_1, E_NEDNIU_USER_ONLEAVE,
-        E_SM_VERIFY_CODE_LOGIN_ERROR_USER_CONFLICT, E_LOGIN_REPLACE_TOKEN_FAILED, E_LOGIN_ERROR_IGNORED, E_HTTP_CANCELLED, E_LOGIN_CANCEL,
-        E_SM_VERIFY_CODE_USERNAME_ADMIN,
-        // 其他文件对成功值的写法 (other names of NoError used by callers)
-        Success = NoError, RequestOK = NoError, RESTAPI_OK = NoError, REST_API_OK = NoError, E_OK = NoError, RestAPISuccess = NoError,
-        _NO_ERROR = NoError, SUCCESS = NoError, RestAPIResults_Returned_OK = NoError, RestAPIResult_Success = NoError, RAE_OK = NoError, KSuc = NoError,
-        // 其他文件对错误值的写法 (other names of the error values, as the login/register/settings pages use them)
-        NetError = NoResponse, E_TIME_OUT = NoResponse, UNSPECIFIC_ERROR = ServerError,
-        E_LOGIN_ERROR_BADUSER = E_403_2001_InvalidAccountPsw, E_LOGIN_ERROR_BAD_PASSWORD = E_403_2001_InvalidAccountPsw,
-        E_LOGIN_ERROR_RESTRICTED = E_403_2016_RestrictedUser, E_LOGIN_ERROR_ENTERPRISE_NO_EXIST = E_403_2018_NotEnterpriseUser,
+        // 登录/注册页面用到、上面没有对应项的结果
+        AccountNotBindPhone,                            // 账号没有绑定手机号, 需要先绑定
+        NewPasswordSameWithOld,                         // 新密码与旧密码相同
+        RegisterRestrictedAccountName,                  // 注册用的账号名受限
+        E_SM_VERIFY_CODE_LOGIN_ERROR_USER_CONFLICT,     // 验证码登录: 用户冲突
+        E_LOGIN_REPLACE_TOKEN_FAILED,                   // 登录时更换token失败
+        E_LOGIN_ERROR_IGNORED,                          // 可以忽略的登录错误
+        E_HTTP_CANCELLED,                               // 请求已取消
+        E_LOGIN_CANCEL,                                 // 登录已取消
+        // 其他文件对成功值的写法
+        Success = NoError,
+        RequestOK = NoError,
+        RESTAPI_OK = NoError,
+        REST_API_OK = NoError,
+        E_OK = NoError,
+        RestAPISuccess = NoError,
+        _NO_ERROR = NoError,
+        SUCCESS = NoError,
+        RestAPIResults_Returned_OK = NoError,
+        RestAPIResult_Success = NoError,
+        RAE_OK = NoError,
+        KSuc = NoError,
+        // 其他文件对错误值的写法 (登录/注册/设置页面)
+        NetError = NoResponse,
+        E_TIME_OUT = NoResponse,
+        UNSPECIFIC_ERROR = ServerError,
+        E_LOGIN_ERROR_BADUSER = E_403_2001_InvalidAccountPsw,
+        E_LOGIN_ERROR_BAD_PASSWORD = E_403_2001_InvalidAccountPsw,
+        E_LOGIN_ERROR_RESTRICTED = E_403_2016_RestrictedUser,
+        E_LOGIN_ERROR_ENTERPRISE_NO_EXIST = E_403_2018_NotEnterpriseUser,
         E_LOGIN_ERROR_CLIENT_VERSION_TOO_LOW = E_410_VersionTooLow,
-        TwoStepVerifyNeedInfo = E_403_2043_TwoStepVerify, E_LOGIN_TWO_STEP_VERIFY = E_403_2043_TwoStepVerify,
-        UserPasswordExpired = E_403_2040_PasswordExpired, PasswordPolicyDetail = E_403_3080_InvalidPassword, PasswordInvalid = E_403_3080_InvalidPassword,
-        AccountLocked = E_403_4103_PswErrorOver5Times, UserRegisterInLockedDays = E_1000003_UserRegisterInLockedDays,
-        VerifyCodeNotExist = E_403_2034_VertifyCodeError, E_SM_VERIFY_CODE_LOGIN_ERROR_CODE = E_403_2034_VertifyCodeError, E_LOGIN_ERROR_VERIFY_CODE_C_FRIENDLY = E_403_2034_VertifyCodeError,
-        VerifySendMaxTimes = E_403_2035_MaxRequestTimes, ValidCodeCountOverLimit = E_403_2009_TooManyCountCode, E_SM_VERIFY_CODE_LOGIN_ERROR_MAX_ERROR_TIME_FAILED = E_403_4101_MaxRequestTimes,
-        getVerificationCodeFations24H = E_403_4102_VerifyCodeSendOver5TimesPer24H, E_SENDCODE_EXCEED_24H_LIMIT = E_403_4102_VerifyCodeSendOver5TimesPer24H,
-        NumAlreadyExists = E_403_2032_AlreadyRegistered, NumberAlreadyRegistered = E_403_2032_AlreadyRegistered, NumNotExists = E_403_2036_NotRegistered,
-        EmailNumAlreadyExists = E_40X_600001_EmailExist, RestAPIResults_specific_email_exists = E_40X_600001_EmailExist,
-        CellPhoneRegisterErrorForTaiwan = E_400_2050_STR_REGISTER_ERROR_FOR_TAIWAN, E_DISABLE_REGISTER = E_500_1000010_REGIST_NOT_SUPPORT,
+        TwoStepVerifyNeedInfo = E_403_2043_TwoStepVerify,
+        E_LOGIN_TWO_STEP_VERIFY = E_403_2043_TwoStepVerify,
+        UserPasswordExpired = E_403_2040_PasswordExpired,
+        E_EXPECTATION_FAILED = E_403_2040_PasswordExpired,       // 登录页提示 PasswdExpiredTxt
+        PasswordPolicyDetail = E_403_3080_InvalidPassword,
+        PasswordInvalid = E_403_3080_InvalidPassword,
+        AccountLocked = E_403_4103_PswErrorOver5Times,
+        E_NEDNIU_CLOUD_TOUR_GUIDANCE = E_403_4103_PswErrorOver5Times,   // 登录页提示 loginFailureBy4103
+        E_NEDNIU_CLOUD_TOUR_TUTORIAL = E_403_4104_PasswordError,        // 登录页提示 loginFailureBy4104New
+        E_NEDNIU_CLOUD_CS03_1 = E_403_2009_TooManyCountCode,            // 登录页提示 loginFailureBy2009
+        E_NEDNIU_USER_ONLEAVE = E_403_2024_LOGIN_LICENSE_MAX_COUNT_EXCEED,  // 登录页提示 loginFailureBy2024
+        UserRegisterInLockedDays = E_1000003_UserRegisterInLockedDays,
+        E_SM_VERIFY_CODE_USERNAME_ADMIN = E_1000003_UserRegisterInLockedDays,   // 登录页提示 TBUserRegisterInLockedDays
+        VerifyCodeNotExist = E_403_2034_VertifyCodeError,
+        E_SM_VERIFY_CODE_LOGIN_ERROR_CODE = E_403_2034_VertifyCodeError,
+        E_LOGIN_ERROR_VERIFY_CODE_C_FRIENDLY = E_403_2034_VertifyCodeError,
+        VerifySendMaxTimes = E_403_2035_MaxRequestTimes,
+        ValidCodeCountOverLimit = E_403_2009_TooManyCountCode,
+        E_SM_VERIFY_CODE_LOGIN_ERROR_MAX_ERROR_TIME_FAILED = E_403_4101_MaxRequestTimes,
+        getVerificationCodeFations24H = E_403_4102_VerifyCodeSendOver5TimesPer24H,
+        E_SENDCODE_EXCEED_24H_LIMIT = E_403_4102_VerifyCodeSendOver5TimesPer24H,
+        NumAlreadyExists = E_403_2032_AlreadyRegistered,
+        NumberAlreadyRegistered = E_403_2032_AlreadyRegistered,
+        NumNotExists = E_403_2036_NotRegistered,
+        EmailNumAlreadyExists = E_40X_600001_EmailExist,
+        RestAPIResults_specific_email_exists = E_40X_600001_EmailExist,
+        CellPhoneRegisterErrorForTaiwan = E_400_2050_STR_REGISTER_ERROR_FOR_TAIWAN,
+        E_DISABLE_REGISTER = E_500_1000010_REGIST_NOT_SUPPORT,
         REST_API_ERR_NOT_PERMIT = E_400_3069_enterprise_forbid_change_name,
-        E_LOGIN_ACCESS_TOKEN_EXPIRED = E_400_2025_permission_expired, E_LOGIN_REFRESH_TOKEN_EXPIRED = invalid_grant
+        E_LOGIN_ACCESS_TOKEN_EXPIRED = E_400_2025_permission_expired,
+        E_LOGIN_REFRESH_TOKEN_EXPIRED = invalid_grant
     }
 
     public enum ITEM_TYPE { Device, Group, Department}
@@ -149,40 +187,44 @@ namespace VellaLix.Module.RestAPI
         PublishVote = 16,
         PublishVoteEnd = 17,
         PublishVoteResultViewed = 18,
-        // 会中签到/投票/问卷/答题/课程评价在界面上的状态
-        Sign,
-        SignStarted,
+        // 会中签到/答题/投票/课程评价在界面上的状态, 上面没有对应项的
         SignStopped,
-        SdkSign,
-        VoteSigning,
-        VoteSignedIn,
-        Voting,
-        Voted,
-        VoteStarted,
-        VoteStopped,
-        VoteNotSubmit,
-        PublishVoteResult,
-        ViewVoteResult,
-        ViewResult,
-        ViewResulted,
-        EndQuiz,
-        PublishQuizResult,
-        IndividuationQuizReceived,
-        IndividuationQuizVoting,
-        IndividuationQuizHaveVoted,
-        CheckAllFinish,
-        QuestionnaireStarted,
-        QuestionnaireStopped,
-        QuestionnaireNotSubmit,
-        QuestionnaireSubmited,
         NotifyActionMuteMic,
         NotifyActionHandsUp,
         NotifyActionCameraOpen,
         NotifyActionEnd,
         NotifyViewResultActionEnd,
         InteractEnd,
-        COURSE_EVALUATE_BEGIN,
-        COURSE_EVALUATE_H5_CLOSED,
-        NOT_SHOW
+        CheckAllFinish,
+        NOT_SHOW,
+        // 签到: 签到中, 已签到
+        SignStarted = LaunchSign,
+        VoteSigning = LaunchSign,
+        Sign = SignSuccess,
+        SdkSign = SignSuccess,
+        VoteSignedIn = SignSuccess,
+        // 答题: 收到发起, 打开答题窗口, 结束, 发布结果, 查看结果
+        Voting = LaunchQuiz,
+        Voted = StartQuiz,
+        EndQuiz = StopQuiz,
+        PublishQuizResult = PublishQuizResultStart,
+        ViewResult = PublishQuizResultStart,
+        ViewResulted = PublishQuizViewed,
+        // 课程评价(问卷): 收到发起, 评价中(窗口打开、未提交), 已提交未结束, 结束
+        QuestionnaireStarted = LaunchEvaluate,
+        IndividuationQuizReceived = LaunchEvaluate,
+        QuestionnaireNotSubmit = Evaluating,
+        IndividuationQuizVoting = Evaluating,
+        COURSE_EVALUATE_BEGIN = Evaluating,
+        QuestionnaireSubmited = EvaluateSuccessNotEnd,
+        IndividuationQuizHaveVoted = EvaluateSuccessNotEnd,
+        COURSE_EVALUATE_H5_CLOSED = EvaluateSuccessNotEnd,
+        QuestionnaireStopped = EvaluateEnd,
+        // 投票: 收到发起, 打开投票窗口(未提交), 结束, 发布结果, 查看结果
+        VoteStarted = LaunchVote,
+        VoteNotSubmit = StartVote,
+        VoteStopped = StopVote,
+        PublishVoteResult = PublishVote,
+        ViewVoteResult = PublishVoteResultViewed
     }
 }

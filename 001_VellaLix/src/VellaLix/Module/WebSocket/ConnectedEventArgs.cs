@@ -4,9 +4,8 @@ using System.Net;
 namespace VellaLix.Module.WebSocket
 {
     /// <summary>
-    /// Arguments of a websocket's Opened event: the local address the connection goes out from
-    /// (AccessMgr registers it as the device's inner ip). WebSocket4Net raises Opened with
-    /// EventArgs.Empty, so WebSocketBase builds these from the socket's local end point.
+    /// websocket 的 Opened 事件参数: 连接出去的本地地址 (AccessMgr 把它登记为设备的内网 ip).
+    /// WebSocket4Net 的 Opened 只带 EventArgs.Empty, 所以由 WebSocketBase 按 socket 的本地端点生成.
     /// </summary>
     public class ConnectedEventArgs : EventArgs
     {

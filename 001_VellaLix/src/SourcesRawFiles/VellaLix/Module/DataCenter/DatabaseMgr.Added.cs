@@ -10,7 +10,7 @@ namespace VellaLix.Module.DataCenter
     // DatabaseMgr 的表名以及 IDatabaseMgr 中其它片段没有实现的成员
     internal partial class DatabaseMgr : IDatabaseMgr
     {
-        // Access (desk.mdb)
+        // Access 库 (desk.mdb) 的表
         static string usersTableName = "users";
         static string callHistoryTableName = "callHistory";
         static string scheduleInfoTableName = "scheduleInfo";
@@ -29,7 +29,7 @@ namespace VellaLix.Module.DataCenter
         static string enteringToneTableName = "enteringTone";
         static string firstExperienceTableName = "firstExperience";
 
-        // SQLite (database.db); GetContactPage4Search names contact_member_table
+        // SQLite 库 (database.db) 的表; GetContactPage4Search 用 contact_member_table
         static string contactMemberTableName = "contact_member_table";
         static string contactDepartmentTableName = "contact_department_table";
         static string contactGroupTableName = "contact_group_table";

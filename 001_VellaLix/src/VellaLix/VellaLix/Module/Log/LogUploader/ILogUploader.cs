@@ -7,8 +7,9 @@ namespace  VellaLix.Module.Log
         LOG_TYPE_AE_DIAGNOSIS,
         LOG_TYPE_AE_DUMPER,
         LOG_TYPE_USER_SUBMIT,
-        // 程序对音频增强(AE)日志的写法 (the program's names of the AE log; the uploader tells AE logs by this value)
-        AE = LOG_TYPE_AE_DIAGNOSIS, LOGTYPE_AUDIO_ENGINE = LOG_TYPE_AE_DIAGNOSIS,
+        // 程序对音频增强(AE)日志的写法, 上传时按这个值识别 AE 日志
+        AE = LOG_TYPE_AE_DIAGNOSIS,
+        LOGTYPE_AUDIO_ENGINE = LOG_TYPE_AE_DIAGNOSIS,
     }
 
     public interface ILogUploaderCallbacks

@@ -24,7 +24,7 @@ namespace FenmeVex.View
             header.SetBinding(Image.SourceProperty, new Binding("CalleeHeaderImage"));
             TextBlock name = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center, Margin = new Thickness(0, 8, 0, 8) };
             name.SetBinding(TextBlock.TextProperty, new Binding("CalleeName"));
-            Button cancel = new Button { Content = Application.Current?.TryFindResource("Cancel") ?? "Cancel", Width = 96 };
+            Button cancel = new Button { Content = Application.Current?.TryFindResource("Cancel"), Width = 96 };
             cancel.Command = model.CancelCallCommand;
             cancel.Click += (s, e) => Close();
             panel.Children.Add(header);

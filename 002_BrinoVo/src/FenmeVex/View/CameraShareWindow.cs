@@ -26,7 +26,7 @@ namespace FenmeVex.View
             ResizeMode = ResizeMode.NoResize;
             ShowInTaskbar = false;
 
-            Button stop = new Button { Content = Application.Current?.TryFindResource("StopShare") ?? "Stop sharing", Margin = new Thickness(16) };
+            Button stop = new Button { Content = Application.Current?.TryFindResource("StopShare"), Margin = new Thickness(16) };
             stop.Click += (s, e) =>
             {
                 log.Info("stop camera sharing");

@@ -24,9 +24,9 @@ namespace FenmeVex.View
             panel.Children.Add(new TextBlock { Text = title, FontWeight = FontWeights.Bold });
             panel.Children.Add(new TextBlock { Text = message, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0, 8, 0, 16) });
             StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            Button confirm = new Button { Content = Application.Current?.TryFindResource("confirm") ?? "OK", Width = 80, Margin = new Thickness(0, 0, 8, 0) };
+            Button confirm = new Button { Content = Application.Current?.TryFindResource("confirm"), Width = 80, Margin = new Thickness(0, 0, 8, 0) };
             confirm.Click += (s, e) => { tipWindowResult = TipWindowResult.RET_CONFIRM; Close(); };
-            Button cancel = new Button { Content = Application.Current?.TryFindResource("Cancel") ?? "Cancel", Width = 80 };
+            Button cancel = new Button { Content = Application.Current?.TryFindResource("Cancel"), Width = 80 };
             cancel.Click += (s, e) => Close();
             buttons.Children.Add(confirm);
             buttons.Children.Add(cancel);

@@ -21,7 +21,7 @@ namespace FenmeVex.View
 
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(12) };
             panel.Children.Add(new TextBlock { Text = Application.Current?.TryFindResource("TranslatorNotify") as string, VerticalAlignment = VerticalAlignment.Center });
-            Button select = new Button { Content = Application.Current?.TryFindResource("confirm") ?? "OK", Margin = new Thickness(8, 0, 0, 0) };
+            Button select = new Button { Content = Application.Current?.TryFindResource("confirm"), Margin = new Thickness(8, 0, 0, 0) };
             select.SetBinding(Button.CommandProperty, new Binding("HandleTranslate"));
             select.Click += (s, e) => Close();
             Button close = new Button { Content = "\u2715", Margin = new Thickness(8, 0, 0, 0) };

@@ -45,8 +45,6 @@ namespace FenmeVex.ViewModel.Data
         /// </summary>
         private const long PasswordExpireRemindDays = 7;
 
-        private UserProfile mUserProfile;
-
         private readonly Subject<EventArgs> mPwdExpiredEvent = new Subject<EventArgs>();
 
         public static AccountService GetService()
@@ -84,18 +82,7 @@ namespace FenmeVex.ViewModel.Data
 
         public UserDevice UserDevice { get; set; }
 
-        public UserProfile UserProfile
-        {
-            get { return mUserProfile; }
-            set
-            {
-                mUserProfile = value;
-                if (VersionUtil.PasswordEnhancementMode && IsPassworExpired())
-                {
-                    mPwdExpiredEvent.OnNext(EventArgs.Empty);
-                }
-            }
-        }
+        public UserProfile UserProfile { get; set; }
 
         /// <summary>
         /// 密码将要过期时通知

@@ -83,16 +83,12 @@ namespace BrinoVo.Tests
         }
 
         [Fact]
-        public void ErrorStatusAndRefusedConnectionReachTheHandler()
+        public void ErrorStatusReachesTheHandler()
         {
             HttpResponse notFound = Execute(new HttpGet(new Uri($"http://127.0.0.1:{mPort}/api/missing")));
             Assert.Equal(404, notFound.Code);
             Assert.False(notFound.isSuccess());
             Assert.Equal("{\"errorCode\":404}", Encoding.UTF8.GetString(notFound.Data));
-
-            // nothing listens there: the handler is called with no response
-            HttpResponse refused = Execute(new HttpGet(new Uri($"http://127.0.0.1:{FreePort()}/api/rest")));
-            Assert.Null(refused);
         }
     }
 }

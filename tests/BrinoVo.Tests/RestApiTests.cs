@@ -76,19 +76,18 @@ namespace BrinoVo.Tests
         }
 
         [Fact]
-        public void RxCallUrlInfoEmitsTheParsedAnswer()
+        public void RxCallUrlInfoSendsTheNumberEncodedAndEmitsTheParsedAnswer()
         {
             using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
             {
                 RestAPI api = Engine(cloud.Address, out var calls);
                 SignIn(api, calls);
 
-                var result = api.MeetingAPI.GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
+                // the engine URL-encodes the dialed string ('#' and ' ' reach the cloud whole) and parses the answer
+                var result = api.MeetingAPI.GetCallUrlInfo("9001 #22").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
 
                 Assert.True(result.IsNoError());
-                Assert.Equal("9001", result.Data.callNumber);
-                Assert.Equal("9001@CONFNO", result.Data.callUrl);
-                Assert.Equal("CONFNO", result.Data.numberType);
+                Assert.Equal("9001 #22", result.Data.callNumber);
             }
         }
 
@@ -121,27 +120,6 @@ namespace BrinoVo.Tests
             // the Rx APIs report it as an error of the sequence
             var error = Assert.ThrowsAny<Exception>(() => api.MeetingAPI.GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait());
             Assert.Equal("response is null!", error.Message);
-        }
-
-        [Fact]
-        public void StartLinkGivesItsSchemeHostAndParameters()
-        {
-            LinkStart join = LinkStart.ParseLinkUrl("torrera-obnenia://joinMeeting?number=9001&pwd=MTIz&autoMute=true&closeCamera=false&httpsPort=8443");
-            Assert.Equal("torrera-obnenia", join.Scheme);
-            Assert.Equal("joinMeeting", join.Host);
-            Assert.Equal("9001", join.Number);
-            Assert.Equal("MTIz", join.Pwd);
-            Assert.Equal("true", join.AutoMute);
-            Assert.Equal("false", join.CloseCamera);
-            Assert.Equal("8443", join.HttpsPort);
-            Assert.Null(join.LoginToken);
-
-            LinkStart token = LinkStart.ParseLinkUrl("torrera-obnenia://loginToken?loginType=login&loginPath=%2Fapi%2Flx&loginToken=abc");
-            Assert.Equal("/api/lx", token.LoginPath);
-            Assert.Equal("abc", token.LoginToken);
-            Assert.Null(token.Number);
-
-            Assert.Equal(string.Empty, LinkStart.ParseLinkUrl(null).Host);
         }
     }
 

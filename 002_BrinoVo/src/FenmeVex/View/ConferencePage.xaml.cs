@@ -42,11 +42,12 @@ namespace FenmeVex.View
         }
 
         /// <summary>
-        /// 主窗口建好后调用一次：建放 H5 页面的浮层
+        /// 主窗口建好后调用一次：建放 H5 页面的浮层，打开主窗口首次显示的子页面
         /// </summary>
         public void Init(MainWindow mainWindow)
         {
             mWebBrowserOverlay = new WebBrowserOverlay(PageFrame, mainWindow, "ConfPageWebBrowser");
+            Init();
         }
 
         /// <summary>

@@ -197,7 +197,16 @@ namespace FenmeVex.ViewModel.Data
 
         #region Cloud meeting room
 
-        public CloudMeetingRoom MyCloudMeetingRoom { get; set; }
+        private CloudMeetingRoom mMyCloudMeetingRoom;
+
+        /// <summary>
+        /// 我的云会议室；用户没有云会议室（或登出后）时为空的会议室
+        /// </summary>
+        public CloudMeetingRoom MyCloudMeetingRoom
+        {
+            get { return mMyCloudMeetingRoom ?? new CloudMeetingRoom(); }
+            set { mMyCloudMeetingRoom = value; }
+        }
 
         public CloudMeetingResource MyCloudMettingResource { get; set; }
 

@@ -434,7 +434,13 @@ namespace FenmeVex
         public void onRestSchedule(ScheduleResponse scheduleData, RestAPIResults result)
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
-
+                // 下一场日程会议：加入会议页按 ScheduledData 显示并入会，没有时为 null
+                ScheduleData data = scheduleData?.data;
+                MainViewModel.GetInstance().ScheduledData = data == null ? null : new ScheduledEvent
+                {
+                    id = data.id, title = data.title, startTime = data.startTime, endTime = data.endTime,
+                    conferenceNumber = data.conferenceNumber
+                };
             }));
         }
 

@@ -28,6 +28,7 @@ namespace FenmeVex.View
         private FrameworkElement mPlacementTarget;
         private Window mOwner;
         private bool mIsClosed = false;
+        private string mUrl = null;
 
         public WebBrowserOverlay(FrameworkElement placementTarget)
             : this(placementTarget, null, null)
@@ -102,6 +103,7 @@ namespace FenmeVex.View
                 {
                     return;
                 }
+                mUrl = value;
                 try
                 {
                     _wb.Navigate(value, "", null, VellaLix.Utils.http.HttpRequest.GetAdditionalHeaders());
@@ -118,7 +120,7 @@ namespace FenmeVex.View
         public new void Show()
         {
             // 所属窗口显示过之后才能做 Owner（主窗口在构造时就建了浮层）
-            if (Owner == null && mOwner != null && mOwner.IsLoaded)
+            if (Owner == null && mOwner != null && mOwner.IsVisible)
             {
                 Owner = mOwner;
             }
@@ -135,7 +137,8 @@ namespace FenmeVex.View
         public void VisibleChanged()
         {
             bool visible = mPlacementTarget.IsVisible && (mOwner == null || (mOwner.IsVisible && mOwner.WindowState != WindowState.Minimized));
-            if (visible && _wb.Source != null)
+            // 地址可能在所属窗口显示之前设置（如 HostLiveWindow），那时浏览器还没有 Source
+            if (visible && (mUrl != null || _wb.Source != null))
             {
                 Show();
             }

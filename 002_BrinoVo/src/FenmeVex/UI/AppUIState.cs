@@ -654,6 +654,18 @@ namespace FenmeVex
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => updateVersionInfo(version, result)));
             }
+            // 启动之后发现的新版本（如服务器推送的升级通知）：主窗口显示升级提示条，点开后按此版本升级
+            else if (ConfigService.GetService().DebugConfig.upgradeEnable && !string.IsNullOrEmpty(version?.versionName)
+                && UpgradeService.GetService().CheckNewVersionExists(version.versionName))
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    UpgradeService.GetService().LatestVersionUrl = version.appUrl;
+                    UpgradeService.GetService().LatestVersionName = version.versionName;
+                    UpgradeService.GetService().ReleaseNote = version.releaseNote;
+                    mMainCtlWindow?.FoundNewVersionTip(true);
+                }));
+            }
         }
 
         public void onRestUserProfileChanged(UserProfile userProfile, bool isEnterprise, UserDevice userDevice,

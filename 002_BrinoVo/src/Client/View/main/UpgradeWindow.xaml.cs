@@ -22,6 +22,7 @@ namespace FenmeVex.View
         public UpgradeWindow()
         {
             InitializeComponent();
+            DataContext = UpgradeViewModel.GetInstance();
         }
 
         public void Init()

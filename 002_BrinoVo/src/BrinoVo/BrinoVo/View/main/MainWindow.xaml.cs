@@ -615,7 +615,7 @@ namespace FenmeVex.View
         {
             try
             {
-                var updateTip = new UpgradeTip(false) { Owner = this };
+                var updateTip = new UpgradeTip(false) { Owner = this, updateTip = FoundNewVersionTip };
                 updateTip.ShowDialog();
             }
             catch (Exception err)

@@ -23,16 +23,9 @@ namespace FenmeVex.View
             ShowInTaskbar = false;
             Background = Brushes.Black;
             Content = CameraBorder;
-            if (owner != null)
-            {
-                if (owner.IsLoaded)
-                {
-                    Owner = owner;
-                }
-                owner.LocationChanged += (sender, e) => OnSizeLocationChanged();
-            }
-            mPlacementTarget.SizeChanged += (sender, e) => OnSizeLocationChanged();
-            mPlacementTarget.IsVisibleChanged += (sender, e) =>
+            EventHandler ownerMoved = (sender, e) => OnSizeLocationChanged();
+            SizeChangedEventHandler targetSized = (sender, e) => OnSizeLocationChanged();
+            DependencyPropertyChangedEventHandler targetVisibleChanged = (sender, e) =>
             {
                 if (mPlacementTarget.IsVisible)
                 {
@@ -42,6 +35,26 @@ namespace FenmeVex.View
                 {
                     Hide();
                 }
+            };
+            if (owner != null)
+            {
+                if (owner.IsLoaded)
+                {
+                    Owner = owner;
+                }
+                owner.LocationChanged += ownerMoved;
+            }
+            mPlacementTarget.SizeChanged += targetSized;
+            mPlacementTarget.IsVisibleChanged += targetVisibleChanged;
+            // 关闭后不再跟随目标：页面再次显示时（再次进入视频设置）不能 Show 已关闭的窗口
+            Closed += (sender, e) =>
+            {
+                if (owner != null)
+                {
+                    owner.LocationChanged -= ownerMoved;
+                }
+                mPlacementTarget.SizeChanged -= targetSized;
+                mPlacementTarget.IsVisibleChanged -= targetVisibleChanged;
             };
         }
 

@@ -84,6 +84,7 @@ namespace FenmeVex.View
             {
                 windowOverlay.CameraBorder.Child = null;
                 windowOverlay.Close();
+                windowOverlay = null;
             }
 
             NemoServiceFactory.getNemoService()?.StopCamera(VideoCaptureOrdinalManaged.VIDCAPORD_LOCAL);

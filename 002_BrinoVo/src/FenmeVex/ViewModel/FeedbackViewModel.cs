@@ -5,6 +5,7 @@ using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View;
 using FenmeVex.View.Utils;
+using VellaLix.Module.Log;
 using VellaLix.Utils.Common;
 using System;
 using System.Windows;
@@ -31,6 +32,25 @@ namespace FenmeVex.ViewModel
 
         private void RegisterEvent()
         {
+            LogService.GetService().OnLogUploadProgress += OnLogUploadProgress;
+            LogService.GetService().OnLogUploadResult += OnLogUploadResult;
+        }
+
+        private void OnLogUploadProgress(LogType type, int progress)
+        {
+            App.RunOnUIThread(() => FeedbackModel.LogUploadProgress = progress + "%");
+        }
+
+        /// <summary>
+        /// 日志上传完成：提示框再显示几秒上传结果
+        /// </summary>
+        private void OnLogUploadResult(LogType type, bool result, int errorCode)
+        {
+            App.RunOnUIThread(() =>
+            {
+                FeedbackModel.LogUploadProgress = Res.GetString(result ? "VoteSucess" : "DefaultErrorTip");
+                InitTimer();
+            });
         }
 
         private void ReleaseResource(object sender, RoutedEventArgs e)
@@ -42,6 +62,8 @@ namespace FenmeVex.ViewModel
         {
             Cleanup();
             view.Unloaded -= ReleaseResource;
+            LogService.GetService().OnLogUploadProgress -= OnLogUploadProgress;
+            LogService.GetService().OnLogUploadResult -= OnLogUploadResult;
             if (mTimer != null)
             {
                 mTimer.Stop();
@@ -77,6 +99,7 @@ namespace FenmeVex.ViewModel
                 }
                 uploadComment = uploadComment.Replace("#", "");
                 mlog.Info("send feedback with comment " + uploadComment);
+                FeedbackModel.LogUploadProgress = "0%";
                 ShowUploadSuccess();
                 LogService.GetService().UploadLog(uploadComment);
             }

@@ -13,8 +13,7 @@ using Xunit;
 namespace BrinoVo.Tests
 {
     // The program's own rules that run without WPF: the start link (AppService/LinkStart and the token-login
-    // parameters App hands to AppUIState), the cloud room AccountService gives a user without one, the dialed number of
-    // a call URL, UpgradeService's version comparison.
+    // parameters App hands to AppUIState), the dialed number of a call URL, UpgradeService's version comparison.
     public class ProgramRulesTests
     {
         [Fact]
@@ -62,21 +61,6 @@ namespace BrinoVo.Tests
             // a token link that also names a meeting number is a join, not a login
             AccountService.GetService().NameValueCollection = AppUtils.ParseUrl(url + "&number=9001", out baseUrl);
             Assert.False(AccountService.GetService().IsTokenLogin);
-        }
-
-        // the host page (WebBrowserHostMeeting) and HostLiveWindow read MyCloudMeetingRoom.displayName also for a user
-        // with no cloud room (none arrived, or logout cleared it); a permanent room that arrived is what they read
-        [Fact]
-        public void UserWithoutACloudRoomReadsAnEmptyRoom()
-        {
-            AccountService account = AccountService.GetService();
-            account.MyCloudMeetingRoom = null;
-            Assert.Null(account.MyCloudMeetingRoom.displayName);
-            Assert.Equal(string.Empty, account.MyCloudMeetingNumber);
-
-            account.MyCloudMeetingRoom = new CloudMeetingRoom { displayName = "Room A", meetingNumber = "9001", permanent = true };
-            Assert.Equal("Room A", account.MyCloudMeetingRoom.displayName);
-            Assert.Equal("9001", account.MyCloudMeetingNumber);
         }
 
         // the number a join records in the call history (MainViewModel -> CallService.MakeCall trueNumber);

@@ -103,8 +103,8 @@ namespace UICommons.Model
             LoginDate = loginDate;
         }
 
-        public string Name { get; set; }
-        public string Password { get; set; }
+        public string Name { get; set; } = "";
+        public string Password { get; set; } = "";
         public bool StorePassword { get; set; }
         public bool AutoLogin { get; set; }
         public long LoginDate { get; set; }

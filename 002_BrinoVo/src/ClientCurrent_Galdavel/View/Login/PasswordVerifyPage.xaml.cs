@@ -36,6 +36,7 @@ namespace FenmeVex.View.Login
         {
             LoginViewModel viewModel = (LoginViewModel) this.DataContext;
             viewModel.RealLoginMode = LoginType.TwoStepVerifyPasswordLogin;
+            viewModel.TwoStepVerifyPassword = PasswordPb.Password;
             LoginBtnClickedEvent?.Invoke();
         }
 

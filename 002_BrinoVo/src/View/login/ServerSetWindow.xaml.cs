@@ -160,19 +160,23 @@ namespace FenmeVex.View
 
         private void tbServerAddress_LostFocus(object sender, RoutedEventArgs e)
         {
+            (DataContext as ServerViewModel).ServerAddressLostFocus.Execute(null);
         }
 
         private void tbServerAddress_GotFocus(object sender, RoutedEventArgs e)
         {
             oldServerAddress = tbServerAddress.Text;
+            (DataContext as ServerViewModel).ServerAddressGetFocusCmd.Execute(null);
         }
 
         private void Button_GotFocus(object sender, RoutedEventArgs e)
         {
+            (DataContext as ServerViewModel).EnsureBtnGetFocusCmd.Execute(null);
         }
 
         private void Button_LostFocus(object sender, RoutedEventArgs e)
         {
+            (DataContext as ServerViewModel).EnsureBtnLostFocusCmd.Execute(null);
         }
     }
 }

@@ -62,6 +62,7 @@ namespace FenmeVex
                 this.CloseMainControlWindow();
                 this.CloseMeetingManagerWindow();
                 ViewModelLocator.Instance.AboutVM.ResetData();
+                this.OpenLoginWindow();
             }
             AccountService.GetService().IsLxLogin = false;
             DatabaseService.GetService().InitPrefixService();
@@ -542,6 +543,7 @@ namespace FenmeVex
                 if (!canOpenMainWindow && AccountService.GetService().IsLoginSuccessed)
                 {
                     OpenMainControlWindow();
+                    meetingResume();
                 }
             }
 

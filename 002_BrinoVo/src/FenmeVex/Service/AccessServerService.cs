@@ -2,6 +2,9 @@ using System;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using log4net;
+using FenmeVex.Locator;
+using FenmeVex.Service.Data;
+using FenmeVex.View;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
@@ -50,6 +53,29 @@ namespace FenmeVex.Service
             {
                 IsServerConnected = status.IsConnected;
                 OnAccessServerWsConChanged?.Invoke(status.IsConnected);
+                // 匿名登录后推送连上：拨打待拨的匿名呼叫
+                if (status.IsConnected && AccountService.GetService().AnonymousNeedCall)
+                {
+                    AccountService.GetService().AnonymousNeedCall = false;
+                    CallService.GetService().StartPrepareToMakeCall(new UIPrepareMakeCallInfo
+                    {
+                        DialNumber = AccountService.GetService().AnonymousCodeStr,
+                        AnonymousCall = true,
+                        CallSource = CallService.GetService().CallSource,
+                    });
+                }
+                // 4003：安全码失效，重新登录；4001/4006：账号在其他设备登录，被踢下线（关主窗口不退出程序）
+                if (status.ErrorCode == WSError.E_INVALIDATE_SECURITY_KEY)
+                {
+                    WindowHelper.GetMainWindow()?.SetKitoutFlag(true);
+                    AppUIState.getIntance().ShowReloginForInvalidSk();
+                }
+                else if (status.ErrorCode == WSError.E_LOGIN_FROM_OTHER_DEVICE)
+                {
+                    WindowHelper.GetMainWindow()?.SetKitoutFlag(true);
+                    AppUIState.getIntance().Logout();
+                    ViewModelLocator.Instance.LoginVM.onTickout();
+                }
             });
         }
 

@@ -463,6 +463,7 @@ namespace CloudServer
             {
                 ["accessServer"] = "ws://127.0.0.1:" + new Uri(sBase).Port,
                 ["logServer"] = sBase,
+                ["whiteBoard"] = "127.0.0.1:" + new Uri(sBase).Port,   // host of the boards, put in place of the SDK's board url host
                 ["stunserver"] = "127.0.0.1",
                 ["meetingControl"] = sBase + "/page/meetingControl",
                 ["meetingControlMemebersUrl"] = sBase + "/page/meetingControl/members",

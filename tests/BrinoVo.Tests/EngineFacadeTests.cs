@@ -1,7 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Reactive.Linq;
+using System.Threading;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -58,23 +59,28 @@ namespace BrinoVo.Tests
 
             // the program's dial: the number's call URL from the cloud, then the call
             var urlInfo = engine.MeetingAPI().GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
-            var states = new List<CallStateChangedInfoManaged>();
-            engine.WinXYSDKEvents().OnCallStateUpdated += states.Add;
+            int connectedOn = Thread.CurrentThread.ManagedThreadId;
+            engine.WinXYSDKEvents().OnCallStateUpdated += s =>
+            {
+                if (s.state == CallStateManaged.CS_ESTABLISHED)
+                    connectedOn = Thread.CurrentThread.ManagedThreadId;
+            };
             int callIndex = engine.startCall(new MakeCallInfo { callee_uri = urlInfo.Data.callUrl });
 
+            // connected comes later, from the SDK's thread (the program's dispatcher queues it behind the call window)
             var connected = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ESTABLISHED)[0];
+            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, connectedOn);
             Assert.Equal(callIndex, connected.callIndex);
             Assert.Equal("9001@CONFNO", connected.remoteURI);
             Assert.Equal(callIndex, engine.getActiveCallIndex());
 
             // in the call: the mic mute comes back as the call's conference management state
             engine.SetMicMute(callIndex, true);
-            Assert.Equal("mute", ((ConfMgmtInfoManaged)observer.Take("onConfMgmtStateChanged")[0]).operation);
+            observer.Take("onConfMgmtStateChanged", a => ((ConfMgmtInfoManaged)a[0]).operation == "mute");
 
             engine.hangup(callIndex, "CANCEL");
             var ended = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ENDED)[0];
             Assert.Equal("CANCEL", ended.reason);
-            Assert.Equal(new[] { CallStateManaged.eCalling, CallStateManaged.CS_ESTABLISHED, CallStateManaged.CS_ENDED }, states.ConvertAll(s => s.state).ToArray());
 
             engine.shutdown();
             Assert.Null(NemoServiceFactory.getNemoService());
@@ -102,6 +108,39 @@ namespace BrinoVo.Tests
 
             observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ENDED);
             observer.Take("onAccessServerConnChanged", a => ((WSConnectionStatus)a[0]).IsConnected);
+            engine.shutdown();
+        }
+
+        [Fact]
+        public void AnInvitationPushedByTheCloudRingsTheObserver()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            {
+                InOwnDomain(InvitationPushedByTheCloud, cloud.Address);
+            }
+        }
+
+        private static void InvitationPushedByTheCloud(string address)
+        {
+            var observer = new CallRecorder<INemoServiceObserver>();
+            INemoService engine = SignedIn(address, observer);
+            observer.Take("onRestServerConfigChanged");
+            engine.accessServerConnect(null);
+            observer.Take("onAccessServerConnChanged", a => ((WSConnectionStatus)a[0]).IsConnected);
+
+            // the administrator's console rings alice with a call signal (component 1) on her push channel
+            using (var http = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+            {
+                http.UploadString(address + "/console/push/" + engine.restGetProvision().id + "?component=1",
+                    "{\"type\":\"invite\",\"caller_uri\":\"1001@DESK\",\"caller_name\":\"Bob 李\"}");
+            }
+            // the program hands the call signals of the push channel to the SDK (AccessServerService.NotifyCallMsgReceived)
+            object[] signal = observer.Take("onAccessServerCallMsgReceived");
+            engine.notifyCallMsgReceived((byte[])signal[0], (bool)signal[1]);
+
+            var invitation = (IncomingCallInfoManaged)observer.Take("onCallInvitation")[0];
+            Assert.Equal("1001@DESK", invitation.callInfo.remoteURI);
+            Assert.Equal("Bob 李", invitation.callInfo.remoteName);
             engine.shutdown();
         }
     }

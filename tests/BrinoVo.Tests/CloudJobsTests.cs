@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using VellaLix.Module.RestAPI;
+using VellaLix.Service.Types;
+using Xunit;
+
+namespace BrinoVo.Tests
+{
+    // Jobs of the engine's RestAPI as its callers run them (the program after a sign-in, an app-SDK or room
+    // device, the education assistant) against stubs/CloudServer.
+    public class CloudJobsTests
+    {
+        // A password sign-in and what follows it, as the engine and the program ask it: nothing answers 401,
+        // which the program would take as a logout.
+        [Fact]
+        public void PasswordSignInAndItsFollowUpsGetNo401()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            {
+                RestAPI api = RestApiTests.Engine(cloud.Address, out var calls);
+                LoginResponse login = RestApiTests.SignIn(api, calls);
+                Assert.NotNull(login.userProfile.cellPhone);
+
+                // the engine's own follow-ups (the customization is asked without a security key)
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestMultiConfig")[1]);
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestMakeCallBaseInfo")[1]);
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestUserDeviceListChanged")[1]);
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestCloudMeetingListChanged")[1]);
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestEnterpriseInfo")[1]);
+                Assert.Equal(cloud.Address, ((CustomConfigs)calls.Take("onRestCustomConfigResponse")[0]).officialSite);
+                calls.Take("onRestBaseInfo");
+                calls.Take("onRestDeviceConfigResponse");
+                var server = (ServerConfigResponse)calls.Take("onRestServerConfigChanged")[0];
+                Assert.NotNull(server.clientIm);
+                var site = Assert.Single(((RouteOptionsResponse)calls.Take("onRestGetRouteOptions")[0]).siteList);
+                Assert.NotNull(site.enterpriseId);
+                Assert.Equal(2, ((NetToolServerResponse)calls.Take("onRestGetNetTestServer")[0]).netTestServer.Split(':').Length);
+
+                // the program's: share code, default line, face detection, and the connection test of each push connection
+                api.restGetShareCodeInfo(login.userProfile.cellPhone);
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestShareCodeInfo")[1]);
+                api.GetDefaultSite(login.userProfile.id + "@DESK");
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestGetDefaultSite")[1]);
+                api.GetEntFaceDetectAbility(login.userProfile.enterpriseId);
+                Assert.Equal("0", calls.Take("onRestFaceDetectAbility")[0]);
+                api.connectTestRun();
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestReportConnectionTestResponse")[0]);
+
+                Assert.Equal(0, calls.Count("onRestResponseWith401Error"));
+            }
+        }
+
+        // No licence is ever granted: the activation of an app SDK or a touch room device is refused, and so is
+        // the app SDK's sign-in by its licence.
+        [Fact]
+        public void LicenceActivationAndLicenceSignInAreRefused()
+        {
+            using (var cloud = CloudStandIn.Start())
+            {
+                RestAPI api = RestApiTests.Engine(cloud.Address, out var calls);
+
+                api.sdkActivateSN("ACTIVATION-CODE", "SN-1");
+                object[] sdk = calls.Take("onRestLicenseActiveResult");
+                Assert.Null(sdk[0]);
+                Assert.Equal(RestAPIResults.E_400_700001_TouchLicenseInvalid, sdk[1]);
+
+                api.NemoRoomTouchLicenseActive("MACHINE-1", "ACTIVATION-CODE");
+                Assert.Equal(RestAPIResults.E_400_700001_TouchLicenseInvalid, calls.Take("onRestLicenseActiveResult")[1]);
+
+                api.sdkLoginSN("ext-1", "SN-1");
+                object[] login = calls.Take("onRestLoginResult");
+                Assert.Null(login[0]);
+                Assert.Equal(RestAPIResults.E_400_700001_TouchLicenseInvalid, login[1]);
+            }
+        }
+
+        // The education assistant pairs a member it found in the enterprise's contacts: listed after it is added,
+        // gone after it is deleted.
+        [Fact]
+        public void EducationPairedMemberAddedIsListedUntilDeleted()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice", "bob:pw:Bob"))
+            {
+                RestAPI api = RestApiTests.Engine(cloud.Address, out var calls);
+                LoginResponse login = RestApiTests.SignIn(api, calls);
+                string key = login.securityKey;
+                string enterprise = login.userDevice.enterpriseId;
+                string me = login.userProfile.id.ToString();
+
+                api.GetMemberByParam(key, enterprise, "Bob", 10);
+                object[] found = calls.Take("onRestGetSearchMember");
+                Assert.Equal(RestAPIResults.NoError, found[1]);
+                DeviceItem bob = Assert.Single(((GetMemberResponse)found[0]).Newresp.data.content);
+
+                var pair = new AddPairedMemberData { userId = me, memberInfos = new List<AddMemberInfo> { new AddMemberInfo { memberId = bob.id, type = "user" } } };
+                api.AddPairedMember(key, enterprise, pair, "1");
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestAddPairedMemberResult")[1]);
+                api.GetPairedMemberByUserId(key, enterprise, me, "1");
+                object[] listed = calls.Take("onRestGetPairedMemberByUserIdResult");
+                Assert.Equal(RestAPIResults.NoError, listed[1]);
+                PairedMemberItem item = Assert.Single(((PairedMemberResponse)listed[0]).data);
+                Assert.Equal("Bob", item.name);
+                Assert.Equal(bob.callUri, item.number);
+
+                api.DeletePairedMember(key, new List<string> { bob.id }, "1");
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestDeletePairedMemberResult")[1]);
+                api.GetPairedMemberByUserId(key, enterprise, me, "1");
+                Assert.Empty(((PairedMemberResponse)calls.Take("onRestGetPairedMemberByUserIdResult")[0]).data);
+            }
+        }
+    }
+}

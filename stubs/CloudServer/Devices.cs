@@ -96,12 +96,12 @@ namespace CloudServer
                 sDeviceConfigs.Remove(r.Me.DeviceId);
                 return Ok();
             });
-            // the meetings scheduled in [startTime, startTime + queryDays)
+            // the meetings scheduled that are on in [startTime, startTime + queryDays)
             On("^/api/rest/v1/scheduledevents/getEventsByDay$", true, r =>
             {
                 long.TryParse(r.Query["startTime"], out long start);
                 long end = start + (int.TryParse(r.Query["queryDays"], out int days) ? days : 1) * 86400000L;
-                return Json(new JsonArray(sEvents.Where(e => (long)e["startTime"] >= start && (long)e["startTime"] < end).Select(e => (JsonNode)e.DeepClone()).ToArray()));
+                return Json(new JsonArray(sEvents.Where(e => (long)e["endTime"] > start && (long)e["startTime"] < end).Select(e => (JsonNode)e.DeepClone()).ToArray()));
             });
             On("^/api/rest/v3/en/device/screensaver$", false, r => Json(new JsonObject { ["images"] = new JsonArray() }));
 

@@ -328,14 +328,16 @@ namespace CloudServer
             // the call-end reasons explained: the stand-in ends no call itself, so its file explains none
             On("^/api/rest/css/errorCode$", true, r => Json(new JsonObject { ["version"] = "1", ["link"] = sBase + "/errorCode.json" }));
             On("^/errorCode\\.json$", false, r => Json(new JsonObject { ["version"] = "1", ["zh_CN"] = new JsonObject(), ["zh_TW"] = new JsonObject(), ["en_US"] = new JsonObject() }));
-            // AI face recognition: who a face's user id is
-            On("^/ai/face/user-info$", false, r =>
+            // AI face recognition (matrixApplicationServer): who a face's user id is, and the user's profile
+            On("^/ai/face/(user-info|v2/tourUserDetail)$", false, r =>
             {
-                Account user = sAccounts.Values.FirstOrDefault(a => a.UserId.ToString() == r["id"]);
+                string id = r["id"] ?? r["userId"];
+                Account user = sAccounts.Values.FirstOrDefault(a => a.UserId.ToString() == id);
                 return Json(new JsonObject
                 {
-                    ["userId"] = long.TryParse(r["id"], out long id) ? id : 0, ["userName"] = user?.Name ?? "", ["userNickName"] = user?.DisplayName ?? "",
-                    ["userPhone"] = user?.Name ?? "", ["userStatus"] = user != null && user.Member ? 1 : 0, ["voteSuccess"] = false
+                    ["userId"] = long.TryParse(id, out long n) ? n : 0, ["userName"] = user?.Name ?? "", ["userNickName"] = user?.DisplayName ?? "",
+                    ["userPhone"] = user?.Name ?? "", ["userStatus"] = user != null && user.Member ? 1 : 0, ["voteSuccess"] = false,
+                    ["userCompanyName"] = user != null && user.Member ? EnterpriseName : "", ["userThumbNailUrl"] = user != null ? Str(Profile(user)["profilePicture"]) : ""
                 });
             });
             // a sign-in to a meeting's vote (soft or face): the first of a voter counts, again is a repeat

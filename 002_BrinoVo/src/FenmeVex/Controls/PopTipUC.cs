@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 
 namespace FenmeVex.Controls
 {
@@ -11,16 +10,12 @@ namespace FenmeVex.Controls
     {
         public PopTipUC()
         {
-            TextBlock tipTb = new TextBlock { TextWrapping = TextWrapping.Wrap, Foreground = Brushes.White };
+            TextBlock tipTb = new TextBlock { TextWrapping = TextWrapping.Wrap };
             tipTb.SetResourceReference(TextBlock.TextProperty, "micTestTip");
-            Content = new Border
-            {
-                Background = new SolidColorBrush(Color.FromArgb(0xCC, 0x33, 0x33, 0x33)),
-                CornerRadius = new CornerRadius(4),
-                Padding = new Thickness(10, 6, 10, 6),
-                HorizontalAlignment = HorizontalAlignment.Left,
-                Child = tipTb
-            };
+            tipTb.SetResourceReference(TextBlock.ForegroundProperty, "WindowContentFontColorffffff");
+            Border tipBorder = new Border { HorizontalAlignment = HorizontalAlignment.Left, Child = tipTb };
+            tipBorder.SetResourceReference(Border.BackgroundProperty, "notifyBg");
+            Content = tipBorder;
         }
     }
 }

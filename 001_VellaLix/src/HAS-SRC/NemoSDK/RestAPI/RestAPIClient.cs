@@ -153,8 +153,11 @@ namespace VellaLix.Module.RestAPI
         Update = 1,
         Cancel = 2,
         Reminder = 3,
-        // AppUIState 的写法 (the names AppUIState uses)
-        ScheduledEventAdd = Create, ScheduledEventEdit = Update, ScheduledEventDelete = Cancel, ScheduledEventReminder = Reminder
+        // AppUIState 的写法
+        ScheduledEventAdd = Create,
+        ScheduledEventEdit = Update,
+        ScheduledEventDelete = Cancel,
+        ScheduledEventReminder = Reminder
     }
 
     public enum ScheduledMeetingMsgType

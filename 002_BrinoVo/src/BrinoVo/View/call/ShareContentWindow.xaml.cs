@@ -61,7 +61,6 @@ namespace FenmeVex.View.CallWindows
             this.DataContext = viewModel;
             // 标题栏按钮作用于本窗口，而不是通话的 view model
             WindowToolBar.DataContext = null;
-            WindowToolBar.MaxBtn.Visibility = Visibility.Collapsed;
             WindowToolBar.MinBtn.Click += (s, e) => WindowState = WindowState.Minimized;
             WindowToolBar.CloseBtn.Click += BtnMainClose_Click;
             var dbAnnotateInfoStr = NemoServiceFactory.getNemoService()?.getDbAnnotateInfo();

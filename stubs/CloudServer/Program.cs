@@ -306,7 +306,7 @@ namespace CloudServer
             });
             On("^/api/rest/v3/(en|bruce)/verificationCode$", false, r =>
             {
-                string phone = r["phone"];
+                string phone = r["phone"]?.Replace(' ', '+');   // the check's query has the country code's '+' not encoded
                 if (string.IsNullOrEmpty(phone))
                 {
                     return Error(403, 2033, "phone number is empty");
@@ -367,10 +367,10 @@ namespace CloudServer
                 account.Email = r["email"] ?? account.Email;
                 return andLogin ? Json(LoginAnswer(account, r["deviceSn"])) : Ok();
             });
-            // is a phone number or mail still free: the client reads the body "true"
+            // is a phone number or mail still free: the client sends it in base64 (its '+' not encoded) and reads the body "true"
             On("^/api/rest/v3/en/account/info/validate$", false, r =>
             {
-                string value = r["validate"] ?? "";
+                string value = Encoding.UTF8.GetString(Convert.FromBase64String((r["validate"] ?? "").Replace(' ', '+')));
                 return Text(sAccounts.Values.Any(a => a.Name == value || a.Email == value) ? "false" : "true", "application/json");
             });
             // a new password: with the old one, or with an SMS code (forgotten password)

@@ -400,7 +400,7 @@ namespace CloudServer
                     ["versionName"] = sVersion,
                     ["latestVersion"] = parts.Take(3).Aggregate(0, (code, n) => code * 100 + n),
                     ["minSupportVersion"] = 0,
-                    ["appUrl"] = file != null ? sBase + "/download/" + Uri.EscapeDataString(file) : null,
+                    ["appUrl"] = sBase + "/download/" + Uri.EscapeDataString(file ?? ""),   // no file given: the path answers 404
                     ["md5"] = file != null ? Convert.ToHexStringLower(System.Security.Cryptography.MD5.HashData(File.ReadAllBytes(sDownload))) : null,
                     ["releaseNote"] = "CloudServer " + sVersion,
                     ["releaseTime"] = Now()

@@ -325,6 +325,17 @@ namespace CloudServer
                 ["code"] = 200, ["msg"] = "SUCCESS",
                 ["data"] = new JsonObject { ["cloudDomainName"] = sBase, ["nemos"] = new JsonArray(), ["userProfileId"] = r.Me.UserId, ["enterpriseShareCenterId"] = r.Me.Member ? EnterpriseId : "", ["ownerType"] = 0 }
             }));
+            // live: the list page creates a live of the user's meeting room and links to its management path, where
+            // the program's live page opens the host-live window (the path itself answers the live's page)
+            On("^/page/live/list$", true, r =>
+            {
+                string number = Str(RoomOf(r.Me)["meetingNumber"]);
+                sLives.TryAdd(number, "Ready");
+                return Text("<html><body><a href=\"/live/liveVideo/pcclient/manage?liveId=" + number + "&amp;confNo=" + number + "\">"
+                    + WebUtility.HtmlEncode(r.Me.DisplayName) + " - " + number + "</a></body></html>", "text/html");
+            });
+            On("^/live/liveVideo/pcclient/manage$", false, r => sLives.TryGetValue(r.Query["confNo"] ?? "", out string status)
+                ? Text("<html><body><h1>live " + WebUtility.HtmlEncode(r.Query["confNo"]) + ": " + status + "</h1></body></html>", "text/html") : Error(404, 3001, "no such live"));
             // the call-end reasons explained: the stand-in ends no call itself, so its file explains none
             On("^/api/rest/css/errorCode$", true, r => Json(new JsonObject { ["version"] = "1", ["link"] = sBase + "/errorCode.json" }));
             On("^/errorCode\\.json$", false, r => Json(new JsonObject { ["version"] = "1", ["zh_CN"] = new JsonObject(), ["zh_TW"] = new JsonObject(), ["en_US"] = new JsonObject() }));

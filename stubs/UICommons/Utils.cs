@@ -4,6 +4,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 
 namespace UICommons.Base
@@ -57,11 +58,12 @@ namespace UICommons.Base
         }
 
         /// <summary>
-        /// 服务器地址是否是合法的主机名或 IP
+        /// 服务器地址是否是合法的主机名或 IP，可带协议（http://、https://）和端口
         /// </summary>
         public static bool IsDomain(string address)
         {
-            return !string.IsNullOrWhiteSpace(address) && Uri.CheckHostName(address.Trim()) != UriHostNameType.Unknown;
+            Match match = Regex.Match(address?.Trim() ?? "", @"^(https?://)?(\[[^\]]+\]|[^:/]+)(:\d{1,5})?$", RegexOptions.IgnoreCase);
+            return match.Success && Uri.CheckHostName(match.Groups[2].Value) != UriHostNameType.Unknown;
         }
 
         /// <summary>

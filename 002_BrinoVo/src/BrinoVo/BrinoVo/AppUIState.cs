@@ -533,6 +533,9 @@ namespace FenmeVex
             if (result == RestAPIResults.Success)
             {
                 if (resp != null) mLoginWindow.Hide();
+                // 匿名入会（短信验证码）登录后：推送连上时拨打输入的会议号，同匿名登录
+                AccountService.GetService().AnonymousNeedCall = AnonymousPhoneCall;
+                AnonymousPhoneCall = false;
                 var canOpenMainWindow = false;
                 UpdateMicCameraState(AccountService.GetService().LoginResponse?.indentity);
                 ConfigService.GetService().LocalSetting = StringDbManager.GetInstance().GetLocalSetting(AccountService.GetService().LoginResponse?.indentity);

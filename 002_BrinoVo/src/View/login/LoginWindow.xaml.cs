@@ -1583,6 +1583,7 @@ namespace FenmeVex.View
                 CallService.GetService().InCallMicMute = (bool)cbMicControl.IsChecked;
                 // 进入获取验证码界面
                 AppUIState.getIntance().AnonymousPhoneCall = !AccountService.GetService().IsCmrNotSupportAnonymousCall;
+                AccountService.GetService().AnonymousCodeStr = CallNumberTB.Text;
 
                 AnonymousVerifyPhoneStep();
             }

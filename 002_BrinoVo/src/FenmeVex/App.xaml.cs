@@ -34,9 +34,9 @@ namespace FenmeVex
 
             // AppUIState 接收引擎的全部回调
             NemoServiceFactory.createNemoService(AppUIState.getIntance(), AppPathUtils.GetAppDataPath(), false, WinDeviceType.PC_CLIENT);
+            AppUtils.s_IsPub = !VellaLix.Utils.Common.VersionUtil.IsPrivateCloudVersion();
             AppUIState.getIntance().init();
 
-            AppUtils.s_IsPub = AppService.GetService().IsPubLink();
             AppUIState.getIntance().IsOutlookAddin = AppService.GetService().IsOutlookLink();
 
             // init 读出登录历史后 (onDBGetLoginUserListResult) 查询区域域名, 之后打开登录窗口;

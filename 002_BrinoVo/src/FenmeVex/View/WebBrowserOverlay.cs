@@ -29,6 +29,8 @@ namespace FenmeVex.View
         private Window mOwner;
         private bool mIsClosed = false;
         private string mUrl = null;
+        // 页面自己隐藏了浮层后，所属窗口再显示/还原时不再显示
+        private bool mShowWithOwner = true;
 
         public WebBrowserOverlay(FrameworkElement placementTarget)
             : this(placementTarget, null, null)
@@ -119,6 +121,7 @@ namespace FenmeVex.View
 
         public new void Show()
         {
+            mShowWithOwner = true;
             // 所属窗口显示过之后才能做 Owner（主窗口在构造时就建了浮层）
             if (Owner == null && mOwner != null && mOwner.IsVisible)
             {
@@ -138,14 +141,20 @@ namespace FenmeVex.View
         {
             bool visible = mPlacementTarget.IsVisible && (mOwner == null || (mOwner.IsVisible && mOwner.WindowState != WindowState.Minimized));
             // 地址可能在所属窗口显示之前设置（如 HostLiveWindow），那时浏览器还没有 Source
-            if (visible && (mUrl != null || _wb.Source != null))
+            if (visible && mShowWithOwner && (mUrl != null || _wb.Source != null))
             {
                 Show();
             }
             else if (!visible)
             {
-                Hide();
+                base.Hide();
             }
+        }
+
+        public new void Hide()
+        {
+            mShowWithOwner = false;
+            base.Hide();
         }
 
         /// <summary>

@@ -297,6 +297,7 @@ namespace FenmeVex
                     }
 
                     Logout();   
+                    OpenLoginWindow();
                 }
 
                 if (AccountService.GetService().IsLoginSuccessed == true && 

@@ -62,7 +62,6 @@ namespace FenmeVex
                 this.CloseMainControlWindow();
                 this.CloseMeetingManagerWindow();
                 ViewModelLocator.Instance.AboutVM.ResetData();
-                this.OpenLoginWindow();
             }
             AccountService.GetService().IsLxLogin = false;
             DatabaseService.GetService().InitPrefixService();

@@ -695,6 +695,7 @@ namespace FenmeVex.View
         {
             this.exitAppOnClosed = false;
             this.Window_Closed(null, null);
+            AppUIState.getIntance().OpenLoginWindow();
         }
 
         private void TitleBar_MouseRightBtnDown(object sender, MouseButtonEventArgs e)

@@ -14,11 +14,12 @@ namespace FenmeVex.ViewModel.Main.Account
         public PasswordExpiredCountDownViewModel(IBaseWindowView win) : base(win)
         {
             mWin = win;
+            initialize();
         }
 
         private void initialize()
         {
-
+            PasswordModel.PasswordExpiredDays = AccountService.GetService().PasswordExpiredDays;
         }
 
         private GalaSoft.MvvmLight.Command.RelayCommand mYesCmd = null;

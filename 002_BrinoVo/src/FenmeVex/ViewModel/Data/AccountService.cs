@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using log4net;
 using FenmeVex.Service;
 using UICommons.Model;
@@ -44,6 +45,8 @@ namespace FenmeVex.ViewModel.Data
         /// </summary>
         private const long PasswordExpireRemindDays = 7;
 
+        private readonly Subject<EventArgs> mPwdExpiredEvent = new Subject<EventArgs>();
+
         public static AccountService GetService()
         {
             return Lazy.Value;
@@ -80,6 +83,11 @@ namespace FenmeVex.ViewModel.Data
         public UserDevice UserDevice { get; set; }
 
         public UserProfile UserProfile { get; set; }
+
+        /// <summary>
+        /// 密码将要过期时通知
+        /// </summary>
+        public IObservable<EventArgs> PwdExpiredEventObs => mPwdExpiredEvent.AsObservable();
 
         public string DisplayName { get; set; } = string.Empty;
 

@@ -83,6 +83,7 @@ namespace FenmeVex.ViewModel
             
             dispList.Add(CallService.GetService().InviteCallNotifyEventObs.ObserveOnDispatcher().XySubscribe(OnInviteCallNotify));
             
+            dispList.Add(AccountService.GetService().PwdExpiredEventObs.ObserveOnDispatcher().XySubscribe(OnPwdExpired));
 
             dispList.Add(MediaService.GetService().SubscribeAudioInDevChanged(onAudioInDevChanged));
             dispList.Add(MediaService.GetService().SubscribeAudioOutDevChanged(onAudioOutDevChanged));

@@ -332,15 +332,16 @@ namespace WinXYSDK
             mCallbacks?.onVideoStreamChanged(result);
         }
 
-        // content
+        // content: the request is taken at once (Sending); this endpoint becomes the presenter later, from the SDK's thread
         public void dualStreamStart(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type, bool enableAnnotation)
         {
             mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.SENDING, mode, string.Empty);
+            Post(() => mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_PRESENTER, mode, string.Empty));
         }
 
         public void dualStreamStop(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type)
         {
-            mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_IDLE, mode, string.Empty);
+            Post(() => mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_IDLE, mode, string.Empty));
         }
 
         // the board of the call (its number) on the cloud: the host is the cloud address the engine handed over

@@ -319,17 +319,23 @@ namespace WinXYSDK
             {
                 layoutInfos = views.Take(mLayoutResources.Length).Select((view, i) => new UILayoutResultElementManaged
                 {
-                    callUri = view.callUri,
-                    remoteName = view.callUri,
+                    callUri = Address(view),
+                    remoteName = Convert.ToBase64String(Encoding.UTF8.GetBytes(Number(Address(view)))),   // the engine decodes it
                     sessionId = view.sessionId,
                     sessionType = view.sessionId == 1 ? AVSessionTypeManaged.eAVSessionType_Content : AVSessionTypeManaged.eAVSessionType_Video,
-                    dataSourceID = view.callUri + "#" + view.sessionId,
+                    dataSourceID = Address(view) + "#" + view.sessionId,
                     layoutState = LayoutVideoStateManaged.RECVING,
                     feccOri = view.sessionId == 1 ? 0 : FAR_END_FECC_ORI,
                     uiResource = mLayoutResources[i],
                 }).ToArray(),
             };
             mCallbacks?.onVideoStreamChanged(result);
+        }
+
+        // a view asked for without an address (CustomLayoutMgr asks so for the views of a page) is the far end's
+        private string Address(UIViewReqInfoManaged view)
+        {
+            return string.IsNullOrEmpty(view.callUri) ? mRemoteUri : view.callUri;
         }
 
         // content: the request is taken at once (Sending); this endpoint becomes the presenter later, from the SDK's thread

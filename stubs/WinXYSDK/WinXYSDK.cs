@@ -200,11 +200,13 @@ namespace WinXYSDK
             Post(() => Connect(callIndex));
         }
 
+        // an invitation answered: the call is taken at once (Offering, on which the program opens the call window)
         public void acceptCall(string json)
         {
             JObject req = JObject.Parse(json);
             int callIndex = (int?)req["call_index"] ?? 0;
             mRemoteUri = (string)req["callee_uri"] ?? string.Empty;
+            ReportCallState(callIndex, CallStateManaged.eOffering, string.Empty);
             Post(() => Connect(callIndex));
         }
 

@@ -204,6 +204,8 @@ namespace CloudServer
                 return Json(new JsonObject { ["currentSitePathId"] = current ?? "", ["siteList"] = new JsonArray(site) });
             });
             On("^/api/rest/v3/en/(auto/)?netToolServer$", true, r => Json(new JsonObject { ["netTestServer"] = "127.0.0.1:" + sPort }));
+            // the net-tool server named there (this listener): takes the test's upload, answers the download it asks for
+            On("^/nettool$", false, r => new Answer { Body = new byte[int.Parse(r.Query["download"] ?? "0")], Type = "application/octet-stream" });
             On("^/api/rest/v3/en/page/client/shareConference/infomation$", true, r =>
             {
                 string number = r.Query["conferenceNumber"] ?? "";

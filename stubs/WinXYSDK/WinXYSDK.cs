@@ -25,6 +25,7 @@ namespace WinXYSDK
         private int mLastCallIndex = 0;
         private int mActiveCallIndex = -1;
         private string mRemoteUri = string.Empty;
+        private readonly List<JObject> mCameras = new List<JObject>();
         // the far end's camera abilities (feccOri bits: 1 pan, 2 tilt, 4 zoom), the value the engine gives a camera
         // that can be steered (RestAPI.setFeccOri)
         private const uint FAR_END_FECC_ORI = 22;
@@ -108,8 +109,6 @@ namespace WinXYSDK
         public void mediaFileRelease() { }
         public void setMediaFileShareOnlyMode() { }
         public void notifyNetworkChanged(string ipAddr, int networkType, string netKey) { }
-        public void startSurveillances(string ipcJson) { }
-        public void stopSurveillances(string ipcJson) { }
         public void notifyAudioDeviceEvent(AudioDeviceTypeManaged type, AudioDeviceEventManaged evt) { }
         public void setAudioDeviceParam(AudioDeviceTypeManaged type, AudioDeviceParamManaged param) { }
 
@@ -332,6 +331,38 @@ namespace WinXYSDK
                 }).ToArray(),
             };
             mCallbacks?.onVideoStreamChanged(result);
+        }
+
+        // surveillance: the request names the cameras, {"survId":1,"ipcList":[{"deviceID":"ipc-1","displayName":"Door"}]};
+        // the layout (the engine's SurResp) holds one element a camera started and not stopped, each shown on the render
+        // view of its place (setLayoutConfig); it comes from the SDK's thread after the request returned
+        public void startSurveillances(string ipcJson)
+        {
+            JObject req = JObject.Parse(ipcJson);
+            mCameras.AddRange(req["ipcList"].Cast<JObject>());
+            ReportSurveillances(req["survId"]);
+        }
+
+        public void stopSurveillances(string ipcJson)
+        {
+            JObject req = JObject.Parse(ipcJson);
+            mCameras.RemoveAll(ipc => req["ipcList"].Any(stop => (string)stop["deviceID"] == (string)ipc["deviceID"]));
+            ReportSurveillances(req["survId"]);
+        }
+
+        private void ReportSurveillances(JToken survId)
+        {
+            JObject layout = new JObject
+            {
+                ["survId"] = survId,
+                ["layoutList"] = new JArray(mCameras.Select((ipc, i) => new JObject(ipc)
+                {
+                    ["dataSourceID"] = "surv#" + ipc["deviceID"],
+                    ["status"] = "SURVEILLANCE_STATUS_STREAM_RECEIVED",
+                    ["viewHandler"] = i < mLayoutResources.Length ? mLayoutResources[i].viewId.ToInt64() : 0,
+                })),
+            };
+            Post(() => mCallbacks?.onSurveillanceLayoutInfoChanged(layout.ToString(Formatting.None)));
         }
 
         // a view asked for without an address (CustomLayoutMgr asks so for the views of a page) is the far end's

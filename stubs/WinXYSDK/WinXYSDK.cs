@@ -254,6 +254,8 @@ namespace WinXYSDK
             }
             catch (JsonException)
             {
+                Log("call signal not json: " + text);
+                return;
             }
             if ((string)msg?["type"] != "invite")
             {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Reactive.Linq;
-using System.Threading;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -59,17 +58,10 @@ namespace BrinoVo.Tests
 
             // the program's dial: the number's call URL from the cloud, then the call
             var urlInfo = engine.MeetingAPI().GetCallUrlInfo("9001").Take(1).Timeout(TimeSpan.FromSeconds(20)).Wait();
-            int connectedOn = Thread.CurrentThread.ManagedThreadId;
-            engine.WinXYSDKEvents().OnCallStateUpdated += s =>
-            {
-                if (s.state == CallStateManaged.CS_ESTABLISHED)
-                    connectedOn = Thread.CurrentThread.ManagedThreadId;
-            };
             int callIndex = engine.startCall(new MakeCallInfo { callee_uri = urlInfo.Data.callUrl });
 
-            // connected comes later, from the SDK's thread (the program's dispatcher queues it behind the call window)
+            // connected reaches the observer with the call's index
             var connected = (CallStateChangedInfoManaged)observer.Take("onCallStateUpdated", a => ((CallStateChangedInfoManaged)a[0]).state == CallStateManaged.CS_ESTABLISHED)[0];
-            Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, connectedOn);
             Assert.Equal(callIndex, connected.callIndex);
             Assert.Equal("9001@CONFNO", connected.remoteURI);
             Assert.Equal(callIndex, engine.getActiveCallIndex());

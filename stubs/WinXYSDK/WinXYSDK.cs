@@ -25,6 +25,7 @@ namespace WinXYSDK
         private int mLastCallIndex = 0;
         private int mActiveCallIndex = -1;
         private string mRemoteUri = string.Empty;
+        private readonly List<JObject> mCameras = new List<JObject>();
         // the far end's camera abilities (feccOri bits: 1 pan, 2 tilt, 4 zoom), the value the engine gives a camera
         // that can be steered (RestAPI.setFeccOri)
         private const uint FAR_END_FECC_ORI = 22;
@@ -108,8 +109,6 @@ namespace WinXYSDK
         public void mediaFileRelease() { }
         public void setMediaFileShareOnlyMode() { }
         public void notifyNetworkChanged(string ipAddr, int networkType, string netKey) { }
-        public void startSurveillances(string ipcJson) { }
-        public void stopSurveillances(string ipcJson) { }
         public void notifyAudioDeviceEvent(AudioDeviceTypeManaged type, AudioDeviceEventManaged evt) { }
         public void setAudioDeviceParam(AudioDeviceTypeManaged type, AudioDeviceParamManaged param) { }
 
@@ -200,11 +199,13 @@ namespace WinXYSDK
             Post(() => Connect(callIndex));
         }
 
+        // an invitation answered: the call is taken at once (Offering, on which the program opens the call window)
         public void acceptCall(string json)
         {
             JObject req = JObject.Parse(json);
             int callIndex = (int?)req["call_index"] ?? 0;
             mRemoteUri = (string)req["callee_uri"] ?? string.Empty;
+            ReportCallState(callIndex, CallStateManaged.eOffering, string.Empty);
             Post(() => Connect(callIndex));
         }
 
@@ -253,6 +254,8 @@ namespace WinXYSDK
             }
             catch (JsonException)
             {
+                Log("call signal not json: " + text);
+                return;
             }
             if ((string)msg?["type"] != "invite")
             {
@@ -319,11 +322,11 @@ namespace WinXYSDK
             {
                 layoutInfos = views.Take(mLayoutResources.Length).Select((view, i) => new UILayoutResultElementManaged
                 {
-                    callUri = view.callUri,
-                    remoteName = view.callUri,
+                    callUri = Address(view),
+                    remoteName = Convert.ToBase64String(Encoding.UTF8.GetBytes(Number(Address(view)))),   // the engine decodes it
                     sessionId = view.sessionId,
                     sessionType = view.sessionId == 1 ? AVSessionTypeManaged.eAVSessionType_Content : AVSessionTypeManaged.eAVSessionType_Video,
-                    dataSourceID = view.callUri + "#" + view.sessionId,
+                    dataSourceID = Address(view) + "#" + view.sessionId,
                     layoutState = LayoutVideoStateManaged.RECVING,
                     feccOri = view.sessionId == 1 ? 0 : FAR_END_FECC_ORI,
                     uiResource = mLayoutResources[i],
@@ -332,15 +335,54 @@ namespace WinXYSDK
             mCallbacks?.onVideoStreamChanged(result);
         }
 
-        // content
+        // surveillance: the request names the cameras, {"survId":1,"ipcList":[{"deviceID":"ipc-1","displayName":"Door"}]};
+        // the layout (the engine's SurResp) holds one element a camera started and not stopped, each shown on the render
+        // view of its place (setLayoutConfig); it comes from the SDK's thread after the request returned
+        public void startSurveillances(string ipcJson)
+        {
+            JObject req = JObject.Parse(ipcJson);
+            mCameras.AddRange(req["ipcList"].Cast<JObject>());
+            ReportSurveillances(req["survId"]);
+        }
+
+        public void stopSurveillances(string ipcJson)
+        {
+            JObject req = JObject.Parse(ipcJson);
+            mCameras.RemoveAll(ipc => req["ipcList"].Any(stop => (string)stop["deviceID"] == (string)ipc["deviceID"]));
+            ReportSurveillances(req["survId"]);
+        }
+
+        private void ReportSurveillances(JToken survId)
+        {
+            JObject layout = new JObject
+            {
+                ["survId"] = survId,
+                ["layoutList"] = new JArray(mCameras.Select((ipc, i) => new JObject(ipc)
+                {
+                    ["dataSourceID"] = "surv#" + ipc["deviceID"],
+                    ["status"] = "SURVEILLANCE_STATUS_STREAM_RECEIVED",
+                    ["viewHandler"] = i < mLayoutResources.Length ? mLayoutResources[i].viewId.ToInt64() : 0,
+                })),
+            };
+            Post(() => mCallbacks?.onSurveillanceLayoutInfoChanged(layout.ToString(Formatting.None)));
+        }
+
+        // a view asked for without an address (CustomLayoutMgr asks so for the views of a page) is the far end's
+        private string Address(UIViewReqInfoManaged view)
+        {
+            return string.IsNullOrEmpty(view.callUri) ? mRemoteUri : view.callUri;
+        }
+
+        // content: the request is taken at once (Sending); this endpoint becomes the presenter later, from the SDK's thread
         public void dualStreamStart(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type, bool enableAnnotation)
         {
             mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.SENDING, mode, string.Empty);
+            Post(() => mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_PRESENTER, mode, string.Empty));
         }
 
         public void dualStreamStop(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type)
         {
-            mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_IDLE, mode, string.Empty);
+            Post(() => mCallbacks?.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STATE_IDLE, mode, string.Empty));
         }
 
         // the board of the call (its number) on the cloud: the host is the cloud address the engine handed over

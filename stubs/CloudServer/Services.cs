@@ -261,7 +261,7 @@ namespace CloudServer
                 sRooms.TryGetValue(number, out JsonObject room);
                 string password = Str(room?["password"]) ?? "";
                 bool scheduled = r["scheduledEventId"] != null && sEvents.Any(e => Str(e["id"]) == r["scheduledEventId"] && Str(e["conferenceNumber"]) == number);
-                return password.Length == 0 || password == r["passwd"] || scheduled ? Ok() : Error(400, 3080, "invalid meeting password");
+                return password.Length == 0 || password == (r["passwd"] ?? r["password"]) || scheduled ? Ok() : Error(400, 3080, "invalid meeting password");
             });
             On("^/api/rest/css/v1/host$", true, r =>
             {
@@ -328,7 +328,8 @@ namespace CloudServer
                 ["data"] = new JsonObject { ["cloudDomainName"] = sBase, ["nemos"] = new JsonArray(), ["userProfileId"] = r.Me.UserId, ["enterpriseShareCenterId"] = r.Me.Member ? EnterpriseId : "", ["ownerType"] = 0 }
             }));
             // live: the list page creates a live of the user's meeting room and links to its management path, where
-            // the program's live page opens the host-live window (the path itself answers the live's page)
+            // the program's live page opens the host-live window; that window's page (pcclientLiveEntryUrl + manage)
+            // links to starting the live's call and to its control, filled from the live (its number is its id)
             On("^/page/live/list$", true, r =>
             {
                 string number = Str(RoomOf(r.Me)["meetingNumber"]);
@@ -336,8 +337,13 @@ namespace CloudServer
                 return Text("<html><body><a href=\"/live/liveVideo/pcclient/manage?liveId=" + number + "&amp;confNo=" + number + "\">"
                     + WebUtility.HtmlEncode(r.Me.DisplayName) + " - " + number + "</a></body></html>", "text/html");
             });
-            On("^/live/liveVideo/pcclient/manage$", false, r => sLives.TryGetValue(r.Query["confNo"] ?? "", out string status)
-                ? Text("<html><body><h1>live " + WebUtility.HtmlEncode(r.Query["confNo"]) + ": " + status + "</h1></body></html>", "text/html") : Error(404, 3001, "no such live"));
+            On("^/live/liveVideo/pcclient/manage$|^/page/live/manage$", false, r =>
+            {
+                string number = r.Query["confNo"] ?? "", query = "livingNo=" + WebUtility.UrlEncode(number) + "&amp;liveId=" + WebUtility.UrlEncode(r.Query["liveId"] ?? "");
+                return sLives.TryGetValue(number, out string status)
+                    ? Text("<html><body><h1>live " + WebUtility.HtmlEncode(number) + ": " + status + "</h1><a href=\"obnerex-call://live?" + query + "&amp;action=start\">start</a> "
+                        + "<a href=\"obnerex-controllive://live?" + query.Replace("livingNo=", "confNo=") + "\">control</a></body></html>", "text/html") : Error(404, 3001, "no such live");
+            });
             // the call-end reasons explained: the stand-in ends no call itself, so its file explains none
             On("^/api/rest/css/errorCode$", true, r => Json(new JsonObject { ["version"] = "1", ["link"] = sBase + "/errorCode.json" }));
             On("^/errorCode\\.json$", false, r => Json(new JsonObject { ["version"] = "1", ["zh_CN"] = new JsonObject(), ["zh_TW"] = new JsonObject(), ["en_US"] = new JsonObject() }));

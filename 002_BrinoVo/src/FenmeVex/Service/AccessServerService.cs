@@ -74,6 +74,7 @@ namespace FenmeVex.Service
                 {
                     WindowHelper.GetMainWindow()?.SetKitoutFlag(true);
                     AppUIState.getIntance().Logout();
+                    AppUIState.getIntance().OpenLoginWindow();
                     ViewModelLocator.Instance.LoginVM.onTickout();
                 }
             });

@@ -38,6 +38,7 @@ namespace FenmeVex.View
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            AppUIState.getIntance().SetMainWindowShadow(1);
             Close();
         }
     }

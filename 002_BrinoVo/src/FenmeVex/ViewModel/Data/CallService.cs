@@ -1659,6 +1659,13 @@ namespace FenmeVex.ViewModel.Data
             GetService().CallSource = ParticipateMeetingEnum.AcceptCall;
 
             callSession.mIsCallAnswered = true;
+            // 接听时即以来电方为会话对象（呼叫窗口 OnCalling 读它）
+            if (callSession.mIncomingCallUrlInfo != null)
+            {
+                CallUrlInfoResponse call_urlinfo = callSession.mIncomingCallUrlInfo;
+                SelectedDevice = new DeviceInfo($"{call_urlinfo.deviceId}", call_urlinfo.displayName, call_urlinfo.number,
+                    call_urlinfo.avatar, call_urlinfo.numberType, "", false);
+            }
 
             GetService().AcceptCall(acceptCallInfo);
             GetService().AddCallHistory2ServerWithUpdate(GetService().IncomingCallUrl, GetService().IncomingDisplayNumber, CallHistory.TypeAnswerCall);

@@ -424,7 +424,7 @@ namespace VellaLix.Module.DataCenter
                           "                WHEN number LIKE  '%" + key + "%' THEN 'k'" +
                           "                WHEN email LIKE  '" + key + "'   THEN 'l'" +
                           "                WHEN email LIKE  '" + key + "%'  THEN 'm' " +
-                          string.Format("               WHEN email LIKE  '%{0}%' THEN 'n'  END ASC,A.namePinyin COLLATE NOCASE ASC LIMIT {1} ,{2}", key, pageIndex, pageNum);
+                          string.Format("               WHEN email LIKE  '%{0}%' THEN 'n'  END ASC,A.namePinyin COLLATE NOCASE ASC LIMIT {1} ,{2}", key, pageIndex * pageNum, pageNum);
 
             log.Info("---DB--- GetContactPage4Search sql :  " + sql);
 

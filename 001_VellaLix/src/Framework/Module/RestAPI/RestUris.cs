@@ -644,14 +644,14 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getVodThumbnailUri(string fileName, Int64 fileId, string secureKey)
         {
-            var query = string.Format("fileName=%s&fileId=%d&securityKey={0}", fileName, fileId, secureKey);
+            var query = string.Format("fileName={0}&fileId={1}&securityKey={2}", fileName, fileId, secureKey);
             return httpUri(mServer, mPathPrefix + "thumbnail", query, null);
         }
         public Uri getVodPlayUrl(string cryptoKey, Int64 fid)
         {
             if (mServerCofig == null)
                 return null;
-            var query = string.Format("fid=%d&cryptoKey=%s&securityKey={0}", fid, cryptoKey, mSecureKey);
+            var query = string.Format("fid={0}&cryptoKey={1}&securityKey={2}", fid, cryptoKey, mSecureKey);
             return ResourceHelper.CreateUri(mServerCofig.vodBrokerHost + "/vod/v3/en/play.link?" + query);
         }
 
@@ -695,7 +695,7 @@ namespace VellaLix.Module.RestAPI
             {
                 cityEncode = "";
             }
-            var query = string.Format("securityKey=%s&provincename=%s&cityname=%s", mSecureKey, provinceEncode, cityEncode);
+            var query = string.Format("securityKey={0}&provincename={1}&cityname={2}", mSecureKey, provinceEncode, cityEncode);
             return httpUri(mServer, mPathPrefix + "cityinfo/areacode", query, null);
         }
         public Uri getPhoneAvailableTime()
@@ -716,7 +716,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getContactInfo(string phoneNumber)
         {
-            var uri = string.Format("phone=%s&securityKey={0}", phoneNumber, mSecureKey);
+            var uri = string.Format("phone={0}&securityKey={1}", phoneNumber, mSecureKey);
             return httpUri(mServer, mPathPrefix + "users/query", uri, null);
         }
 
@@ -777,12 +777,12 @@ namespace VellaLix.Module.RestAPI
         }
         public Uri getEnterpriseMode(string deviceSN)
         {
-            var query = string.Format("nemoSN=%s", deviceSN);
+            var query = string.Format("nemoSN={0}", deviceSN);
             return httpUri(mServer, "/api/rest/enterprisenemos", query, null);
         }
         public Uri getNemoUseMode(string deviceSN, string profileId)
         {
-            var path = string.Format(mPathPrefix + "enterprisenemos/%s", deviceSN);
+            var path = string.Format(mPathPrefix + "enterprisenemos/{0}", deviceSN);
             var query = string.Format("profileId={0}&securityKey={1}", profileId, mSecureKey);
             return httpUri(mServer, path, query, null);
         }
@@ -1458,7 +1458,7 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getMemberByParamUrl(string securityKey, string enterpriseId, string condition, int pageSize)
         {
-            string path = string.Format("/api/rest/v3/contact/getAllLimitByEnterpriseId?e?enterpriseId={0}&securityKey={1}&showParentPath=true&param={3}&page=0&size={2}",
+            string path = string.Format("/api/rest/v3/contact/getAllLimitByEnterpriseId?enterpriseId={0}&securityKey={1}&showParentPath=true&param={3}&page=0&size={2}",
                 enterpriseId, securityKey, pageSize, condition);
             return httpUri(mServer, path, null, null);
         }

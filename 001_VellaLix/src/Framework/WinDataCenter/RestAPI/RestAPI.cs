@@ -710,6 +710,7 @@ namespace VellaLix.Module.RestAPI
                             log.Error(e.ToString());
                         }
                     }
+                    mCallbacks.onRestGetDefaultSite(null, restAPIResult == 0 ? RestAPIResults.ServerError : restAPIResult);
                 });
         }
         public void GetcloudMeetingNum(string meetingNum)
@@ -735,6 +736,7 @@ namespace VellaLix.Module.RestAPI
                         log.Error(e.ToString());
                     }
                 }
+                mCallbacks.onRestGetMeetingNum(null, restAPIResult == 0 ? RestAPIResults.ServerError : restAPIResult);
             });
         }
 

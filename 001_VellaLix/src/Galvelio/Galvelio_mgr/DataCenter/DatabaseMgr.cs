@@ -631,13 +631,13 @@ namespace VellaLix.Module.DataCenter
             try
             {
                 string sql = "";
-                if (floor == 0)
+                if (!IsEntryExisting(utilityTableName, "utilityKey", "floor"))
                 {
-                    sql = "insert into utility (utilityKey, utilityValue) values ('floor', '" + floor.ToString() + "')";
+                    sql = "insert into " + utilityTableName + " (utilityKey, utilityValue) values ('floor', '" + floor.ToString() + "')";
                 }
                 else
                 {
-                    sql = "update utility set utilityValue = " + floor.ToString() + " where utilityKey = 'floor'";
+                    sql = "update " + utilityTableName + " set utilityValue = " + floor.ToString() + " where utilityKey = 'floor'";
                 }
 
                 conn = new OleDbConnection(connectionString);
@@ -674,7 +674,7 @@ namespace VellaLix.Module.DataCenter
             long floor = 0;
             try
             {
-                string sql = "select utilityValue from utility where utilityKey = 'floor'";
+                string sql = "select utilityValue from " + utilityTableName + " where utilityKey = 'floor'";
                 conn = new OleDbConnection(connectionString);
                 OleDbCommand cmd = new OleDbCommand(sql, conn);
                 conn.Open();
@@ -750,7 +750,7 @@ namespace VellaLix.Module.DataCenter
                         log.Error("fill userlist error: " + e);
                     }
                 }
-                if(needColumnFix)
+                if(needColumnFix && !dataSet.Tables[usersTableName].Columns.Contains("accountType"))
                 {
                     delTableByTableName(usersTableName);
                     createUsersTable();

@@ -26,9 +26,9 @@ namespace VellaLix.Module.RestAPI
         private void handleAddPairedMemberResponse(HttpResponse httpResponse)
         {
             RestAPIResults result = GetRestResponseStatusCode(httpResponse);
-            string responseStr = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
+            string responseStr = httpResponse != null && httpResponse.hasData() ? System.Text.Encoding.UTF8.GetString(httpResponse.Data) : string.Empty;
             EduResponse response = (EduResponse)JsonUtil.toObject(responseStr, typeof(EduResponse));
-            if (200 != response.errorCode)
+            if (response == null || 200 != response.errorCode)
                 result = RestAPIResults.ServerError;
 
             log.Info("handleAddPairedMemberResponse : " + result.ToString());
@@ -105,9 +105,9 @@ namespace VellaLix.Module.RestAPI
         {
             RestAPIResults result = GetRestResponseStatusCode(httpResponse);
 
-            string responseStr = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
+            string responseStr = httpResponse != null && httpResponse.hasData() ? System.Text.Encoding.UTF8.GetString(httpResponse.Data) : string.Empty;
             EduResponse response = (EduResponse)JsonUtil.toObject(responseStr, typeof(EduResponse));
-            if (200 != response.errorCode)
+            if (response == null || 200 != response.errorCode)
                 result = RestAPIResults.ServerError;
 
             log.Info("handleInvite2ClassResponse : " + result.ToString());
@@ -169,7 +169,7 @@ namespace VellaLix.Module.RestAPI
                         result = RestAPIResults.ServerError;
                     }
                 }
-                mCallbacks.onRestFindCurCmaeraVersion(httpResponse.Data, result, cameraIp, displayname);
+                mCallbacks.onRestFindCurCmaeraVersion(httpResponse?.Data, result, cameraIp, displayname);
             }, 1, null, false);
         }
 
@@ -213,6 +213,12 @@ namespace VellaLix.Module.RestAPI
         {
             if (e != null)
             {
+                if (e.Error != null || e.Cancelled)
+                {
+                    log.Info("handleUploadCameraUpgradeFile failed: " + e.Error?.Message);
+                    mCallbacks.onRestUploadCameraUpgradeFile(RestAPIResults.ServerError, string.Empty);
+                    return;
+                }
                 string result = System.Text.Encoding.UTF8.GetString(e.Result);
                 log.Info("handleUploadCameraUpgradeFile res: " + result);
                 try
@@ -305,7 +311,7 @@ namespace VellaLix.Module.RestAPI
                         result = RestAPIResults.ServerError;
                     }
                 }
-                mCallbacks.onRestCurConferenceMettingIdResult(httpResponse.Data, result);
+                mCallbacks.onRestCurConferenceMettingIdResult(httpResponse?.Data, result);
             });
         }
         #endregion

@@ -442,7 +442,7 @@ namespace VellaLix.Module.RestAPI
                         mProvision.uri = String.IsNullOrEmpty(resp.callUri) ? startCallUri(mUserProfile.id.ToString(), mProvision.deviceType) : resp.callUri;
                       
                         log.Info("mUserProfile.cellPhone: " + LogUtil.Base64Log(mUserProfile?.cellPhone??""));
-                        String model = Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        String model = Regex.Replace(mUserProfile.cellPhone ?? "", @"\+[0-9]{1,}-", "");
                         if (null == loginRequest)
                         {
                             PrepareLoginRequest();
@@ -509,6 +509,7 @@ namespace VellaLix.Module.RestAPI
                 {
                     log.Info("handleEduCreateLiveResponse, JsonUtil.toObject exception:" + ex.StackTrace);
                     result = RestAPIResults.ServerError;
+                    mCallbacks.onRestEduCreateLiveResult(errResp, result);
                 }
             }
 
@@ -752,7 +753,7 @@ namespace VellaLix.Module.RestAPI
                 }
             }
 
-            mCallbacks.onRestGetEnterpriseConferencResult(httpResponse.Data,result);
+            mCallbacks.onRestGetEnterpriseConferencResult(httpResponse?.Data,result);
         }
     }
 }

@@ -512,7 +512,7 @@ namespace VellaLix.Module.RestAPI
 			}
 			else
 			{
-				requestBody = "{\"number\":\"" + number + "\", \"passwd\":\"" + password + "\"}";
+				requestBody = JsonConvert.SerializeObject(new { number = number ?? "", passwd = password ?? "" });
 			}
 
 			HttpRequest request = new HttpPut(uri);

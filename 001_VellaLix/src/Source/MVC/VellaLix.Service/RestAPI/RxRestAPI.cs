@@ -137,6 +137,7 @@ namespace VellaLix.Service.RestAPI.Rx
                                     else
                                     {
                                         observer.OnNext(result);
+                                        observer.OnCompleted();
                                     }
                                     return Disposable.Empty;
                                 })
@@ -155,6 +156,7 @@ namespace VellaLix.Service.RestAPI.Rx
                                     else
                                     {
                                         observer.OnNext(result);
+                                        observer.OnCompleted();
                                     }
                                     return Disposable.Empty;
                                 })

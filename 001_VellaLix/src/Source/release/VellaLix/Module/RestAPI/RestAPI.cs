@@ -252,7 +252,7 @@ namespace VellaLix.Module.RestAPI
                 HttpRequest request = new HttpPost(uri);
                 request.setData(msgBody);
 
-                log.Info("<-- post LXlogin --> msgBody: " + msgBody);
+                log.Info("<-- post LXlogin -->");
 
                 HttpConnector.postExecute(request, handleTokenLoginResponse);
             }

@@ -118,6 +118,7 @@ namespace VellaLix.Module.DataCenter
         {
             mHandler.sendAction(() =>
             {
+                ReTryCount = 3;
                 ReInit();
             });
         }

@@ -474,7 +474,7 @@ namespace VellaLix.Module.RestAPI
 
                         log.Info("mUserProfile.cellPhone: " + mUserProfile?.cellPhone);
                         // Remove country code prefix
-                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone ?? "", @"\+[0-9]{1,}-", "");
                         loginRequest.account = account;
                         loginRequest.model = account + "Win";
                         mUris.model = loginRequest.model;
@@ -503,7 +503,7 @@ namespace VellaLix.Module.RestAPI
         }
         private void PrepareQRLoginRequest()
         {
-            if (qrLoginRequest != null) return;
+            if (qrLoginRequest != null) { qrLoginRequest.token = mUris.QRloginToken; return; }
             lock (this)
             {
                 qrLoginRequest = new QrCodeLoginRequest();
@@ -578,7 +578,7 @@ namespace VellaLix.Module.RestAPI
 
                         log.Info("mUserProfile.cellPhone: " + LogUtil.Base64Log(mUserProfile?.cellPhone ?? ""));
                         // Remove country code prefix
-                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone, @"\+[0-9]{1,}-", "");
+                        string account = System.Text.RegularExpressions.Regex.Replace(mUserProfile.cellPhone ?? "", @"\+[0-9]{1,}-", "");
                         if(loginRequest == null)
                         {
                             PrepareLoginRequest();

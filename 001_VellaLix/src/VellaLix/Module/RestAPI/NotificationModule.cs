@@ -366,23 +366,23 @@ namespace VellaLix.Module.RestAPI
         {
             try
             {
-                return id.GetHashCode()
+                return (id?.GetHashCode() ?? 0)
                    ^ startTime.GetHashCode()
                    ^ endTime.GetHashCode()
-                   ^ title.GetHashCode()
-                   ^ address.GetHashCode()
-                   ^ conferenceNumber.GetHashCode()
-                   ^ details.GetHashCode()
+                   ^ (title?.GetHashCode() ?? 0)
+                   ^ (address?.GetHashCode() ?? 0)
+                   ^ (conferenceNumber?.GetHashCode() ?? 0)
+                   ^ (details?.GetHashCode() ?? 0)
                    ^ owner.GetHashCode()
-                   ^ ownerName.GetHashCode()
-                   ^ ownerAvatar.GetHashCode()
-                   ^ password.GetHashCode()
+                   ^ (ownerName?.GetHashCode() ?? 0)
+                   ^ (ownerAvatar?.GetHashCode() ?? 0)
+                   ^ (password?.GetHashCode() ?? 0)
                    ^ type.GetHashCode()
                     ^ meetingType.GetHashCode()
-                    ^ periodDetail.GetHashCode()
+                    ^ (periodDetail?.GetHashCode() ?? 0)
                     ^ periodIndex.GetHashCode()
                     ^ week.GetHashCode()
-                    ^ extras.ToString().GetHashCode();
+                    ^ (extras?.ToString()?.GetHashCode() ?? 0);
             }
             catch (Exception)
             {

@@ -224,7 +224,7 @@ namespace VellaLix.Module.RestAPI {
         public void getScheduledEvents(long startTime = 0L, int days = 30) {
             Uri uri = null;
             if (startTime == 0L) {
-                TimeSpan diff = DateTime.Now - DateTime.Parse("1970-1-1");
+                TimeSpan diff = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 uri = mUris.getScheduledEvents((long)diff.TotalMilliseconds, days);
             }
             else {

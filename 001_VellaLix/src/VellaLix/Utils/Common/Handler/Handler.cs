@@ -44,9 +44,12 @@ namespace VellaLix.Utils.Common
 
         public void shutdown()
         {
+            List<TaskItem> cleared;
             lock (mTaskQueue) {
+                cleared = new List<TaskItem>(mTaskQueue);
                 mTaskQueue.Clear();
             }
+            pulseItems(cleared);
             postAction(() =>
             {
                 mRunning = false;
@@ -99,6 +102,11 @@ namespace VellaLix.Utils.Common
                     Monitor.Pulse(taskItem);
                 }
             }
+            List<TaskItem> remaining;
+            lock (mTaskQueue) {
+                remaining = new List<TaskItem>(mTaskQueue);
+            }
+            pulseItems(remaining);
             log.Warn("Loop Thread[" + mName + "] exit");
         }
 
@@ -150,10 +158,28 @@ namespace VellaLix.Utils.Common
 
         public void sendAction(Action action)
         {
+            if (Thread.CurrentThread == mWorkThread) {
+                action?.Invoke();
+                return;
+            }
             TaskItem task = new TaskItem(action);
             lock (task) {
-                postItem(task, 0);
+                lock (mTaskQueue) {
+                    if (!mRunning) {
+                        return;
+                    }
+                    postItem(task, 0);
+                }
                 Monitor.Wait(task);
+            }
+        }
+
+        private static void pulseItems(List<TaskItem> items)
+        {
+            foreach (TaskItem item in items) {
+                lock (item) {
+                    Monitor.Pulse(item);
+                }
             }
         }
     }

@@ -290,6 +290,8 @@ namespace VellaLix.Utils.http
                             }
                         }
                     }
+                }
+                if (mem.Length > 0) {
                     mem.Write(endBoundaryBytes, 0, endBoundaryBytes.Length);
                 }
                 mem.Position = 0;

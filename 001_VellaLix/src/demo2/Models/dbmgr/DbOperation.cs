@@ -627,7 +627,7 @@ namespace VellaLix.Service.Types
             if (((object)info1 == null) || ((object)info2 == null))
                 return false;
 
-            return false;
+            return info1.Equals(info2);
         }
 
         public static bool operator !=(DBAddressInfo info1, DBAddressInfo info2)

@@ -2744,9 +2744,17 @@ namespace VellaLix.Service
           stream.viewHandle = info.layoutInfos[i].layoutUIResources.viewId;
           if (mWinDeviceType == WinDeviceType.PC_CLIENT)//只有PC端使用用户名和dataSrcId组合展示，Bruce端接口不会传userNameBase64。
           {
-              Byte[] bytes = Convert.FromBase64String(info.layoutInfos[i].remoteName);
-              UTF8Encoding utf8 = new UTF8Encoding(false);
-              stream.displayName = utf8.GetString(bytes);
+              try
+              {
+                  Byte[] bytes = Convert.FromBase64String(info.layoutInfos[i].remoteName);
+                  UTF8Encoding utf8 = new UTF8Encoding(false);
+                  stream.displayName = utf8.GetString(bytes);
+              }
+              catch (FormatException ex)
+              {
+                  mLogger.Error(ex);
+                  stream.displayName = "";
+              }
           }
           else
               stream.displayName = "";
@@ -2776,9 +2784,17 @@ namespace VellaLix.Service
                 stream.viewHandle = info.layoutInfos[i].uiResource.viewId;
                 if (mWinDeviceType == WinDeviceType.PC_CLIENT)//只有PC端使用用户名和dataSrcId组合展示，Bruce端接口不会传userNameBase64。
                 {
-                    Byte[] bytes = Convert.FromBase64String(info.layoutInfos[i].remoteName);
-                    UTF8Encoding utf8 = new UTF8Encoding(false);
-                    stream.displayName = utf8.GetString(bytes);
+                    try
+                    {
+                        Byte[] bytes = Convert.FromBase64String(info.layoutInfos[i].remoteName);
+                        UTF8Encoding utf8 = new UTF8Encoding(false);
+                        stream.displayName = utf8.GetString(bytes);
+                    }
+                    catch (FormatException ex)
+                    {
+                        mLogger.Error(ex);
+                        stream.displayName = "";
+                    }
                 }
                 else
                     stream.displayName = "";

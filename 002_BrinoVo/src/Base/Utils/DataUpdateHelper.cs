@@ -81,22 +81,25 @@ namespace FenmeVex.Common
 
         private void CopyData2NewPath()
         {
-            var sFile = Path.Combine(oldDataPath, DeskDbFileName);
-            var tFile = Path.Combine(newDataPath, DeskDbFileName);
+            var sFile = Path.Combine(oldDataPath, DeskDbBackFileName);
+            var tFile = Path.Combine(newDataPath, DeskDbBackFileName);
             Log.Info("create new dir:" + newDataPath);
             Directory.CreateDirectory(newDataPath);
-            Log.Info("copy " + sFile + " to " + tFile);
-            File.Copy(sFile, tFile);
-
-            sFile = Path.Combine(oldDataPath, DeskDbBackFileName);
-            tFile = Path.Combine(newDataPath, DeskDbBackFileName);
-            Log.Info("copy " + sFile + " to " + tFile);
-            File.Copy(sFile, tFile);
+            if (File.Exists(sFile))
+            {
+                Log.Info("copy " + sFile + " to " + tFile);
+                File.Copy(sFile, tFile, true);
+            }
 
             sFile = Path.Combine(oldDataPath, DbFileName);
             tFile = Path.Combine(newDataPath, DbFileName);
             Log.Info("copy " + sFile + " to " + tFile);
-            File.Copy(sFile, tFile);
+            File.Copy(sFile, tFile, true);
+
+            sFile = Path.Combine(oldDataPath, DeskDbFileName);
+            tFile = Path.Combine(newDataPath, DeskDbFileName);
+            Log.Info("copy " + sFile + " to " + tFile);
+            File.Copy(sFile, tFile, true);
         }
 
         private bool IsNeedCopyData()

@@ -226,15 +226,28 @@ namespace FenmeVex.Common
                 Application.Current.Resources.MergedDictionaries.Remove(appBasicDict);
             }
 
+            if (Application.Current.Resources.MergedDictionaries.Contains(countryCodeDict))
+            {
+                Application.Current.Resources.MergedDictionaries.Remove(countryCodeDict);
+            }
+
             commonStrDict.Source = GetDefaultStringUri(CurrentLanguageInfo.Code);
             appBasicDict.Source = GetAppBasicUri(CurrentLanguageInfo.Code);
+            countryCodeDict.Source = GetCountryCodeUri(CurrentLanguageInfo.Code);
             Application.Current.Resources.MergedDictionaries.Add(commonStrDict);
+            Application.Current.Resources.MergedDictionaries.Add(countryCodeDict);
             Application.Current.Resources.MergedDictionaries.Add(appBasicDict);
             CurrentLanguageCode = CurrentLanguageInfo.Code;
             currentErrorLanguage = CurrentLanguageInfo.Code;
             currentH5Language = CurrentLanguageInfo.Code == LanguageZhEn ? H5En : CurrentLanguageInfo.Code;
             AppUtils.sH5Locale = currentH5Language;
-            UICommons.Base.Utils.WriteRegedit(Registry.CurrentUser, "SOFTWARE\\Classes\\torrera", "LanguageViewModel", CurrentLanguageInfo.Code, RegistryValueKind.String);
+            var customerKey = VellaLix.Utils.Common.VersionUtil.CustomerizedKey;
+            var regPath = customerKey.Equals("renledex") ? "SOFTWARE\\Classes\\BeldaNia"
+                : customerKey.Equals("Welratix") ? "SOFTWARE\\Classes\\WelraTixClient"
+                : customerKey.Equals("melmerix") ? "SOFTWARE\\Classes\\melmerix"
+                : customerKey.Equals("ouc") ? "SOFTWARE\\Classes\\ouc"
+                : "SOFTWARE\\Classes\\torrera";
+            UICommons.Base.Utils.WriteRegedit(Registry.CurrentUser, regPath, "LanguageViewModel", CurrentLanguageInfo.Code, RegistryValueKind.String);
             AppUIState.getIntance().UpdataViewModelData(currentErrorLanguage);
             log.Info("SwitchLanguage, CurrentLanguageCode:" + CurrentLanguageCode + ", currentH5Language:" + currentH5Language + ", currentErrorLanguage:" + currentErrorLanguage);
         }

@@ -124,6 +124,9 @@ namespace FenmeVex.View
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            managerBarTimer.Stop();
+            managerBarTimer.Elapsed -= this.OnManagerBarEvent;
+            managerBarTimer.Dispose();
         }
 
     }

@@ -277,15 +277,19 @@ namespace FenmeVex.View
         public void ShowQRcodeWindow()
         {
             Point relativePoint = this.ImageBtn.PointToScreen(new Point(0, 0));
+            ScanqrcodeWindow?.Close();
             ScanqrcodeWindow = new ScanQrCodeWindow(relativePoint);
             ScanqrcodeWindow.Topmost = true;
             ScanqrcodeWindow.Owner = this;
-            this.LocationChanged += (s, args) =>
-            {
-                Point relativePoint1 = this.ImageBtn.PointToScreen(new Point(0, 0));
-                ScanqrcodeWindow.SetWindowLocation(relativePoint1);
-            };
+            this.LocationChanged -= ScanqrcodeWindow_OwnerLocationChanged;
+            this.LocationChanged += ScanqrcodeWindow_OwnerLocationChanged;
             if (DatabaseService.GetService().AddressInfo.isInDefaultPartition) ScanqrcodeWindow.Hide();
+        }
+
+        private void ScanqrcodeWindow_OwnerLocationChanged(object sender, EventArgs e)
+        {
+            Point relativePoint1 = this.ImageBtn.PointToScreen(new Point(0, 0));
+            ScanqrcodeWindow?.SetWindowLocation(relativePoint1);
         }
 
         public new void Show()

@@ -308,7 +308,7 @@ namespace FenmeVex.ViewModel
             }
             if(mCurrentStreamInfo.layoutInfos[i].layoutState == LayoutVideoStateManaged.RECVING)
             {
-                if(LayoutService.GetService().IsContent(mCurrentStreamInfo.layoutInfos[i]))
+                if(value != null && LayoutService.GetService().IsContent(mCurrentStreamInfo.layoutInfos[i]))
                 {
                     mContentRecvViewBorder = value;
                     value.SizeChanged -= ContentBdVideoCell_SizeChanged;

@@ -41,7 +41,7 @@ namespace FenmeVex.Service
 
         public void OnReceiveLink(string url)
         {
-            if (string.IsNullOrEmpty(url) || !url.StartsWith(TorreRaPub))
+            if (string.IsNullOrEmpty(url) || (!url.StartsWith(TorreRaPub) && !url.StartsWith(TorreRaPri)))
             {
                 Log.Warn("url is invalid:" + url);
                 return;
@@ -53,7 +53,7 @@ namespace FenmeVex.Service
         public bool IsTorreRa(string url)
         {
             return url != null &&
-                  url.StartsWith(TorreRaPub);
+                  (url.StartsWith(TorreRaPub) || url.StartsWith(TorreRaPri));
         }
 
         public bool IsLinkHasParams() => Link != null && !string.IsNullOrEmpty(Link.Query);

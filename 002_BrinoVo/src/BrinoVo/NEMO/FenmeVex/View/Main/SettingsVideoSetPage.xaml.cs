@@ -67,7 +67,7 @@ namespace FenmeVex.View
                 NemoServiceFactory.getNemoService()?.StartCamera(VideoCaptureOrdinalManaged.VIDCAPORD_LOCAL);
                 elemt = NemoServiceFactory.getNemoService()?.getVideoElement4Camera(VideoCaptureOrdinalManaged.VIDCAPORD_LOCAL);
                 {
-                    if (elemt.Parent != null)
+                    if (elemt?.Parent != null)
                         ((Border)elemt.Parent).Child = null;
                 }
             }

@@ -664,8 +664,8 @@ namespace FenmeVex.View
                 if (mIncomingCallPage == null)
                 {
                     mIncomingCallPage = new IncomingCallPage();
+                    mIncomingCallPage.CallResultEvent += HandleIncomingCallResult;
                 }
-                mIncomingCallPage.CallResultEvent += HandleIncomingCallResult;
                 IncomingCallFrame.NavigationService.Navigate(mIncomingCallPage);
 
                 ((CallSessionViewModel)DataContext).OnIncomingCallPageShow(mIncomingCallPage);

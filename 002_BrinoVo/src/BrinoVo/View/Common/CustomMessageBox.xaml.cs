@@ -74,10 +74,12 @@ namespace FenmeVex.View
             if (null != parent)
             {
                 box.Owner = parent;
-                parent.Closed += ((object sender, EventArgs args) =>
+                EventHandler onParentClosed = ((object sender, EventArgs args) =>
                 {
                     box.Cancel_Button_Click(null, null);
                 });
+                parent.Closed += onParentClosed;
+                box.Closed += ((object sender, EventArgs args) => { if (box.Result != MessageBoxResult.None) parent.Closed -= onParentClosed; });
 
                 box.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
@@ -99,10 +101,12 @@ namespace FenmeVex.View
             {
                 box.Owner = parent;
 
-                parent.Closed += ((object sender, EventArgs args) =>
+                EventHandler onParentClosed = ((object sender, EventArgs args) =>
                 {
                     box.Cancel_Button_Click(null, null);
                 });
+                parent.Closed += onParentClosed;
+                box.Closed += ((object sender, EventArgs args) => { if (box.Result != MessageBoxResult.None) parent.Closed -= onParentClosed; });
                 box.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             }
             else

@@ -594,7 +594,7 @@ namespace FenmeVex.View.Utils
                         else if (newList.Count <= 3)
                         {
                             newList[0].uiSubViewInfo.displayArea = (uint)(mLayoutArea * 0.75);
-                            for (int i = 0; i < newList.Count; i++)
+                            for (int i = 1; i < newList.Count; i++)
                             {
                                 newList[i].uiSubViewInfo.displayArea = (uint)(mLayoutArea * (1.0 / 3) * 0.25);
                             }
@@ -602,7 +602,7 @@ namespace FenmeVex.View.Utils
                         else//四画面或五画面
                         {
                             newList[0].uiSubViewInfo.displayArea = (uint)((mLayoutArea * 0.75) * 0.75);
-                            for (int i = 0; i < newList.Count; i++)
+                            for (int i = 1; i < newList.Count; i++)
                             {
                                 newList[i].uiSubViewInfo.displayArea = (uint)(mLayoutArea * (1.0 / 3) * 0.25);
                             }
@@ -632,7 +632,7 @@ namespace FenmeVex.View.Utils
                         else if (newList.Count <= 3)
                         {
                             newList[0].uiSubViewInfo.displayArea = (uint)(mLayoutArea * 0.75);
-                            for (int i = 0; i < newList.Count; i++)
+                            for (int i = 1; i < newList.Count; i++)
                             {
                                 newList[i].uiSubViewInfo.displayArea = (uint)(mLayoutArea * (1.0 / 3) * 0.25);
                             }
@@ -640,7 +640,7 @@ namespace FenmeVex.View.Utils
                         else//四画面或五画面
                         {
                             newList[0].uiSubViewInfo.displayArea = (uint)((mLayoutArea * 0.75) * 0.75);
-                            for (int i = 0; i < newList.Count; i++)
+                            for (int i = 1; i < newList.Count; i++)
                             {
                                 newList[i].uiSubViewInfo.displayArea = (uint)(mLayoutArea * (1.0 / 3) * 0.25);
                             }

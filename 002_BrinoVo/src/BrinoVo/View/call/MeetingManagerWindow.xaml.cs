@@ -74,7 +74,9 @@ namespace FenmeVex.View
                 }
                 if (e.Uri != null && e.Uri.Scheme != null)
                 {
-                    log.Info(string.Format("WebBrowser_Navigating MeetingManagerWindow Uri:{0}", e.Uri));
+                    string navUri = e.Uri.OriginalString;
+                    int navPwdIndex = navUri.IndexOf("hostPwd=", StringComparison.OrdinalIgnoreCase);
+                    log.Info(string.Format("WebBrowser_Navigating MeetingManagerWindow Uri:{0}", navPwdIndex >= 0 ? navUri.Substring(0, navPwdIndex) : navUri));
                     if (e.Uri.Scheme.Equals("switch2normalscreen"))
                     {
                         e.Cancel = true;

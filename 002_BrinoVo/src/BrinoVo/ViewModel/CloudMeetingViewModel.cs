@@ -154,15 +154,15 @@ namespace FenmeVex.ViewModel
             mCloudMeetingRoom = room;
             MyCloudMettingModel.CloudMeetingName = room.displayName;
             MyCloudMettingModel.MyCloudMeetingNumber = room.meetingNumber;
-            MyCloudMettingModel.ShowAllowMultipleRecord = room.configDisplays.multipleRecord
+            MyCloudMettingModel.ShowAllowMultipleRecord = room.configDisplays?.multipleRecord ?? false
                 ? Visibility.Visible
                 : Visibility.Collapsed;
             MyCloudMettingModel.AllSeparateRecord =
-                room.configDisplays.allowSeparateRecord ? Visibility.Visible : Visibility.Collapsed;
+                room.configDisplays?.allowSeparateRecord ?? false ? Visibility.Visible : Visibility.Collapsed;
             MyCloudMettingModel.AllAudioSeparateRecord =
-                room.configDisplays.separateRecordAudio ? Visibility.Visible : Visibility.Collapsed;
+                room.configDisplays?.separateRecordAudio ?? false ? Visibility.Visible : Visibility.Collapsed;
             MyCloudMettingModel.ShowForceRecord =
-                room.configDisplays.forceRecord ? Visibility.Visible : Visibility.Collapsed;
+                room.configDisplays?.forceRecord ?? false ? Visibility.Visible : Visibility.Collapsed;
             if ((mCloudMeetingRoom?.configs == null) || (mCloudMeetingRoom?.configDisplays == null))
             {
                 mlog.Info("cloud meeting room is null");
@@ -271,7 +271,7 @@ namespace FenmeVex.ViewModel
 
             MyCloudMettingModel.AllowCallModeList = new ObservableCollection<string>(allowCallScopeList);
 
-            if (!string.IsNullOrEmpty(mCloudMeetingRoom.configs.allowCallScope))
+            if (!string.IsNullOrEmpty(mCloudMeetingRoom?.configs?.allowCallScope))
             {
                 if (int.Parse(mCloudMeetingRoom.configs.allowCallScope) == 1)
                 {
@@ -446,7 +446,7 @@ namespace FenmeVex.ViewModel
             MyCloudMettingModel.InterpretationVisibility = mCloudMeetingRoom?.configDisplays?.translate ?? false
                 ? Visibility.Visible
                 : Visibility.Collapsed;
-            MyCloudMettingModel.InterpretationIschecked = mCloudMeetingRoom.configs.translate.ToBool();
+            MyCloudMettingModel.InterpretationIschecked = mCloudMeetingRoom?.configs?.translate.ToBool() ?? false;
         }
 
         private void InitWatermarkSetting()

@@ -583,13 +583,16 @@ namespace FenmeVex.ViewModel
 
         private void OnTimedFailureCleanCallBack(object sender, ElapsedEventArgs e)
         {
-            State = CallSessionState.eCallInit;
-            CloseWindwosWhenCallErrorClean();
-            AppUIState.getIntance().onCallErrorClean();
-            if (!AccountService.GetService().IsOnlineStartup && CallService.GetService().QuitWhenCallFinish && !AccountService.GetService().IsSchemeCallAutoLogin)
+            App.RunOnUIThread(() =>
             {
-                Application.Current.Shutdown();
-            }
+                State = CallSessionState.eCallInit;
+                CloseWindwosWhenCallErrorClean();
+                AppUIState.getIntance().onCallErrorClean();
+                if (!AccountService.GetService().IsOnlineStartup && CallService.GetService().QuitWhenCallFinish && !AccountService.GetService().IsSchemeCallAutoLogin)
+                {
+                    Application.Current.Shutdown();
+                }
+            });
         }
         #endregion
 

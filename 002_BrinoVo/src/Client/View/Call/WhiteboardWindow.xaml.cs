@@ -47,6 +47,7 @@ namespace FenmeVex.View
         private List<Point> mDrawingPointList = new List<Point>();
         private bool mIgnoreSelfLineFromServer = false;
         private bool mIsFirstAlreadySend = false;
+        private bool mIsStartSentThisStroke = false;
         private Dictionary<string, DrawingAttributes> mlineDrawingAttributeDict = new Dictionary<string, DrawingAttributes>();
         private int mWidthFromServer;
         private int mHeightFromServer;
@@ -149,6 +150,10 @@ namespace FenmeVex.View
             else
             {
                 mInkCanvas.Cursor = Cursors.Pen;
+                mInkCanvas.PreviewMouseLeftButtonDown -= inkCanvas_PreviewMouseLeftButtonDown;
+                mInkCanvas.PreviewMouseMove -= inkCanvas_PreviewMouseMove;
+                mInkCanvas.StrokeCollected -= inkCanvas_StrokeCollected;
+                mInkCanvas.PreviewMouseLeftButtonUp -= inkCanvas_PreviewMouseLeftButtonUp;
                 mInkCanvas.PreviewMouseLeftButtonDown += inkCanvas_PreviewMouseLeftButtonDown;
                 mInkCanvas.PreviewMouseMove += inkCanvas_PreviewMouseMove;
                 mInkCanvas.StrokeCollected += inkCanvas_StrokeCollected;
@@ -340,6 +345,7 @@ namespace FenmeVex.View
             if (e.LeftButton == MouseButtonState.Pressed)
             {
                 mDrawingPointList.Clear();
+                mIsStartSentThisStroke = false;
                 Point p = e.GetPosition(mInkCanvas);
                 Point ratioP = ConvertToRatioPoint(p);
                 mDrawingPointList.Add(ratioP);
@@ -405,6 +411,7 @@ namespace FenmeVex.View
                             VellaLix.Service.NemoServiceFactory.getNemoService()?.startDrawing(colorStr, (int)mInkCanvas.DefaultDrawingAttributes.Width, pointDataList);
                         }
                         mIsFirstAlreadySend = true;
+                        mIsStartSentThisStroke = true;
                     }
                     else
                     {
@@ -435,6 +442,24 @@ namespace FenmeVex.View
                 pointDataList.AddRange(mDrawingPointList);
                 Point ratioP = ConvertToRatioPoint(e.GetPosition(mInkCanvas));
                 pointDataList.Add(ratioP);
+                if (!mIsStartSentThisStroke)
+                {
+                    string colorStr = mInkCanvas.EditingMode == InkCanvasEditingMode.Ink
+                        ? ConvertToRGBAColorString(mInkCanvas.DefaultDrawingAttributes.Color)
+                        : mColorDictionary[WhiteboardColorType.White].RgbaStr;
+                    if (isToolBarPaused)
+                    {
+                        DrawData startData = new DrawData();
+                        startData.colorStr = colorStr;
+                        startData.width = mInkCanvas.DefaultDrawingAttributes.Width;
+                        startData.pointDataList = new List<Point>(pointDataList);
+                        pauseDrawDataList.Add(startData);
+                    }
+                    else
+                    {
+                        VellaLix.Service.NemoServiceFactory.getNemoService()?.startDrawing(colorStr, (int)mInkCanvas.DefaultDrawingAttributes.Width, new List<Point>(pointDataList));
+                    }
+                }
                 if (isToolBarPaused)
                 {
                     DrawData drawData = new DrawData();

@@ -74,8 +74,8 @@ namespace FenmeVex.View
         private System.DateTime ConvertIntDateTime(double d)
         {
             System.DateTime time = System.DateTime.MinValue;
-            time = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1))
-                .AddMilliseconds(d);
+            time = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc)
+                .AddMilliseconds(d));
             return time;
         }
 

@@ -60,9 +60,14 @@ namespace FenmeVex
                 mToClientSocket = null;
             }
 
-            if (mDataSocket != null)
+            System.Net.Sockets.Socket dataSocket = mDataSocket;
+            if (dataSocket != null)
             {
                 acceptEvent.Set();
+                if (!mServerMode)
+                {
+                    dataSocket.Close();
+                }
             }
 
             if (mThread != null)

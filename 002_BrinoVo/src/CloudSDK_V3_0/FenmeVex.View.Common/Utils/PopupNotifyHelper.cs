@@ -239,7 +239,7 @@ namespace FenmeVex.View.Utils
             this.code = element.GetHashCode().ToString();
             this.ParentWin = element.PlacementTarget;
             var temp = element.Child as FrameworkElement;
-            Height = temp == null ? theHeight : temp.Height;
+            Height = temp == null || double.IsNaN(temp.Height) ? theHeight : temp.Height;
             this.Width = theWidth;
             Space = theSpace;
             this.RelatedElement.Closed += new EventHandler(CheckState);

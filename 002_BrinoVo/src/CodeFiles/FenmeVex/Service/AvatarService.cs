@@ -527,6 +527,13 @@ namespace FenmeVex.Service
             {
                 Log.Info(string.Format("downloadPortrait fail with Exception:{0},url:{1}, the fileName is{2}", e,
                     LogUtil.Base64Log(url), fileName));
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch (Exception)
+                {
+                }
                 return false;
             }
             finally
@@ -569,6 +576,13 @@ namespace FenmeVex.Service
             catch (Exception e)
             {
                 Log.Info(string.Format("downloadPortrait fail with Exception:{0},the fileName is{1}", e, fileName));
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch (Exception)
+                {
+                }
                 action(url, "");
             }
             finally
@@ -655,7 +669,7 @@ namespace FenmeVex.Service
 
                     var index = downloadUrl.LocalPath.LastIndexOf("/", StringComparison.Ordinal);
                     var file = downloadUrl.LocalPath.Substring(index + 1);
-                    return string.IsNullOrEmpty(file) ? string.Empty : file;
+                    return string.IsNullOrEmpty(file) || !IsInPortraitDir(file) ? string.Empty : file;
                 }
 
                 var q = downloadUrl.Query;

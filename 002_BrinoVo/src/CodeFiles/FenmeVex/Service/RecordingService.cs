@@ -87,7 +87,7 @@ namespace FenmeVex.Service
                     {
                         var storage = new ChargeStorage();
                         var errObj = (RestAPIExecptionResponse)JsonUtil.toObject(res.ErrorDataBuf, typeof(RestAPIExecptionResponse));
-                        storage.owner = errObj.developerMessage;
+                        storage.owner = errObj?.developerMessage;
                         storage.APIExecption = errObj;
                         res.Data = storage;
                     }

@@ -730,7 +730,7 @@ namespace FenmeVex.View.CallWindows
                     mVoteWindow.SetContentUrl(url);
                 }
             }
-            mVoteWindow.SetTag(0);
+            mVoteWindow.SetTag(tag);
             mChildWidowManager.Show(mVoteWindow);
         }
 

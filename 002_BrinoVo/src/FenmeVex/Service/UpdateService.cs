@@ -99,11 +99,17 @@ namespace FenmeVex.Service
             sourcePath = Path.Combine(oldDataPath, DeskDbBackFileName);
             destPath = Path.Combine(newDataPath, DeskDbBackFileName);
             Log.Info("copy " + sourcePath + " to " + destPath);
-            System.IO.File.Copy(sourcePath, destPath);
+            if (System.IO.File.Exists(sourcePath))
+            {
+                System.IO.File.Copy(sourcePath, destPath);
+            }
             sourcePath = Path.Combine(oldDataPath, DbFileName);
             destPath = Path.Combine(newDataPath, DbFileName);
             Log.Info("copy " + sourcePath + " to " + destPath);
-            System.IO.File.Copy(sourcePath, destPath);
+            if (System.IO.File.Exists(sourcePath))
+            {
+                System.IO.File.Copy(sourcePath, destPath);
+            }
         }
 
         private bool IsNeedCopyData()

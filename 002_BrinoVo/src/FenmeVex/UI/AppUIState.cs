@@ -255,6 +255,11 @@ namespace FenmeVex
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 var response = resp as AutonetTestServer;
+                if (response == null)
+                {
+                    log.Warn("onRestGetDefaultSite: resp is null!");
+                    return;
+                }
                 if (NetTestList != null&& NetTestList.Count>0)
                 {
                     NetTestList[0].locationOfSitecode = "";

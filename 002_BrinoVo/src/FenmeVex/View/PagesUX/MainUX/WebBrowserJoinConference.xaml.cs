@@ -395,7 +395,7 @@ namespace FenmeVex.View.MainWindows
 
                 if (isInclick)
                 {
-                    CallHistoryData backup = MainViewModel.GetInstance().CallHistoryInfo?.Where(r => r.number.Equals(InputText)).FirstOrDefault();
+                    CallHistoryData backup = MainViewModel.GetInstance().CallHistoryInfo?.Where(r => r.number != null && r.number.Equals(InputText)).FirstOrDefault();
                     if (backup != null)
                     {
                         if (InputText.Equals(backup.number))

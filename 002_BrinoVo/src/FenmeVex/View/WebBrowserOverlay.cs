@@ -139,6 +139,10 @@ namespace FenmeVex.View
         /// </summary>
         public void VisibleChanged()
         {
+            if (mIsClosed)
+            {
+                return;
+            }
             bool visible = mPlacementTarget.IsVisible && (mOwner == null || (mOwner.IsVisible && mOwner.WindowState != WindowState.Minimized));
             // 地址可能在所属窗口显示之前设置（如 HostLiveWindow），那时浏览器还没有 Source
             if (visible && mShowWithOwner && (mUrl != null || _wb.Source != null))

@@ -207,6 +207,7 @@ namespace FenmeVex.ViewModel
             {
                 fileName = fileName.Substring(0, signIndex);
             }
+            fileName = Path.GetFileName(fileName);
             string portraitFolder = AppPathUtils.GetPortraitDir();
             string localFileName = portraitFolder + @"\" + fileName;
             return localFileName;

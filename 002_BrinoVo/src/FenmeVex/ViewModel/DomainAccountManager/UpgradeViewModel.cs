@@ -340,7 +340,7 @@ namespace FenmeVex.ViewModel
             set
             {
                 this.note = value;
-                RaisePropertyChanged("releaseNote");
+                RaisePropertyChanged("ReleaseNote");
             }
         }
         public string NewVerOrDownFailed

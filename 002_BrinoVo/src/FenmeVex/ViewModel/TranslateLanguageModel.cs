@@ -216,7 +216,7 @@ namespace FenmeVex.ViewModel
                 return null;
 
             key = "flag16_" + key.ToLower();
-            return (BitmapImage)System.Windows.Application.Current.FindResource(key);
+            return System.Windows.Application.Current.TryFindResource(key) as BitmapImage;
         }
 
         public override string ToString()

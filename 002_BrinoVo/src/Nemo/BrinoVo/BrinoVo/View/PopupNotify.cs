@@ -79,7 +79,7 @@ namespace FenmeVex.View
             {
                 Child.AddHandler(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OnChildPreviewMouseLeftButtonDown), true);
             }
-            _parentWindow = Window.GetWindow(this);
+            _parentWindow = Window.GetWindow(this) ?? _parentWindow;
             if (_parentWindow == null) return;
             _parentWindow.Activated += OnParentWindowActivated;
             _parentWindow.Deactivated += OnParentWindowDeactivated;
@@ -108,7 +108,7 @@ namespace FenmeVex.View
         private void OnChildPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             SetTopmostState(false);
-            if (!(_parentWindow.IsActive) && !IsTopmost)
+            if (_parentWindow != null && !(_parentWindow.IsActive) && !IsTopmost)
             {
                 _parentWindow.Activate();
             }
@@ -745,7 +745,8 @@ namespace FenmeVex.View
                 }
                 else
                 {
-                    mTxtBlock.Opacity -= mOpacityStep;
+                    if (mTxtBlock != null)
+                        mTxtBlock.Opacity -= mOpacityStep;
                     mBorder.Opacity -= mOpacityStep;
                     this.Opacity -= mOpacityStep;
                 }

@@ -118,7 +118,10 @@ namespace FenmeVex.ViewModel
             else
             {
                 mConfMgFeccEnable = true;
-                CallToolBarModel.IsFeccEnable = true;
+                if (!(info.isChairmanMode && !String.IsNullOrEmpty(info.chairmanUri)))
+                {
+                    CallToolBarModel.IsFeccEnable = true;
+                }
             }
 
             if (!info.isChairmanMode)

@@ -1003,6 +1003,7 @@ namespace FenmeVex.View
                         if (appTopmostWindowHandle == null)
                         {
                             log.Error("appTopmostWindowHandle is null.");
+                            continue;
                         }
                         if (newAppHostWindowHandle != appTopmostWindowHandle && mCurHostHnd != appTopmostWindowHandle)
                         {

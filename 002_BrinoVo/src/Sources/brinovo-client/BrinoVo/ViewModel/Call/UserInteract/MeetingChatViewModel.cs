@@ -22,6 +22,6 @@ namespace FenmeVex.ViewModel.Call.UserInteract
 {
     public class MeetingChatViewModel : XyBaseViewModel
     {
-        public MeetingChatViewModel DataModel = new MeetingChatViewModel();
+        public MeetingChatViewModel DataModel;
     }
 }

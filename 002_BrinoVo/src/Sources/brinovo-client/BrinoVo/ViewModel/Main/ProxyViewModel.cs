@@ -139,8 +139,13 @@ namespace FenmeVex.ViewModel.Main
             {
                 return mProxySocks5TestBtnCmd ?? (mProxySocks5TestBtnCmd = new RelayCommand(() =>
                 {
+                    int port;
+                    if (!int.TryParse(Socks5Port, out port))
+                    {
+                        return;
+                    }
                     AppUIState.getIntance().ProxySetWindow.BeginLoading();
-                    NetworkService.GetService().ValidateSocksProxy(Socks5Host.Trim(), Convert.ToInt32(Socks5Port), Socks5Username, Socks5Password);
+                    NetworkService.GetService().ValidateSocksProxy(Socks5Host.Trim(), port, Socks5Username, Socks5Password);
                 }));
             }
         }

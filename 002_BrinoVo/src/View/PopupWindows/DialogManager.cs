@@ -91,6 +91,9 @@ namespace FenmeVex.View.PopupWindows
             {
                 Interval = TimeSpan.FromSeconds(1)
             };
+            DispatcherTimer countdownTimer = voteTimer;
+            voteHintDialog.RightButtonAction += () => countdownTimer.Stop();
+            voteHintDialog.CloseAction += () => countdownTimer.Stop();
 
             voteTimer.Tick += (sender, args) =>
             {
@@ -149,6 +152,12 @@ namespace FenmeVex.View.PopupWindows
 
         public void CloseVoteHintDialog()
         {
+            if (voteTimer != null)
+            {
+                voteTimer.Stop();
+                voteTimer = null;
+            }
+
             if (voteHintDialog != null && !voteHintDialog.IsClosed)
             {
                 voteHintDialog.Close();

@@ -268,15 +268,12 @@ namespace FenmeVex.View
             var window = Window.GetWindow(dependencyObject);
             if (window != null)
             {
-                window.LocationChanged += (senderr, args) =>
+                if (myPopup != null)
                 {
-                    if (myPopup != null)
-                    {
-                        var offset = myPopup.HorizontalOffset;
-                        myPopup.HorizontalOffset = offset + 1;
-                        myPopup.HorizontalOffset = offset;
-                    }
-                };
+                    var offset = myPopup.HorizontalOffset;
+                    myPopup.HorizontalOffset = offset + 1;
+                    myPopup.HorizontalOffset = offset;
+                }
             }
         }
 
@@ -463,12 +460,19 @@ namespace FenmeVex.View
             string addressStr = Common.StringHandle.AnalysisCommon(AccountService.GetService().AnonymousFulllStr, "addr=");
             if (addressStr != null && addressStr.Length > 0)
             {
-                byte[] base64Data = Convert.FromBase64String(addressStr);
-                UTF8Encoding converter = new UTF8Encoding(false);
-                string serverAddr = converter.GetString(base64Data);
+                try
+                {
+                    byte[] base64Data = Convert.FromBase64String(addressStr);
+                    UTF8Encoding converter = new UTF8Encoding(false);
+                    string serverAddr = converter.GetString(base64Data);
 
-                DatabaseService.GetService().AddressInfo.mServerAddress = serverAddr;
-                DatabaseService.GetService().SetServerAddressInfo(DatabaseService.GetService().AddressInfo);
+                    DatabaseService.GetService().AddressInfo.mServerAddress = serverAddr;
+                    DatabaseService.GetService().SetServerAddressInfo(DatabaseService.GetService().AddressInfo);
+                }
+                catch (FormatException ex)
+                {
+                    log.Info("AnonymousCallNotify addr exception: " + ex.ToString());
+                }
             }
             //获取入会号
             if (AccountService.GetService().AnonymousFulllStr.IndexOf("code=") > -1)

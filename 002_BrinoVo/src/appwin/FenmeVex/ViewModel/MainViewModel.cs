@@ -1831,7 +1831,7 @@ namespace FenmeVex.ViewModel
                     {
                         System.Windows.Threading.DispatcherTimer timers = new System.Windows.Threading.DispatcherTimer();
                         
-                        timers.Interval = TimeSpan.FromMilliseconds(setTimeOut + 5000);
+                        timers.Interval = TimeSpan.FromMilliseconds(Math.Min(setTimeOut + 5000, int.MaxValue));
                         timers.Start();
                         timers.Tick += (sender, args) =>
                         {

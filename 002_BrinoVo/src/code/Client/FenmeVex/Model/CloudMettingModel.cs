@@ -104,7 +104,7 @@ namespace FenmeVex.Model
             }
             set
             {
-                mIsRecordSettingVisible = false;
+                mIsRecordSettingVisible = value;
                 RaisePropertyChanged("IsRecordSettingVisible");
             }
         }
@@ -136,7 +136,7 @@ namespace FenmeVex.Model
             }
             set
             {
-                mEnableChangePassword = !value;
+                mEnableChangePassword = value;
                 RaisePropertyChanged("EnableChangePassword");
             }
         }

@@ -53,7 +53,7 @@ namespace FenmeVex.Service
         {
             get 
             {
-                string userId = AccountService.GetService().LoginUserInfo.Name;
+                string userId = AccountService.GetService().LoginResponse?.indentity;
                 if(mlocalSetting == null)
                 {
                     mlocalSetting = StringDbManager.GetInstance().GetLocalSetting(userId);

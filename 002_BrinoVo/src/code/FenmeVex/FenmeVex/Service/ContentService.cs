@@ -230,7 +230,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnClosed(Action<EventArgs> action)
         {
-            return SubscribeEvent(action, ref whiteBoardOnClosed);
+            return SubscribeEvent(action, h => whiteBoardOnClosed += h, h => whiteBoardOnClosed -= h);
         }
         private Action<System.EventArgs> whiteBoardOnClosed = null;
         private void DrawingWhiteBoardOnClosed(object sender, System.EventArgs e)
@@ -240,7 +240,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnLineRecved(Action<DrawingBoardLineRecvedEventArgs> action)
         {
-            return SubscribeEvent(action, ref WhiteBoardOnLineRecved);
+            return SubscribeEvent(action, h => WhiteBoardOnLineRecved += h, h => WhiteBoardOnLineRecved -= h);
         }
         private Action<DrawingBoardLineRecvedEventArgs> WhiteBoardOnLineRecved = null;
         private void DrawingWhiteBoardOnLineRecved(object sender, DrawingBoardLineRecvedEventArgs e)
@@ -250,7 +250,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnLineDrawed(Action<DrawingBoardLineDrawedEventArgs> action)
         {
-            return SubscribeEvent(action, ref whiteBoardOnLineDrawed);
+            return SubscribeEvent(action, h => whiteBoardOnLineDrawed += h, h => whiteBoardOnLineDrawed -= h);
         }
         private Action<DrawingBoardLineDrawedEventArgs> whiteBoardOnLineDrawed = null;
         private void DrawingWhiteBoardOnLineDrawed(object sender, DrawingBoardLineDrawedEventArgs e)
@@ -260,7 +260,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnAllLinesCleared(Action<EventArgs> action)
         {
-            return SubscribeEvent(action, ref whiteBoardOnAllLinesCleared);
+            return SubscribeEvent(action, h => whiteBoardOnAllLinesCleared += h, h => whiteBoardOnAllLinesCleared -= h);
         }
         private Action<System.EventArgs> whiteBoardOnAllLinesCleared = null;
         private void DrawingWhiteBoardOnAllLinesCleared(object sender, System.EventArgs e)
@@ -270,7 +270,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnOpened(Action<DrawingBoardOpenedEventArgs> action)
         {
-            return SubscribeEvent(action, ref WhiteBoardOnOpened);
+            return SubscribeEvent(action, h => WhiteBoardOnOpened += h, h => WhiteBoardOnOpened -= h);
         }
         private Action<DrawingBoardOpenedEventArgs> WhiteBoardOnOpened = null;
         private void DrawingWhiteBoardOnOpened(object sender, DrawingBoardOpenedEventArgs e)
@@ -280,7 +280,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeWhiteBoardOnServerConnChanged(Action<WsStatusEventArgs> action)
         {
-            return SubscribeEvent(action, ref whiteBoardOnServerConnChanged);
+            return SubscribeEvent(action, h => whiteBoardOnServerConnChanged += h, h => whiteBoardOnServerConnChanged -= h);
         }
         private Action<WsStatusEventArgs> whiteBoardOnServerConnChanged = null;
         private void DrawingWhiteBoardOnServerConnChanged(object sender, WsStatusEventArgs e)
@@ -292,7 +292,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnClosed(Action<EventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnClosed);
+            return SubscribeEvent(action, h => AnnotationOnClosed += h, h => AnnotationOnClosed -= h);
         }
         private Action<System.EventArgs> AnnotationOnClosed = null;
         private void DrawingAnnotationOnClosed(object sender, System.EventArgs e)
@@ -302,7 +302,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnLineRecved(Action<DrawingBoardLineRecvedEventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnLineRecved);
+            return SubscribeEvent(action, h => AnnotationOnLineRecved += h, h => AnnotationOnLineRecved -= h);
         }
         private Action<DrawingBoardLineRecvedEventArgs> AnnotationOnLineRecved = null;
         private void DrawingAnnotationOnLineRecved(object sender, DrawingBoardLineRecvedEventArgs e)
@@ -312,7 +312,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnLineDrawed(Action<DrawingBoardLineDrawedEventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnLineDrawed);
+            return SubscribeEvent(action, h => AnnotationOnLineDrawed += h, h => AnnotationOnLineDrawed -= h);
         }
         private Action<DrawingBoardLineDrawedEventArgs> AnnotationOnLineDrawed = null;
         private void DrawingAnnotationOnLineDrawed(object sender, DrawingBoardLineDrawedEventArgs e)
@@ -322,7 +322,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnAllLinesCleared(Action<EventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnAllLinesCleared);
+            return SubscribeEvent(action, h => AnnotationOnAllLinesCleared += h, h => AnnotationOnAllLinesCleared -= h);
         }
         private Action<System.EventArgs> AnnotationOnAllLinesCleared = null;
         private void DrawingAnnotationOnAllLinesCleared(object sender, System.EventArgs e)
@@ -332,7 +332,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnOpened(Action<DrawingBoardOpenedEventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnOpened);
+            return SubscribeEvent(action, h => AnnotationOnOpened += h, h => AnnotationOnOpened -= h);
         }
         private Action<DrawingBoardOpenedEventArgs> AnnotationOnOpened = null;
         private void DrawingAnnotationOnOpened(object sender, DrawingBoardOpenedEventArgs e)
@@ -342,7 +342,7 @@ namespace FenmeVex.Service
 
         public IDisposable SubscribeAnnotationOnServerConnChanged(Action<WsStatusEventArgs> action)
         {
-            return SubscribeEvent(action, ref AnnotationOnServerConnChanged);
+            return SubscribeEvent(action, h => AnnotationOnServerConnChanged += h, h => AnnotationOnServerConnChanged -= h);
         }
         private Action<WsStatusEventArgs> AnnotationOnServerConnChanged = null;
         private void DrawingAnnotationOnServerConnChanged(object sender, WsStatusEventArgs e)
@@ -350,16 +350,12 @@ namespace FenmeVex.Service
             AnnotationOnServerConnChanged?.Invoke(e);
         }
 
-        private IDisposable SubscribeEvent<T>(Action<T> action, ref Action<T> del)
+        private IDisposable SubscribeEvent<T>(Action<T> action, Action<Action<T>> add, Action<Action<T>> remove)
         {
-            var tempDel = del;
-            var ret = Observable
-                .FromEvent<T>(ac => tempDel += ac, rc => tempDel -= rc)
+            return Observable
+                .FromEvent<T>(add, remove)
                 .ObserveOnDispatcher()
                 .Subscribe(action);
-            del = tempDel;
-
-            return ret;
         }
     }
 }

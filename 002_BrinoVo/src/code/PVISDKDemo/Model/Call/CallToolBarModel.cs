@@ -354,7 +354,7 @@ namespace FenmeVex.Model.Call
             }
             set
             {
-                startRecordBtnVisible = Visibility.Collapsed;
+                startRecordBtnVisible = value;
                 RaisePropertyChanged("StartRecordBtnVisible");
             }
         }

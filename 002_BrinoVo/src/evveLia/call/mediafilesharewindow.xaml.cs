@@ -574,12 +574,9 @@ namespace FenmeVex.View
             }
             else
             {
-                if (newMode != DualStreamModeManaged.DUAL_STREAM_MODE_NORMAL)
-                {
-                    ContentService.GetService().WaitRestartDualStream = true;
-                    ContentService.GetService().StopDualStream(CallService.GetService().CallIndex, DualStreamTypeManaged.DUALSTREAM);
-                    ContentService.GetService().DualStreamMode = newMode;
-                }              
+                ContentService.GetService().WaitRestartDualStream = true;
+                ContentService.GetService().StopDualStream(CallService.GetService().CallIndex, DualStreamTypeManaged.DUALSTREAM);
+                ContentService.GetService().DualStreamMode = newMode;
             }
         }
 

@@ -1243,6 +1243,7 @@ namespace FenmeVex.ViewModel
                 userDb.userID = info.Name;
                 userDb.autoLogin = info.AutoLogin;
                 userDb.storePassword = info.StorePassword;
+                userDb.date = info.LoginDate;
                 userDb.accountType = info.AccountType;
                 if (info.StorePassword)
                 {
@@ -2460,6 +2461,10 @@ namespace FenmeVex.ViewModel
             set
             {
                 mTwoStepVerifyCountryCode = value;
+                if (!string.IsNullOrEmpty(mTwoStepVerifyPhone))
+                {
+                    TwoStepVerifyPhoneWithCountryCode = value?.Code + "-" + mTwoStepVerifyPhone;
+                }
                 RaisePropertyChanged("TwoStepVerifyCountryCode");
             }
         }
@@ -2544,6 +2549,10 @@ namespace FenmeVex.ViewModel
             {
                 countryCode = value;
                 LoginCountryCodeCode = value?.Code;
+                if (!string.IsNullOrEmpty(anonyPhone))
+                {
+                    AnonymousPhoneWithCountryCode = value?.Code + "-" + anonyPhone;
+                }
                 RaisePropertyChanged("SelectCountryCode");
             }
         }

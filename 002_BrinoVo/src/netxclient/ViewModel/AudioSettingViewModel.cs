@@ -205,6 +205,11 @@ namespace FenmeVex.ViewModel
 			AudioModel.VideoDeviceList = new ObservableCollection<CameraListItem>((from r in videoDeviceList
 				where r.symbolicLink != ContentService.GetService().SharingLocalCameraLink
 				select new CameraListItem(r)).ToList<CameraListItem>());
+			if (AudioModel.VideoDeviceList.Count == 0)
+			{
+				Log.Info("InitVideoDeviceList videoDeviceList is empty");
+				return;
+			}
 
 			CameraListItem videoDevice = AudioModel.VideoDeviceList.FirstOrDefault(r => r.devinfo.symbolicLink.Equals(DatabaseService.GetService().AppSettingsInfo.videoInID));
 			CameraListItem currentVideoDeviceItem = AudioModel.VideoDeviceList.FirstOrDefault(r => r.devinfo.symbolicLink.Equals(DatabaseService.GetService().AppsettingsHistory.videoInID));

@@ -682,7 +682,7 @@ namespace FenmeVex.ViewModel
 
                 string meetingMemberText = Res.GetString("CtlParticipatefBtnTxt");
                 string meetingHostText = Res.GetString("CtlConfBtnTxt");
-                if (vcNumber.Equals(AccountService.GetService().MyCloudMeetingNumber))
+                if (vcNumber != null && vcNumber.Equals(AccountService.GetService().MyCloudMeetingNumber))
                 {
 
                     HostBtnTxt = meetingHostText;

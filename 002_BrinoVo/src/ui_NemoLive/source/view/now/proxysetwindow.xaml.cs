@@ -127,6 +127,7 @@ namespace FenmeVex.View
                 || newSOCKS5ProxyType != mProxyInfo.socks5Type
                 || SOCKS5ProxyHostTB.Text != mProxyInfo.socks5Host || SOCKS5ProxyPortTB.Text != mProxyInfo.socks5Port.ToString()
                 || tempSOCKS5AuthConnec != viewModel.Socks5AuthConnec
+                || socks5username.Text != mProxyInfo.username || viewModel.Socks5Password != mProxyInfo.password
                 )
                 || (newProxyType == mProxyInfo.type && newProxyType == 0 && newUDPProxyType == mProxyInfo.udpType && newUDPProxyType == 0)
                 && (newSOCKS5ProxyType == mProxyInfo.socks5Type && newSOCKS5ProxyType == 0))
@@ -158,6 +159,14 @@ namespace FenmeVex.View
                     //设置代理
                     NemoServiceFactory.getNemoService()?.setWebProxy(mProxyInfo.host, mProxyInfo.port, 1024);
                     bool result = AppUtils.SetWebbrowserProxy((mProxyInfo.host + ":" + mProxyInfo.port.ToString()));
+                }
+                else if (newProxyType != mProxyInfo.type && newProxyType == 2)
+                {
+                    mIsCfgChanged = true;
+                    mProxyInfo.type = newProxyType;
+
+                    //获取系统代理
+                    NetworkService.GetService().AutoSetSystemProxy();
                 }
 
                 //UDP proxy
@@ -193,7 +202,7 @@ namespace FenmeVex.View
                 }
                 else if ((newSOCKS5ProxyType != mProxyInfo.socks5Type && newSOCKS5ProxyType == 1) || (newSOCKS5ProxyType == mProxyInfo.socks5Type
                         && (SOCKS5ProxyHostTB.Text != mProxyInfo.socks5Host || SOCKS5ProxyPortTB.Text != mProxyInfo.socks5Port.ToString()
-                        || socks5username.Text != mProxyInfo.username.ToString() || socks5pwd.Password != mProxyInfo.password.ToString()
+                        || socks5username.Text != mProxyInfo.username.ToString() || viewModel.Socks5Password != mProxyInfo.password.ToString()
                         || tempSOCKS5AuthConnec != AuthCK.IsChecked)))
                 {
                     mIsCfgChanged = true;
@@ -203,7 +212,7 @@ namespace FenmeVex.View
                     Int32.TryParse(SOCKS5ProxyPortTB.Text, out mProxyInfo.socks5Port);
                     mProxyInfo.authChecked = viewModel.Socks5AuthConnec ? 1 : 0;
                     mProxyInfo.username = socks5username.Text.Trim();
-                    mProxyInfo.password = socks5pwd.Password.Trim();
+                    mProxyInfo.password = viewModel.Socks5Password.Trim();
 
                     int port = 0;
                     Int32.TryParse(viewModel.Socks5Port, out port);

@@ -117,7 +117,7 @@ namespace FenmeVex.ViewModel
         {
             if (string.IsNullOrWhiteSpace(key)) return null;
             key = "flag18_"+key.ToLower();
-            return (BitmapImage)Application.Current.FindResource(key);
+            return Application.Current.TryFindResource(key) as BitmapImage;
         }
 
         public void UpdateData()

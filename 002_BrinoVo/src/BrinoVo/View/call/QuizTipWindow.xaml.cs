@@ -65,8 +65,8 @@ namespace FenmeVex.View.CallWindows
             else
             {
                 this.grid_quiz_end_tip.Visibility = Visibility.Visible;
-                DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-                DateTime dt = startTime.AddMilliseconds(vo.endUtcTime);
+                DateTime startTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddMilliseconds(vo.endUtcTime));
                 this.endtime.Text = dt.ToString("HH:mm:ss");
             }
         }

@@ -660,9 +660,9 @@ namespace FenmeVex.View.CallWindows
             mVoteHintDialog.HintMsgTb.Inlines.Add(new Run(Res.GetString("VoteHostAt")));
             mVoteHintDialog.RightBtn.Content = Res.GetString("VoteStart");
 
-            DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
+            DateTime startTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 
-            DateTime dt = startTime.AddMilliseconds(endUtcTime);
+            DateTime dt = TimeZone.CurrentTimeZone.ToLocalTime(startTime.AddMilliseconds(endUtcTime));
             Run timeRun1 = new Run()
             {
                 Text = dt.ToString("HH:mm:ss"),

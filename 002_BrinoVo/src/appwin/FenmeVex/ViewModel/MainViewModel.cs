@@ -1536,11 +1536,11 @@ namespace FenmeVex.ViewModel
                     {
                         foreach (CallHistoryData history in CallHistoryInfo)
                         {
-                            if (history.number.Equals("188188"))
+                            if ("188188".Equals(history.number))
                             {
                                 history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService188();
                             }
-                            else if (history.number.Equals("288288"))
+                            else if ("288288".Equals(history.number))
                             {
                                 history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService288();
                             }

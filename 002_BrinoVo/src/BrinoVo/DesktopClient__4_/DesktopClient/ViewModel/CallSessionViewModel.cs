@@ -274,9 +274,7 @@ namespace FenmeVex.ViewModel
             
             if (mCurrentStreamInfo.layoutInfos!=null&&mCurrentStreamInfo.layoutInfos.Length!=0&& !string.IsNullOrEmpty(mCurrentStreamInfo.layoutInfos[i].remoteName))
             {
-                byte[] nameByte = System.Convert.FromBase64String(mCurrentStreamInfo.layoutInfos[i].remoteName);
-                UTF8Encoding nameEncoder = new System.Text.UTF8Encoding(false);
-                remoteName = nameEncoder.GetString(nameByte);
+                remoteName = Utils.DecodeBase64String(mCurrentStreamInfo.layoutInfos[i].remoteName);
             }
 
             string key = REMOTE_CELL_KEY_NAME_PREFIX + i;

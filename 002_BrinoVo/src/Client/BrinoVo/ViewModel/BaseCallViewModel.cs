@@ -541,7 +541,7 @@ namespace FenmeVex.ViewModel
                             //为了cameraOn的时候可以显示自己的摄像头
                             FrameworkElement temp = VellaLix.Service.NemoServiceFactory.getNemoService()?.getVideoElement4Camera(VideoCaptureOrdinalManaged.PRIMARY_VIDEO);
                             //先断开与原来的Parent链接
-                            if (temp.Parent != null && temp.Parent is System.Windows.Controls.Border)
+                            if (temp?.Parent != null && temp.Parent is System.Windows.Controls.Border)
                             {
                                 (temp.Parent as System.Windows.Controls.Border).Child = null; //WPF Border的默认只有一个child
                             }

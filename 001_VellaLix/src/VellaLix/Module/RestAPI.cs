@@ -188,7 +188,7 @@ namespace VellaLix.Module.RestAPI
 
             HttpRequest httpRequest = new HttpPost(url);
             httpRequest.setData(msgBody);
-            log.Info("restThirdLogin  loginRequest:" + msgBody);
+            log.Info("restThirdLogin  loginRequest");
 
             HttpConnector.postExecute(httpRequest, handleThirdLoginResponse);
         }
@@ -433,7 +433,7 @@ namespace VellaLix.Module.RestAPI
 
             HttpRequest httpRequest = new HttpPut(url);
             httpRequest.setData(msgBody);
-            log.Info("normal QRlogin qrLoginRequest:" + msgBody);
+            log.Info("normal QRlogin qrLoginRequest");
 
             if (string.IsNullOrEmpty(mUris.mSecureKey))
             {

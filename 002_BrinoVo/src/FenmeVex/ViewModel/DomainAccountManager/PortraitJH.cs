@@ -304,6 +304,13 @@ namespace FenmeVex.ViewModel
             catch (Exception ex)
             {
                 log.Info(string.Format("downloadPortrait fail with Exception:{0},the fileName is{1}", ex,fileName));
+                try
+                {
+                    File.Delete(fileName);
+                }
+                catch (Exception)
+                {
+                }
                 action(url,id,"");
             }
             finally

@@ -289,7 +289,7 @@ namespace CloudServer
             On("^/api/rest/v3/contact/getAllLimitByEnterpriseId$", true, r =>
             {
                 string param = r.Query["param"] ?? "";
-                return Members(sAccounts.Values.Where(a => a.Member && (a.DisplayName.Contains(param) || a.Name.Contains(param))), r);
+                return Members(sAccounts.Values.Where(a => a.Member && r.Query["enterpriseId"] == EnterpriseId && (a.DisplayName.Contains(param) || a.Name.Contains(param))), r);
             });
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.Types;
 using Xunit;
@@ -44,6 +45,30 @@ namespace BrinoVo.Tests
                 Assert.Equal(RestAPIResults.NoError, calls.Take("onRestReportConnectionTestResponse")[0]);
 
                 Assert.Equal(0, calls.Count("onRestResponseWith401Error"));
+            }
+        }
+
+        // A QR sign-in: the client shows a code, a phone confirms it, the client signs in with it; after the code
+        // is shown anew, the new one is what the client signs in with.
+        [Fact]
+        public void QrSignInWithTheCodeShownLast()
+        {
+            using (var cloud = CloudStandIn.Start("alice:secret:Alice"))
+            {
+                RestAPI api = RestApiTests.Engine(cloud.Address, out var calls);
+                api.GetLoginQRInfo();
+                calls.Take("onRestLoginQRinfo");
+                api.QRlogin();
+                Assert.Equal(RestAPIResults.E_403_2001_InvalidAccountPsw, calls.Take("onRestLoginResult")[1]);
+
+                api.GetLoginQRInfo();
+                var shown = (LoginQRInfo)calls.Take("onRestLoginQRinfo")[0];
+                using (var phone = new WebClient())
+                {
+                    phone.UploadString(cloud.Address + "/api/rest/v1/en/activity/qr/confirm?account=alice&password=secret&token=" + shown.token, "");
+                }
+                api.QRlogin();
+                Assert.Equal(RestAPIResults.NoError, calls.Take("onRestLoginResult")[1]);
             }
         }
 

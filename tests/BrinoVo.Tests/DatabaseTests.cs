@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using VellaLix.Module.DataCenter;
 using VellaLix.Service.RestAPI.Contact;
 using VellaLix.Service.Types;
+using VellaLix.Utils.Common;
 using Xunit;
 using ItemType = VellaLix.Service.RestAPI.Contact.ContactItemVo.ContactItemType;
 
@@ -89,6 +91,9 @@ namespace BrinoVo.Tests
             Assert.Equal(new[] { "Ann Boss", "Joanna" }, mDb.GetContactPage4Search("ann", 0).Select(x => x.Name));
             Assert.Equal(new[] { "boss" }, mDb.GetContactPage4Search("555-01", 0).Select(x => x.Uid));
             Assert.Empty(mDb.GetContactPage4Search("nobody", 0));
+            // a later page starts where the page before ended
+            var pages = mDb.GetContactPage4Search("Member", 0, 2).Concat(mDb.GetContactPage4Search("Member", 1, 2));
+            Assert.Equal(new[] { "u0", "u1", "u2" }, pages.Select(x => x.Uid).OrderBy(x => x));
 
             Assert.Equal(new[] { "Leads" }, mDb.GetContactGroup().Select(x => x.Name));
             Assert.Equal(new[] { "boss", "j" }, mDb.GetContactGroupMember("g1").Select(x => x.Uid).OrderBy(x => x));
@@ -105,6 +110,21 @@ namespace BrinoVo.Tests
 
             storeCompany(1);
             Assert.Equal(new[] { "u0" }, mDb.GetContactMainListData(2, 0).Select(x => x.Uid));
+        }
+
+        // The database thread (Handler) that the engine's synchronous calls wait on
+        [Fact]
+        public void SynchronousCallsOnTheDatabaseThreadDoNotWaitForever()
+        {
+            var handler = new Handler("db-test");
+            bool ran = false;
+            // a synchronous call made on the thread itself runs at once
+            Assert.True(Task.Run(() => handler.sendAction(() => handler.sendAction(() => ran = true))).Wait(5000));
+            Assert.True(ran);
+
+            // after shutdown a synchronous call returns instead of waiting for the thread that ended
+            handler.shutdown();
+            Assert.True(Task.Run(() => handler.sendAction(() => { })).Wait(5000));
         }
 
         [Fact]

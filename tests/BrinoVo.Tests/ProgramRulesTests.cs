@@ -39,6 +39,12 @@ namespace BrinoVo.Tests
             links.OnReceiveLink("https://example.com/joinMeeting?number=1");
             Assert.Equal("torrera-obnenia://annoCall?code=777", links.LinkUrl);
             Assert.True(links.IsAnnoCallLink());
+
+            // the private client's link is a start link too
+            Assert.True(links.IsTorreRa("torrera-private-obnenia://joinMeeting?number=9002"));
+            links.OnReceiveLink("torrera-private-obnenia://joinMeeting?number=9002");
+            Assert.True(links.IsPriJoinMeetingLink());
+            Assert.Equal("9002", links.Link.Number);
         }
 
         [Fact]

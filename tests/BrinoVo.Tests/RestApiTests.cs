@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
+using System.Reactive.Threading.Tasks;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -88,6 +89,8 @@ namespace BrinoVo.Tests
 
                 Assert.True(result.IsNoError());
                 Assert.Equal("9001 #22", result.Data.callNumber);
+                // the sequence ends after its answer, so a caller that awaits it goes on
+                Assert.True(api.MeetingAPI.GetCallUrlInfo("9001").ToTask().Wait(TimeSpan.FromSeconds(20)));
             }
         }
 

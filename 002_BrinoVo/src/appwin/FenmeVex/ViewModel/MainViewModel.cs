@@ -1536,11 +1536,11 @@ namespace FenmeVex.ViewModel
                     {
                         foreach (CallHistoryData history in CallHistoryInfo)
                         {
-                            if (history.number.Equals("188188"))
+                            if ("188188".Equals(history.number))
                             {
                                 history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService188();
                             }
-                            else if (history.number.Equals("288288"))
+                            else if ("288288".Equals(history.number))
                             {
                                 history.HistoryVisiablity = View.Utils.AppUIManager.IsShowService288();
                             }
@@ -1831,7 +1831,7 @@ namespace FenmeVex.ViewModel
                     {
                         System.Windows.Threading.DispatcherTimer timers = new System.Windows.Threading.DispatcherTimer();
                         
-                        timers.Interval = TimeSpan.FromMilliseconds(setTimeOut + 5000);
+                        timers.Interval = TimeSpan.FromMilliseconds(Math.Min(setTimeOut + 5000, int.MaxValue));
                         timers.Start();
                         timers.Tick += (sender, args) =>
                         {

@@ -1,602 +1,242 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Data.SQLite;
-using VellaLix.Service.Types;
+using System.Data.Odbc;
 using System.Data.OleDb;
+using System.Data.SQLite;
 using System.IO;
-using VellaLix.Service;
+using System.Linq;
+using System.Threading;
+using System.Management;
+
 using log4net;
-using ADODB;
-using ADOX;
-using System.Data;
 using VellaLix.Utils.Common;
+using VellaLix.Service.Types;
+using static VellaLix.Proxy.Types.Structures;
 
 namespace VellaLix.Module.DataCenter
 {
-    partial class DatabaseMgr : IDatabaseMgr
+    internal partial class DatabaseMgr : IDatabaseMgr
     {
-        private void createUsersTable()
+        string mSQLiteDBFile;
+        SQLiteConnection _SQLiteConn;
+        SQLiteHelper mSh;
+        String mDBFile;
+        String mDBBackFile;
+        String dbPassword;
+        String connectionString;
+        String mSQLiteConnString;
+
+        Handler mHandler;
+        IDatabaseMgrCallbacks mCallbacks;
+        private int ReTryCount = 3;
+        private bool mRootEntLoaded = false;
+        private string mRootId = "";
+
+        List<int> mDepAddedList = new List<int>();
+        List<int> mSoftEndAddedList = new List<int>();
+        List<int> mHardEndAddedList = new List<int>();
+        Dictionary<int, int> mDepPageIndexMap = new Dictionary<int, int>();
+        Dictionary<int, int> mSoftEndPageIndexMap = new Dictionary<int, int>();
+        Dictionary<int, int> mHardEndPageIndexMap = new Dictionary<int, int>();
+        Dictionary<int, int> mPrevDepPageIndexMap = new Dictionary<int, int>();
+        Dictionary<int, int> mPrevSoftEndPageIndexMap = new Dictionary<int, int>();
+        Dictionary<int, int> mPrevHardEndPageIndexMap = new Dictionary<int, int>();
+        int mPageNum = 100;
+        string mDepName = string.Empty;
+
+        static string versionTableName = "version";
+        static string nemoRoomConfigTableName = "NemoRoomConfig";
+        static string cameraPresetTableName = "CameraPreset";
+        static string cameraSettingTableName = "CameraSetting";
+        static string serverAddressTableName = "serverAddress";
+        static string utilityTableName = "utilityTable";
+        static string proxyTableName = "proxy";
+
+        static readonly string THREAD_NAME = typeof(DatabaseMgr).Name;
+        private static ILog log = log4net.LogManager.GetLogger("DBMgr");
+
+        public DatabaseMgr(IDatabaseMgrCallbacks nemoObServer, string appDataPath)
         {
-            try
+            if (!appDataPath.EndsWith(@"\"))
+                appDataPath += @"\";
+
+            mSQLiteDBFile = appDataPath + @"database.db";
+            mDBFile = appDataPath + @"desk.mdb";
+            mDBBackFile = appDataPath + @"desk_back.mdb";
+            dbPassword = "<DB_PASSWORD>";
+
+            connectionString = @"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mDBFile + ";Jet OLEDB:Database password=" + dbPassword;
+            _SQLiteConn = SQLiteHelper.CreateSQLiteConn("data source=" + mSQLiteDBFile);
+            mSQLiteConnString = "data source=" + mSQLiteDBFile + ";password=<DB_PASSWORD>";
+
+            mCallbacks = nemoObServer;
+            mHandler = new Handler(THREAD_NAME);
+            mHandler.postAction(() =>
             {
-                ADOX.Catalog catalog = new ADOX.Catalog();
-                if (!File.Exists(mDBFile))
-                {
-                    try
-                    {
-                        catalog.Create(connectionString);
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("create access database failure: " + ex);
-                    }
-                }
-
-                //如果不存在该表，则创建
-                if (!IsTableExisting(usersTableName))
-                {
-                    ADODB.Connection cn = new ADODB.Connection();
-                    cn.Open(connectionString, null, null);
-                    catalog.ActiveConnection = cn;
-                    ADOX.Table table = new ADOX.Table();
-                    ADOX.Column column = new ADOX.Column();
-
-                    //创建表结构
-                    table.Name = usersTableName;
-                    column.Name = "userID";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 50;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
-                    table.Columns.Append("storePassword", DataTypeEnum.adBoolean, 0);
-                    table.Columns.Append("password", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("autoLogin", DataTypeEnum.adBoolean, 0);   //添加字段
-                    table.Columns.Append("date", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("accountType", DataTypeEnum.adInteger, 0);   //添加字段
-
-                    //添加table到catalog,更新数据库
-                    catalog.Tables.Append(table);
-                    cn.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("createUsersTable exception: " + ex);
-            }
-        }
-
-        private void createUserCallHistory()
-        {
-            try
-            {
-                ADOX.Catalog catalog = new ADOX.Catalog();
-                if (!File.Exists(mDBFile))
-                {
-                    try
-                    {
-                        catalog.Create(connectionString);
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("create access database failure: " + ex);
-                    }
-                }
-
-                if (!IsTableExisting(callHistoryTableName))
-                {
-                    ADODB.Connection cn = new ADODB.Connection();
-                    cn.Open(connectionString, null, null);
-                    catalog.ActiveConnection = cn;
-                    ADOX.Table table = new ADOX.Table();
-                    ADOX.Column column = new ADOX.Column();
-
-                    //创建表结构
-                    table.Name = callHistoryTableName;
-                    column.Name = "ID";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 50;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
-
-                    table.Columns.Append("userID", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("displayName", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("dialNumber", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("portrailUrl", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("needPassword", DataTypeEnum.adBoolean, 0);   //添加字段
-                    table.Columns.Append("type", DataTypeEnum.adInteger, 0);   //添加字段
-                    table.Columns.Append("date", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("category", DataTypeEnum.adInteger, 0);   //添加字段
-
-                    //添加table到catalog,更新数据库
-                    catalog.Tables.Append(table);
-                    cn.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("createUserCallHistory exception: " + ex);
-            }
-        }
-
-        private void createUserScheduleTable()
-        {
-            try
-            {
-                ADOX.Catalog catalog = new ADOX.Catalog();
-                if (!File.Exists(mDBFile))
-                {
-                    try
-                    {
-                        catalog.Create(connectionString);
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("create access database failure: " + ex);
-                    }
-                }
-
-                //如果不存在该表，则创建
-                if (!IsTableExisting(scheduleInfoTableName))
-                {
-                    ADODB.Connection cn = new ADODB.Connection();
-                    cn.Open(connectionString, null, null);
-                    catalog.ActiveConnection = cn;
-                    ADOX.Table table = new ADOX.Table();
-
-                    //创建表结构
-                    table.Name = scheduleInfoTableName;
-                    ADOX.Column column = new ADOX.Column();
-                    column.Name = "ID";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 50;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
-
-                    table.Columns.Append("startTime", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("endTime", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("title", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("address", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("details", DataTypeEnum.adLongVarWChar, 0);   //添加字段
-                    table.Columns.Append("owner", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("ownerName", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("ownerAvatar", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("autoInvite", DataTypeEnum.adInteger, 0);   //添加字段
-                    table.Columns.Append("conferenceNumber", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("createTime", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("week", DataTypeEnum.adInteger, 0);  //添加字段
-                    table.Columns.Append("password", DataTypeEnum.adVarWChar, 0);  //添加字段
-                    table.Columns.Append("participants", DataTypeEnum.adLongVarWChar, 0);  //添加字段
-
-                    table.Columns.Append("beginDay", DataTypeEnum.adVarWChar, 0);  //添加字段
-                    table.Columns.Append("endDay", DataTypeEnum.adVarWChar, 0);  //添加字段
-                    table.Columns.Append("yearWeek", DataTypeEnum.adVarWChar, 0);  //添加字段
-
-                    table.Columns.Append("dayOfWeek", DataTypeEnum.adInteger, 0);  //添加字段
-                    table.Columns.Append("meetingType", DataTypeEnum.adInteger, 0);  //添加字段
-                    table.Columns.Append("periodDetail", DataTypeEnum.adVarWChar, 0);  //添加字段
-                    table.Columns.Append("periodIndex", DataTypeEnum.adInteger, 0);  //添加字段
-                    table.Columns.Append("type", DataTypeEnum.adInteger, 0);  //添加字段
-                    table.Columns.Append("liveUrl", DataTypeEnum.adVarWChar, 0);  //添加字段
-
-                    //添加table到catalog,更新数据库
-                    catalog.Tables.Append(table);
-                    cn.Close();
-                }
-                else
-                {
-                    string sql = "select * from " + scheduleInfoTableName;
-                    using (OleDbConnection conn = new OleDbConnection(connectionString))
-                    {
-                        using (OleDbDataAdapter mda = new OleDbDataAdapter(sql, conn))
-                        {
-                            DataSet ds = new DataSet();
-                            mda.Fill(ds, scheduleInfoTableName);
-                            if (!ds.Tables[scheduleInfoTableName].Columns.Contains("meetingType") 
-                                || !ds.Tables[scheduleInfoTableName].Columns.Contains("liveUrl")
-                                )
-                            {
-                                mHandler.postAction(() =>
-                                {
-                                    reCreateScheduleTable();
-                                });
-                            }
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("createScheduleInfoTable exception: " + ex);
-            }
-        }
-        private void reCreateScheduleTable()
-        {
-            List<DBScheduleInfo> list = getScheduleInfoList_priv(string.Empty, false, false);
-            if (this.delTableByTableName(scheduleInfoTableName))
-            {
-                this.createUserScheduleTable();
-                if (list != null)
-                {
-                    foreach (DBScheduleInfo info in list)
-                    {
-                        string yearWeek = this.GetYearWeek(info.startTime);
-                        if ((yearWeek.Length > 0) && (yearWeek != info.yearWeek))
-                        {
-                            info.yearWeek = yearWeek;
-                        }
-                        this.updatScheduleInfo_priv(info, false);
-                    }
-                }
-            }
-        }
-
-        private void createContactsGroupDataTable()
-        {
-            try
-            {
-                ADOX.Catalog catalog = new ADOX.Catalog();
-                if (!File.Exists(mDBFile))
-                {
-                    try
-                    {
-                        catalog.Create(connectionString);
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("create access database failure: " + ex);
-                    }
-                }
-
-                //如果不存在该表，则创建
-                if (!IsTableExisting(contactsGroupDataTableName))
-                {
-                    ADODB.Connection cn = new ADODB.Connection();
-                    ADOX.Table table = new ADOX.Table();
-                    cn.Open(connectionString, null, null);
-                    catalog.ActiveConnection = cn;
-
-                    //创建表结构
-                    table.Name = contactsGroupDataTableName;
-                    ADOX.Column column = new ADOX.Column();
-                    column.Name = "id";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 100;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
-
-                    table.Columns.Append("groupId", DataTypeEnum.adVarWChar, 0);   //添加字段
-
-                    //添加table到catalog,更新数据库
-                    catalog.Tables.Append(table);
-                    cn.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("createContactsDataTable exception: " + ex);
-            }
-        }
-
-        private void createAssistantPairTable()
-        {
-            try
-            {
-                ADOX.Catalog catalog = new ADOX.Catalog();
-                if (!File.Exists(mDBFile))
-                {
-                    try
-                    {
-                        catalog.Create(connectionString);
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("create access database failure: " + ex);
-                    }
-                }
-                if (!IsTableExisting(assistantPairTableName))
-                {
-                    ADODB.Connection cn = new ADODB.Connection();
-                    cn.Open(connectionString, null, null);
-                    catalog.ActiveConnection = cn;
-                    ADOX.Table table = new ADOX.Table();
-                    ADOX.Column column = new ADOX.Column();
-                    column.Name = "deviceAddr";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 100;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Name = assistantPairTableName;
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
-                    catalog.Tables.Append(table);
-                    cn.Close();
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("create AssistantPair table failure: ex" + ex);
-            }
-        }
-
-        //查询代理信息
-        public string getProxyInfo()
-        {
-            string proxyStr = string.Empty;
-            mHandler.sendAction(() =>
-            {
-                proxyStr = getProxyInfo_Priv();
+                init();
             });
-
-            return proxyStr;
         }
-        private string getProxyInfo_Priv(bool isRestoreOp = false)
+
+        private void init()
         {
-            string outStr = string.Empty;
-            OleDbConnection conn = null;
-            OleDbCommand cmd = null;
-            try
-            {
-                string sql = "select * from " + proxyTableName;
-                conn = new OleDbConnection(connectionString);
-                cmd = new OleDbCommand(sql, conn);
-                conn.Open();
-                outStr = (string)cmd.ExecuteScalar();
-                conn.Close();
-            }
-            catch (Exception ex)
-            {
-                if (conn != null)
-                {
-                    conn.Close();
-                }
-                log.Error("error: " + ex);
-                if (!isRestoreOp)
-                {
-                    RestoreDB();
-                    return this.getProxyInfo_Priv(true);
-                }
-                else
-                {
-                    ReInit();
-                    outStr = string.Empty;
-                }
-            }
-            return outStr;
+            ReTryCount--;
+            if (ReTryCount < 0)
+                return;
+
+            createSQLiteDb(mSQLiteDBFile);
+            createAccessDb(mDBFile, true);
+
+            createVersionTable();
+            createServerAddressTable();
+            createUtilityTable();
+            createUsersTable();
+            createUserCallHistory();
+            createUserScheduleTable();
+            createAppSettingsTable();       
+            createContactsDataTable();
+            createContactsGroupDataTable();
+            createContactsVersionTable();
+            createNemoRoomConfigTable();
+            createPorxyTable();
+            createCameraPresetTable();
+            createCameraSettingTable();
+            createCameraAutoSwitchTable();
+            createAutoRecallTable();
+            createServerRouteTable();
+            createCommonStringTable(false);
+            createAssistantPairTable();
+            printMemoryUsage();
+            createContactMemberTable();
+            createContactDepartmentTable();
+            createContactGroupTable();
+            createContactRoomsTable();
+            createQRScanloginConfigTable();
+            createCustomerConfigTable();
         }
 
-        //更新代理信息
-        public void updateProxyInfo(string proxyStr, bool isDefault)
+        public void ReCreateDB()
         {
             mHandler.sendAction(() =>
             {
-                updateProxyInfo_Priv(proxyStr, isDefault);
+                ReTryCount = 3;
+                ReInit();
             });
         }
-        private void updateProxyInfo_Priv(string proxyStr, bool isDefault, bool isRestoreOp = false)
+
+        private void ReInit()
         {
-            OleDbConnection conn = null;
-            OleDbCommand cmd = null;
+            RestoreFactory_Priv();
+
+            init();
+        }
+
+        public void ReCreateContactDB()
+        {
+            ReInitContactDB();
+        }
+
+        private void ReInitContactDB()
+        {
             try
             {
-                string sql = "";
-                if (isDefault)
+                if (File.Exists(mSQLiteDBFile))
                 {
-                    sql = "insert into " + proxyTableName + " ([proxy]) values (@proxy)";
+                    File.Delete(mSQLiteDBFile);
                 }
-                else
-                {
-                    sql = "update " + proxyTableName + " set [proxy]=@proxy";
-                }
-                conn = new OleDbConnection(connectionString);
-                cmd = new OleDbCommand(sql, conn);
-                cmd.Parameters.AddWithValue("@proxy", proxyStr ?? string.Empty);
-                conn.Open();
-                int ret = cmd.ExecuteNonQuery();
-                if (ret <= 0)
-                {
-                    log.Error("update proxy info failure");
-                }
-                conn.Close();
+
+                init();
+                updateCommonStringInfo("contactVersion", "0", false);
             }
             catch (Exception ex)
             {
-                if (conn != null)
+                log.Error("---DB--- ReInitContactDB, ex:" + ex.ToString());
+            }
+        }
+
+        private void RestoreDB()
+        {
+            try
+            {
+                if (File.Exists(mDBFile))
                 {
-                    conn.Close();
+                    File.Delete(mDBFile);
                 }
-                log.Error("update proxy info failure: " + ex);
-                if (!isRestoreOp)
+
+                if (File.Exists(mDBBackFile))
                 {
-                    this.RestoreDB();
-                    this.updateProxyInfo_Priv(proxyStr, isDefault, true);
+                    File.Copy(mDBBackFile, mDBFile);
+                    File.Delete(mDBBackFile);
                 }
                 else
                 {
                     ReInit();
                 }
             }
-        }
-
-        //查询Ent组ID下的联系人Id列表
-        public List<string> getEntGroupConInfo(string groupId)
-        {
-            List<string> outList = null;
-            mHandler.sendAction(() =>
+            catch (Exception ex)
             {
-                outList = getEntGroupConInfo_Priv(groupId);
-            });
-            return outList;
+                log.Error("RestoreDB, ex:" + ex.ToString());
+                ReInit();
+            }
         }
 
-        private List<string> getEntGroupConInfo_Priv(string groupId)
+        private void BackDB()
         {
-            List<string> conList = new List<string>();
-            OleDbConnection conn = null;
-            OleDbDataAdapter mda = null;
             try
             {
-                conn = new OleDbConnection(connectionString);
-                string sql = "select * from " + contactsGroupDataTableName + " where groupId=@groupId";
-                mda = new OleDbDataAdapter(sql, conn);
-                mda.SelectCommand.Parameters.AddWithValue("@groupId", groupId ?? string.Empty);
-                DataSet ds = new DataSet();
-                mda.Fill(ds, contactsGroupDataTableName);
-                foreach (DataRow dr in ds.Tables[contactsGroupDataTableName].Rows)
+                if (File.Exists(mDBFile))
                 {
-                    try
-                    {
-                        string id = (string)dr["id"];
-                        string[] ids = id.Split('@');
-                        if (ids.Length > 0)
-                        {
-                            conList.Add(ids[0]);
-                        }
-                    }
-                    catch (Exception ex)
-                    {
-                        log.Error("fill enterprise group contact list error: " + ex);
-                    }
+                    File.Delete(mDBBackFile);
+                    File.Copy(mDBFile, mDBBackFile, true);
                 }
             }
             catch (Exception ex)
             {
-                log.Error("get enterprise group contact list error: " + ex);
+                log.Error("BackDB, ex:" + ex.ToString());
             }
-            if (conn != null)
-            {
-                conn.Close();
-            }
-            return conList;
         }
-        //更新Ent组下联系人信息
-        public void updateEntGroupConInfo(string groupId, List<string> userIds)
+
+        public void RestoreFactory()
         {
             mHandler.sendAction(() =>
             {
-                updateEntGroupConInfo_Priv(groupId, userIds);
+                RestoreFactory_Priv();
             });
         }
 
-        private void updateEntGroupConInfo_Priv(string groupId, List<string> userIds)
+        private void RestoreFactory_Priv()
         {
-            OleDbConnection conn = null;
-            OleDbCommand cmd = null;
             try
             {
-                string tableName = contactsGroupDataTableName;
-                conn = new OleDbConnection(connectionString);
-                conn.Open();
-                foreach (string userId in userIds)
+                if (File.Exists(mDBFile))
                 {
-                    string primaryKey = userId + "@" + groupId;
-                    string sql = "select * from " + tableName + " where id=@id";
-                    cmd = new OleDbCommand(sql, conn);
-                    cmd.Parameters.AddWithValue("@id", primaryKey);
-                    object val = cmd.ExecuteScalar();
-                    if (val != null)
-                    {
-                        continue;
-                    }
-                    else
-                    {//add
-                        sql = "insert into " + tableName + " ([id],[groupId]) values (@id,@groupId)";
-                    }
-                    cmd = new OleDbCommand(sql, conn);
-                    cmd.Parameters.AddWithValue("@id", primaryKey);
-                    cmd.Parameters.AddWithValue("@gourpId", groupId);
-                    int ret = cmd.ExecuteNonQuery();
-                    if (ret <= 0)
-                    {
-                        log.Error("add/update enterprise group contact (" + primaryKey + ") failure");
-                    }
+                    File.Delete(mDBFile);
+                }
+                if (File.Exists(mDBBackFile))
+                {
+                    File.Delete(mDBBackFile);
+                }
+                if (File.Exists(mSQLiteDBFile))
+                {
+                    File.Delete(mSQLiteDBFile);
                 }
             }
             catch (Exception ex)
             {
-                log.Error("update enterprise group contact exception: " + ex);
-            }
-            if (conn != null)
-            {
-                conn.Close();
+                log.Error("RestoreFactory, ex:" + ex.ToString());
             }
         }
 
-        //删除Ent组下联系人信息
-        public void deleteEntGroupConInfo(string groupId, List<string> userIds)
+        public void shutdown()
         {
-            mHandler.sendAction(() =>
+            if (mHandler != null)
             {
-                deleteEntGroupConInfo_Priv(groupId, userIds);
-            });
-        }
-
-        private void deleteEntGroupConInfo_Priv(string groupId, List<string> userIds)
-        {
-            OleDbConnection conn = null;
-            OleDbCommand cmd = null;
-            try
-            {
-                string tableName = contactsGroupDataTableName;
-                conn = new OleDbConnection(connectionString);
-                conn.Open();
-                foreach (string userId in userIds)
-                {
-                    string primaryKey = userId + "@" + groupId;
-                    string sql = "delete from " + tableName + " where id=@id";
-                    cmd = new OleDbCommand(sql, conn);
-                    cmd.Parameters.AddWithValue("@id", primaryKey);
-                    int ret = cmd.ExecuteNonQuery();
-                    if (ret <= 0)
-                    {
-                        log.Error("delete enterprise group contact (" + primaryKey + ") failure");
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("delete enterprise group contact exception: " + ex);
-            }
-            if (conn != null)
-            {
-                conn.Close();
-            }
-        }
-        //清空Ent组下的联系人信息
-        public void clearAllEntGroupConInfo()
-        {
-            mHandler.sendAction(() =>
-            {
-                 clearAllEntGroupConInfo_Priv();
-             });
-        }
-
-        private void clearAllEntGroupConInfo_Priv()
-        {
-            OleDbConnection conn = null;
-            OleDbCommand cmd = null;
-            try
-            {
-                string tableName = contactsGroupDataTableName;
-                string sql = "delete * from " + tableName;
-                conn = new OleDbConnection(connectionString);
-                cmd = new OleDbCommand(sql, conn);
-                conn.Open();
-                int ret = cmd.ExecuteNonQuery();
-                if (ret <= 0)
-                {
-                    log.Error("clear AllEntGroupConInfo failure");
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Error("clear AllEntGroupConInfo exception: " + ex);
-            }
-            if (conn != null)
-            {
-                conn.Close();
+                mHandler.shutdown();
             }
         }
 
-        private void createContactsDataTable()
+        #region // 其它配置
+
+        private void createPorxyTable()
         {
             try
             {
@@ -607,134 +247,487 @@ namespace VellaLix.Module.DataCenter
                     {
                         catalog.Create(connectionString);
                     }
-                    catch (Exception ex)
+                    catch (Exception e)
                     {
-                        log.Error("create access database failure: " + ex);
+                        log.Error("create access database failure: " + e);
                     }
                 }
 
-                //如果不存在该表，则创建
-                if (!IsTableExisting(contactsDataTableName))
+                if (!IsTableExisting(proxyTableName))
                 {
                     ADODB.Connection cn = new ADODB.Connection();
-                    ADOX.Table table = new ADOX.Table();
-                    cn.Open(connectionString, null, null);
+
+                    cn.Open(connectionString, null, null, -1);
                     catalog.ActiveConnection = cn;
 
-                    //创建表结构
-                    table.Name = contactsDataTableName;
-                    ADOX.Column column = new ADOX.Column();
-                    column.Name = "id";
-                    column.Type = ADOX.DataTypeEnum.adVarWChar;
-                    column.DefinedSize = 50;
-                    table.Columns.Append(column, column.Type, column.DefinedSize);//添加字段
-                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, column, null, null);//主键
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = proxyTableName;
 
-                    table.Columns.Append("userId", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("number", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("name", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("url", DataTypeEnum.adVarWChar, 0);   //添加字段
-                    table.Columns.Append("deviceType", DataTypeEnum.adVarWChar, 0);   //添加字段
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "proxy",
+                        Type = ADOX.DataTypeEnum.adVarWChar
+                    };
+                    table.Columns.Append(col, col.Type, 0);
 
-                    //添加table到catalog,更新数据库
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
                     catalog.Tables.Append(table);
+
+                    cn.Close();
+
+                    DBProxyInfo myDBProxyInfo = new DBProxyInfo();
+                    updateProxyInfo_Priv(myDBProxyInfo.ToString(), true, false);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("create utility table failure: ex" + ex);
+            }
+        }
+
+        #endregion
+
+
+        #region // 基础DB操作
+        private void createSQLiteDb(string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                try
+                {
+                    SQLiteConnection.CreateFile(filePath);
+                }
+                catch (Exception e)
+                {
+                    log.Error("create database exception: " + e);
+                }
+            }
+        }
+
+        private void createAccessDb(string filePath, bool ReCreate = true)
+        {
+            log.Info("createAccessDb Db filePath:" + filePath);
+
+            try
+            {
+                ADOX.Catalog catalog = new ADOX.Catalog();
+
+                String dirPath = Path.GetDirectoryName(filePath);
+
+                if(!File.Exists (filePath))
+                {
+                    if (!Directory.Exists(dirPath))
+                    {
+                        Directory.CreateDirectory(dirPath);
+                    }
+
+                    catalog.Create(connectionString);
+                }            
+            }
+            catch (Exception e)
+            {
+                log.Error("create database exception: " + e);
+                Thread.Sleep(200);
+                if (ReCreate == true)
+                {
+                    log.Info("reCreate datebase-----------");
+                    createAccessDb(filePath, !ReCreate);
+                }
+
+            }
+        }
+
+        private void createVersionTable()
+        {
+            try
+            {
+
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
+                {
+                    try
+                    {
+                        catalog.Create(connectionString);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("create access database failure: " + e);
+                    }
+                }
+
+                if (!IsTableExisting(versionTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = versionTableName;
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "version",
+                        Type = ADOX.DataTypeEnum.adInteger
+                    };
+                    table.Columns.Append(col, col.Type, 0);
+
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+                    catalog.Tables.Append(table);
+
+                    cn.Close();
+
+                    updateDBVersion(1);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                log.Error("create utility table failure: ex" + ex);
+            }
+        }
+
+        private void createServerAddressTable()
+        {
+            try
+            {
+
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
+                {
+                    try
+                    {
+                        catalog.Create(connectionString);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("create access database failure: " + e);
+                    }
+                }
+
+                if (!IsTableExisting(serverAddressTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = serverAddressTableName;
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "address",
+                        Type = ADOX.DataTypeEnum.adLongVarWChar
+                    };
+                    table.Columns.Append(col, col.Type, 0);
+
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+                    catalog.Tables.Append(table);
+
+                    cn.Close();
+
+                    DBAddressInfo myAddressInfo = new DBAddressInfo();
+                    myAddressInfo.mServerAddress = "";
+                    myAddressInfo.mHttpPort = 80;
+                    myAddressInfo.mHttpsPort = 443;
+                    myAddressInfo.hadReplaceDomain = false;
+                    myAddressInfo.mDisplayAddress = "";
+                    myAddressInfo.isUserAssignDomain = false;
+                    updateServerAddress_priv(myAddressInfo, true);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                log.Error("create utility table failure: ex" + ex);
+            }
+        }
+
+        private void createNemoRoomConfigTable()
+        { 
+            try
+            {
+
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
+                {
+                    try
+                    {
+                        catalog.Create(connectionString);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("create access database failure: " + e);
+                    }
+                }
+
+                if (!IsTableExisting(nemoRoomConfigTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = nemoRoomConfigTableName;
+
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "SN",
+                        Type = ADOX.DataTypeEnum.adVarWChar,
+                        DefinedSize = 150
+                    };
+                    table.Columns.Append(col, col.Type, col.DefinedSize);
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+
+                    table.Columns.Append("swversion", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("hwversion", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("devicename", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("devicenumber", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("serverAddress", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("videoinputDev", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("audioinputDev", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("audiooutputDev", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("language", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("autoanswer", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("isdhcp", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("ipaddress", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("gateway", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("submask", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("dns1", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("dns2", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("volume", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("oobflag", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("cameraAutoSwitchFlag", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("dotDisturbIncall", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("feccClosed", ADOX.DataTypeEnum.adBoolean, 0);
+
+                    table.Columns.Append("Screenoffset_left", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("Screenoffset_top", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("Screenoffset_width", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("Screenoffset_height", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("layoutmode", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("layoutbasemode", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mIsProxySet", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mProxyDomain", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mProxyPort", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mProxyAuthMode", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mIsUdpForwardSet", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mForwardDomain", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mForwarPort", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mDVIorVGA", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mMainWindowScreenIndex", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mMEHardSupportTouch", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mSoftKeyboradOpen", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mStartupOnReboot", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mEnabledAEDumper", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mLocalViewMirror", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mSysSleepTime", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mScreenSaversTime", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mOpen4KTest", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mInput1ECEnable", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mInput1MusicEnable", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mInput2Open", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mInput2MusicEnable", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mInput2MixOutput", ADOX.DataTypeEnum.adBoolean, 0);
+
+                    table.Columns.Append("mCustomerServiceNemo", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mCustomerServicePhone", ADOX.DataTypeEnum.adVarWChar, 0);
+
+                    table.Columns.Append("mRecordingNotify", ADOX.DataTypeEnum.adBoolean, 0);
+
+
+                    table.Columns.Append("mAPPassword", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mAPIsOpened", ADOX.DataTypeEnum.adBoolean, 0);
+
+
+                    table.Columns.Append("mIsSocks5ProxySet", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mSock5ProxyDomain", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mSock5ProxyPort", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mSock5Username", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("mSock5Password", ADOX.DataTypeEnum.adVarWChar, 0);
+
+                    table.Columns.Append("mOnlyShowChairman", ADOX.DataTypeEnum.adBoolean, 0);
+                    
+                    table.Columns.Append("mDisplayNameSizeIndex", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mHttpPort", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mHttpsPort", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mCanBeCalledIndex", ADOX.DataTypeEnum.adInteger, 0);
+
+                    table.Columns.Append("mHdmiContentWithAudio", ADOX.DataTypeEnum.adBoolean, 0);
+
+                    catalog.Tables.Append(table);
+
                     cn.Close();
                 }
             }
             catch (Exception ex)
             {
-                log.Error("createContactsDataTable exception: " + ex);
+                log.Error("create NemoRoomConfig table failure: ex" + ex);
             }
         }
 
-        //查询Ent联系人信息
-        public Dictionary<string, List<DBEnterpriseContactInfo>> getEntConInfo(string[] types)
+        private void createCameraPresetTable()
         {
-            Dictionary<string, List<DBEnterpriseContactInfo>> outDic = null;
-            mHandler.sendAction(() =>
-            {
-                outDic = getEntConInfo_Priv(types);
-            });
-            return outDic;
-        }
-
-        private Dictionary<string, List<DBEnterpriseContactInfo>> getEntConInfo_Priv(string[] types)
-        {
-            Dictionary<string, List<DBEnterpriseContactInfo>> outDic = new Dictionary<string, List<DBEnterpriseContactInfo>>();
-            OleDbConnection conn = null;
             try
             {
-                conn = new OleDbConnection(connectionString);
-                for (int i = 0; i < types.Length; i++)
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
                 {
-                    string sql = "select * from " + contactsDataTableName + " where deviceType=@deviceType order by name";
-                    DataSet ds = new DataSet();
-                    using (OleDbDataAdapter mda = new OleDbDataAdapter(sql, conn))
+                    try
                     {
-                        mda.SelectCommand.Parameters.AddWithValue("@deviceType", types[i] ?? string.Empty);
-                        mda.Fill(ds, contactsDataTableName);
+                        catalog.Create(connectionString);
                     }
-                    List<DBEnterpriseContactInfo> conList = new List<DBEnterpriseContactInfo>();
-                    foreach (DataRow dr in ds.Tables[contactsDataTableName].Rows)
+                    catch (Exception e)
                     {
-                        try
-                        {
-                            DBEnterpriseContactInfo contact = new DBEnterpriseContactInfo();
-                            contact.id = (string)dr["id"];
-                            contact.uId = (string)dr["userId"];
-                            contact.name = (string)dr["name"];
-                            contact.number = (string)dr["number"];
-                            contact.url = (string)dr["url"];
-                            contact.deviceType = (string)dr["deviceType"];
-                            conList.Add(contact);
-                        }
-                        catch (Exception ex)
-                        {
-                            log.Error("fill enterprise contact list error: " + ex);
-                        }
+                        log.Error("create access database failure: " + e);
                     }
-                    if (conList.Count > 0)
+                }
+
+                if (!IsTableExisting(cameraPresetTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = cameraPresetTableName;
+
+                    ADOX.Column col = new ADOX.Column
                     {
-                        outDic.Add(types[i], conList);
-                    }
+                        Name = "locationAndIndex",
+                        Type = ADOX.DataTypeEnum.adVarWChar,
+                        DefinedSize = 100
+                    };
+                    table.Columns.Append(col, col.Type, col.DefinedSize);
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+
+                    table.Columns.Append("location", ADOX.DataTypeEnum.adVarWChar, 0);
+                    table.Columns.Append("index", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("panPos", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("tiltPos", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("zoomPos", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("imagePath", ADOX.DataTypeEnum.adVarWChar, 0);
+                    catalog.Tables.Append(table);
+
+                    cn.Close();
                 }
             }
             catch (Exception ex)
             {
-                log.Error("get enterprise contact list error: " + ex);
-            }
-            if (conn != null)
-            {
-                conn.Close();
-            }
-            return outDic;
-        }
-
-        public List<DBEnterpriseContactInfo> getEntConInfo(string type)
-        {
-            string[] types = new string[] { type };
-            Dictionary<string, List<DBEnterpriseContactInfo>> outDic = null;
-            mHandler.sendAction(() =>
-            {
-                outDic = getEntConInfo_Priv(types);
-            });
-            if (outDic != null && outDic.ContainsKey(type))
-            {
-                return outDic[type];
-            }
-            else
-            {
-                return null;
+                log.Error("create CameraPreset table failure: ex" + ex);
             }
         }
 
-        //更新Ent联系人信息
-        public void updateEntConInfo(List<DBEnterpriseContactInfo> contactList)
+        private void createCameraSettingTable()
         {
-            mHandler.sendAction(() =>
+            try
             {
-                updateEntConInfo_Priv(contactList);
-            });
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
+                {
+                    try
+                    {
+                        catalog.Create(connectionString);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("create access database failure: " + e);
+                    }
+                }
+
+                if (!IsTableExisting(cameraSettingTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = cameraSettingTableName;
+
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "mCameraKeyId",
+                        Type = ADOX.DataTypeEnum.adVarWChar,
+                        DefinedSize = 200
+                    };
+                    table.Columns.Append(col, col.Type, col.DefinedSize);
+                    table.Keys.Append("mCameraKeyId", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+
+                    table.Columns.Append("mSaturation", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mChroma", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mBrightness", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mContrast", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mAcutance", ADOX.DataTypeEnum.adInteger, 0);
+                    table.Columns.Append("mFlipVertical", ADOX.DataTypeEnum.adBoolean, 0);
+                    table.Columns.Append("mBrightnessCap", ADOX.DataTypeEnum.adInteger, 0);
+                    catalog.Tables.Append(table);
+
+                    cn.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("create CameraSetting table failure: ex" + ex);
+            }
         }
+
+        private void createUtilityTable()
+        {
+            try
+            {
+                ADOX.Catalog catalog = new ADOX.Catalog();
+                if (!File.Exists(mDBFile))
+                {
+                    try
+                    {
+                        catalog.Create(connectionString);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("create access database failure: " + e);
+                    }
+                }
+
+                if (!IsTableExisting(utilityTableName))
+                {
+                    ADODB.Connection cn = new ADODB.Connection();
+
+                    cn.Open(connectionString, null, null, -1);
+                    catalog.ActiveConnection = cn;
+
+                    ADOX.Table table = new ADOX.Table();
+                    table.Name = utilityTableName;
+
+                    ADOX.Column col = new ADOX.Column
+                    {
+                        Name = "utilityKey",
+                        Type = ADOX.DataTypeEnum.adVarWChar,
+                        DefinedSize = 50
+                    };
+                    table.Columns.Append(col, col.Type, col.DefinedSize);
+                    table.Keys.Append("FirstTablePrimaryKey", ADOX.KeyTypeEnum.adKeyPrimary, col, null, null);
+
+                    table.Columns.Append("utilityValue", ADOX.DataTypeEnum.adVarWChar, 50);
+                    catalog.Tables.Append(table);
+
+                    cn.Close();
+
+                    updateNotificationFloor(0);
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("create utility table failure: ex" + ex);
+            }
+        }
+        #endregion
     }
 }

@@ -1457,7 +1457,7 @@ namespace FenmeVex.ViewModel
                         return;
                     foreach (CallHistoryData history in callhistory)
                     {
-                        history.PeoplePicture = PortraitJH.getInstance().getPortait(history.avatar,history.id, onUserIamgeDownloadCompleted);
+                        history.PeoplePicture = PortraitMgr.getInstance().getPortait(history.avatar,history.id, onUserIamgeDownloadCompleted);
                         DateTime time = start.AddMilliseconds(history.callTime).ToLocalTime();
 
                         if (time.Date == DateTime.Today)

@@ -23,13 +23,13 @@ using VellaLix.Utils.Common;
 
 namespace FenmeVex.ViewModel
 {
-    class PortraitJH{
+    class PortraitMgr{
 
-        private static log4net.ILog log = LogManager.GetLogger(typeof(PortraitJH).Name);
-        List<DownloadQueMH> mDownloadQueMH = new List<DownloadQueMH>();
-        bool mDownloadmeetingRunMH = false;
+        private static log4net.ILog log = LogManager.GetLogger(typeof(PortraitMgr).Name);
+        List<DownloadQue> mDownloadQue = new List<DownloadQue>();
+        bool mDownloadmeetingRun = false;
 
-        private PortraitJH()
+        private PortraitMgr()
         {
             try
             {
@@ -47,7 +47,7 @@ namespace FenmeVex.ViewModel
 
         }
 
-        private static PortraitJH gInstance = new PortraitJH();
+        private static PortraitMgr gInstance = new PortraitMgr();
 
         public BitmapImage getPortait(String url,string id, Action<String,string, String> action, bool headImge = true)
         {
@@ -212,32 +212,32 @@ namespace FenmeVex.ViewModel
             string localFileName = portraitFolder + @"\" + fileName;
             return localFileName;
         }
-        public int mDownloadCountMH{ get; set; }
+        public int mDownloadCount{ get; set; }
 
         public void downloadPortrait(String url,string id, string fileName, Action<String,string, String> action)
         {
-            lock (mDownloadQueMH)
+            lock (mDownloadQue)
             {
-                mDownloadQueMH.Add(new DownloadQueMH(url, id, fileName, action));
-                if (!mDownloadmeetingRunMH)
+                mDownloadQue.Add(new DownloadQue(url, id, fileName, action));
+                if (!mDownloadmeetingRun)
                 {
-                    mDownloadCountMH = 0;
+                    mDownloadCount = 0;
                     Task.Run(() => {
                         runDownloadTask(id);
                     });
-                    mDownloadmeetingRunMH = true;
+                    mDownloadmeetingRun = true;
                 }
             }
         }
 
-        private class DownloadQueMH
+        private class DownloadQue
         {
             public string url;
             public string filename;
             public string id;
             public Action<String, string,String> action;
 
-            public DownloadQueMH(string url, string id, string filename, Action<String, string, String> action)
+            public DownloadQue(string url, string id, string filename, Action<String, string, String> action)
             {
                 this.url = url;
                 this.filename = filename;
@@ -250,25 +250,25 @@ namespace FenmeVex.ViewModel
         {
             while (true)
             {
-                DownloadQueMH param = null;
-                lock (mDownloadQueMH)
+                DownloadQue param = null;
+                lock (mDownloadQue)
                 {
-                    if (mDownloadQueMH.Count > 0)
+                    if (mDownloadQue.Count > 0)
                     {
-                        if (mDownloadQueMH.Count == 1)
+                        if (mDownloadQue.Count == 1)
                         {
-                            mDownloadCountMH = -1;
+                            mDownloadCount = -1;
                         }
                         else
                         {
-                            mDownloadCountMH++;
+                            mDownloadCount++;
                         }
-                        param = mDownloadQueMH[0];
-                        mDownloadQueMH.RemoveAt(0);
+                        param = mDownloadQue[0];
+                        mDownloadQue.RemoveAt(0);
                     }
                     else
                     {
-                        mDownloadmeetingRunMH = false;
+                        mDownloadmeetingRun = false;
                         break;
                     }
                 }
@@ -290,11 +290,11 @@ namespace FenmeVex.ViewModel
                 httpRequest.Timeout = -1;
                 WebResponse httpResponse = httpRequest.GetResponse();
 
-                using (Stream length = httpResponse.GetResponseStream())
+                using (Stream responseStream = httpResponse.GetResponseStream())
                 {
                     using (FileStream fileStream = new FileStream(fileName, FileMode.Create))
                     {
-                        length.CopyTo(fileStream);
+                        responseStream.CopyTo(fileStream);
                         fileStream.Flush();
                     }
                     action(url, id, fileName);
@@ -322,7 +322,7 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        public static PortraitJH getInstance()
+        public static PortraitMgr getInstance()
         {
             return gInstance;
         }

@@ -38,9 +38,9 @@ namespace VellaLix.Module.WebSocket
         #region Members
         private List<Dictionary<string, string>> mPhysicalAdapters;
         #region members of websocket Handler
-        private EventHandler mOpenVH;
-        private EventHandler<ErrorEventArgs> mErrorVH; 
-        private EventHandler mCloseVH; 
+        private EventHandler mOpenHandler;
+        private EventHandler<ErrorEventArgs> mErrorHandler; 
+        private EventHandler mCloseHandler; 
         private string mProxyHost;
         private int mProxyPort;
         private int mProxyRecvBufferSize;
@@ -55,8 +55,8 @@ namespace VellaLix.Module.WebSocket
         private string mLocalAddress = "";
         private bool mNeedWSRecovery = false;
         private WebSocket4Net.WebSocket mWebSocket = null;
-        private EventHandler<MessageReceivedEventArgs> mMessageReceivedVH = null;
-        private EventHandler<DataReceivedEventArgs> mDataReceivedVH = null;
+        private EventHandler<MessageReceivedEventArgs> mMessageReceivedHandler = null;
+        private EventHandler<DataReceivedEventArgs> mDataReceivedHandler = null;
         protected string mHostUrlPrefix = string.Empty;
         private object disconnectLock = new object();
         #endregion
@@ -76,11 +76,11 @@ namespace VellaLix.Module.WebSocket
 
             NetworkChange.NetworkAddressChanged += onNetworkAddressChanged;
 
-            mOpenVH = (sender, args) => onWebSocketOpened(sender, new ConnectedEventArgs((sender as WebSocket4Net.WebSocket)?.LocalEndPoint));
-            mErrorVH = onWebSocketError;
-            mCloseVH = onWebSocketClosed;
-            mDataReceivedVH = onWebSocketDataReceived;
-            mMessageReceivedVH = onWebSocketMessageReceived;
+            mOpenHandler = (sender, args) => onWebSocketOpened(sender, new ConnectedEventArgs((sender as WebSocket4Net.WebSocket)?.LocalEndPoint));
+            mErrorHandler = onWebSocketError;
+            mCloseHandler = onWebSocketClosed;
+            mDataReceivedHandler = onWebSocketDataReceived;
+            mMessageReceivedHandler = onWebSocketMessageReceived;
         }
 
         public static void ShutDownStaticHandler()
@@ -129,11 +129,11 @@ namespace VellaLix.Module.WebSocket
         {
             if (mWebSocket != null)
             {
-                mWebSocket.Opened -= mOpenVH;
-                mWebSocket.Error -= mErrorVH;
-                mWebSocket.Closed -= mCloseVH;
-                mWebSocket.MessageReceived -= mMessageReceivedVH;
-                mWebSocket.DataReceived -= mDataReceivedVH;
+                mWebSocket.Opened -= mOpenHandler;
+                mWebSocket.Error -= mErrorHandler;
+                mWebSocket.Closed -= mCloseHandler;
+                mWebSocket.MessageReceived -= mMessageReceivedHandler;
+                mWebSocket.DataReceived -= mDataReceivedHandler;
                 mWebSocket.Close("EOF");
                 mWebSocket = null;
             }
@@ -182,11 +182,11 @@ namespace VellaLix.Module.WebSocket
                 mWebSocket.Proxy = hp;
             }
 
-            mWebSocket.Opened += mOpenVH;
-            mWebSocket.Error += mErrorVH;
-            mWebSocket.Closed += mCloseVH;
-            mWebSocket.MessageReceived += mMessageReceivedVH;
-            mWebSocket.DataReceived += mDataReceivedVH;
+            mWebSocket.Opened += mOpenHandler;
+            mWebSocket.Error += mErrorHandler;
+            mWebSocket.Closed += mCloseHandler;
+            mWebSocket.MessageReceived += mMessageReceivedHandler;
+            mWebSocket.DataReceived += mDataReceivedHandler;
             socketInit(mWebSocket);
             try
             {

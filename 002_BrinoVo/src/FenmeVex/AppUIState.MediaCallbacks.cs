@@ -351,10 +351,10 @@ namespace FenmeVex
                 {
                     AccountService.GetService().HistoryDisplayname = string.Empty;
                     AccountService.GetService().LoginResponse.userProfile.displayName = AccountService.GetService().DisplayName;
-                    String keySQ = AccountService.GetService().LoginResponse.securityKey;
-                    AccountService.GetService().LoginResponse.securityKey = PasswordProtection.protect(keySQ);
+                    String securityKey = AccountService.GetService().LoginResponse.securityKey;
+                    AccountService.GetService().LoginResponse.securityKey = PasswordProtection.protect(securityKey);
                     String jsonData = JsonUtil.toJson(AccountService.GetService().LoginResponse);
-                    AccountService.GetService().LoginResponse.securityKey = keySQ;
+                    AccountService.GetService().LoginResponse.securityKey = securityKey;
 
                     String displayName = AccountService.GetService().LoginUserInfo.Name;
                     if (AccountService.GetService().IsTokenLogin)

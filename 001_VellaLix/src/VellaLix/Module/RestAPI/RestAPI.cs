@@ -469,7 +469,7 @@ namespace VellaLix.Module.RestAPI
         {
             RestAPIResults restAPIResult = GetRestResponseStatusCode(httpResponse);
             CallUrlInfoResponse tmpReponse = null;
-            if (restAPIResult == 0 && httpResponse.hasData())
+            if (restAPIResult == RestAPIResults.NoError && httpResponse.hasData())
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 log.Info("handleAnonymousCallInfo <--get call url info --> buf :" + LogUtil.Base64Log(buf));
@@ -542,7 +542,7 @@ namespace VellaLix.Module.RestAPI
         private void handleSDKUserResponse(HttpResponse httpResponse)
         {
             RestAPIResults restAPIResult = GetRestResponseStatusCode(httpResponse);
-            if (restAPIResult == 0 && httpResponse.hasData())
+            if (restAPIResult == RestAPIResults.NoError && httpResponse.hasData())
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 SDKUserResponse tmpReponse = (SDKUserResponse)JsonUtil.toObject(buf, typeof(SDKUserResponse));
@@ -564,7 +564,7 @@ namespace VellaLix.Module.RestAPI
         private void handleSDKConferenceResponse(HttpResponse httpResponse)
         {
             RestAPIResults restAPIResult = GetRestResponseStatusCode(httpResponse);
-            if (restAPIResult == 0 && httpResponse.hasData())
+            if (restAPIResult == RestAPIResults.NoError && httpResponse.hasData())
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 SDKConferenceResponse tmpReponse = (SDKConferenceResponse)JsonUtil.toObject(buf, typeof(SDKConferenceResponse));
@@ -695,7 +695,7 @@ namespace VellaLix.Module.RestAPI
                 {
                     RestAPIResults restAPIResult = GetRestResponseStatusCode(httpResponse);
                     log.Info("handleGetDefaultSite res: " + restAPIResult.ToString());
-                    if (restAPIResult == 0 && httpResponse.hasData())
+                    if (restAPIResult == RestAPIResults.NoError && httpResponse.hasData())
                     {
                         try
                         {
@@ -710,7 +710,7 @@ namespace VellaLix.Module.RestAPI
                             log.Error(e.ToString());
                         }
                     }
-                    mCallbacks.onRestGetDefaultSite(null, restAPIResult == 0 ? RestAPIResults.ServerError : restAPIResult);
+                    mCallbacks.onRestGetDefaultSite(null, restAPIResult == RestAPIResults.NoError ? RestAPIResults.ServerError : restAPIResult);
                 });
         }
         public void GetcloudMeetingNum(string meetingNum)
@@ -721,7 +721,7 @@ namespace VellaLix.Module.RestAPI
             {
                 RestAPIResults restAPIResult = GetRestResponseStatusCode(httpResponse);
                 log.Info("handleGetcloudMeetingNum res: " + restAPIResult.ToString());
-                if (restAPIResult == 0 && httpResponse.hasData())
+                if (restAPIResult == RestAPIResults.NoError && httpResponse.hasData())
                 {
                     try
                     {
@@ -736,7 +736,7 @@ namespace VellaLix.Module.RestAPI
                         log.Error(e.ToString());
                     }
                 }
-                mCallbacks.onRestGetMeetingNum(null, restAPIResult == 0 ? RestAPIResults.ServerError : restAPIResult);
+                mCallbacks.onRestGetMeetingNum(null, restAPIResult == RestAPIResults.NoError ? RestAPIResults.ServerError : restAPIResult);
             });
         }
 
@@ -750,7 +750,7 @@ namespace VellaLix.Module.RestAPI
             {
                 RestAPIResults restAPIResult = GetRestResponseStatusCode(resp);
                 log.Info("handleGetSoftSignResponse res: " + restAPIResult.ToString());
-                if (restAPIResult == 0 && resp.hasData())
+                if (restAPIResult == RestAPIResults.NoError && resp.hasData())
                 {
                     string buf = Encoding.UTF8.GetString(resp.Data);
                     log.Info("<-handleGetSoftSignResponse --> buf :" + buf);

@@ -887,7 +887,7 @@ namespace VellaLix.Module.DataCenter
 
         private List<ContactItemVo> getSoftEndList(ref List<ContactItemVo> sourceList, int qId, int pageIndex, int pageNum)
         {
-            string sql = string.Format("SELECT * FROM {0} WHERE clientType departmentId='{1}' ORDER BY  [order] ASC LIMIT {2},{3}",
+            string sql = string.Format("SELECT * FROM {0} WHERE departmentId='{1}' AND clientType='0' ORDER BY  [order] ASC LIMIT {2},{3}",
                                         contactMemberTableName, qId, pageIndex * pageNum, pageNum);
             try
             {

@@ -5,6 +5,7 @@ using System.Runtime.Remoting.Proxies;
 using FenmeVex.Service;
 using FenmeVex.Util;
 using FenmeVex.View.Utils;
+using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
@@ -77,6 +78,27 @@ namespace BrinoVo.Tests
             Assert.Equal("9001", CallUrlInfoUtil.GetDisplayNumber(new CallUrlInfoResponse { callNumber = "9001", number = "55", callUrl = "x@CONFNO" }));
             Assert.Equal("55", CallUrlInfoUtil.GetDisplayNumber(new CallUrlInfoResponse { number = "55", callUrl = "x@CONFNO" }));
             Assert.Equal("7788", CallUrlInfoUtil.GetDisplayNumber(new CallUrlInfoResponse { callUrl = "7788@CONFNO" }));
+        }
+
+        // the annotation switch that a share hands to the media SDK (dualStreamStart): none while a media file,
+        // local or from a link, is shared
+        [Fact]
+        public void NoAnnotationWhileAMediaFileIsShared()
+        {
+            ContentService content = ContentService.GetService();
+            try
+            {
+                content.UIDualStreamType = UIDualStreamSharingType.Screen;
+                Assert.True(AnnotationService.GetService().EnableAnnotation);
+                content.UIDualStreamType = UIDualStreamSharingType.MediaLocal;
+                Assert.False(AnnotationService.GetService().EnableAnnotation);
+                content.UIDualStreamType = UIDualStreamSharingType.MediaUrl;
+                Assert.False(AnnotationService.GetService().EnableAnnotation);
+            }
+            finally
+            {
+                content.UIDualStreamType = UIDualStreamSharingType.NONE;
+            }
         }
 
         // UpgradeService registers for the push channel's upgrade notice on the engine: it runs in an AppDomain of

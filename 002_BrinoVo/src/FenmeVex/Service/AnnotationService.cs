@@ -60,7 +60,7 @@ namespace FenmeVex.Service
             get
             {
                 if (ContentService.GetService().UIDualStreamType == UIDualStreamSharingType.MediaLocal
-                    || ContentService.GetService().UIDualStreamType == UIDualStreamSharingType.MediaLocal)
+                    || ContentService.GetService().UIDualStreamType == UIDualStreamSharingType.MediaUrl)
                 {
                     mEnableAnnotation = false;
                 }

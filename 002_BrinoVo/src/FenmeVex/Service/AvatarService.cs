@@ -47,7 +47,7 @@ namespace FenmeVex.Service
             public override bool Equals(object obj)
             {
                 var dq = obj as AvatarService.DownloadQue;
-                return dq != null && dq.url == this.url;
+                return dq != null && dq.url == this.url && dq.action == this.action;
             }
 
             protected bool Equals(DownloadQue other)

@@ -1126,7 +1126,7 @@ namespace FenmeVex.ViewModel.Data
 
         private void OnMicArrayBestMicChanged(MicArrayBestMicInfoManaged info)
         {
-            MediaDevInfoManaged[] audioCapDeviceList = VideoService.GetService().GetVideoCaptureDevList();
+            MediaDevInfoManaged[] audioCapDeviceList = AudioService.GetService().GetAudioCaptureDevList();
             if (info.bestMic >= 0 && info.bestMic < 2 &&
                 audioCapDeviceList.Length > info.bestMic)
             {

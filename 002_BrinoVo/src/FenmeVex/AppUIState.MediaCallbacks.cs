@@ -218,7 +218,7 @@ namespace FenmeVex
             ViewModel.MainViewModel.GetInstance().ShowCalendar = uiCfg.showCalendar;
             ConfigService.GetService().ShowRecordInCall = uiCfg.showRecordInCall;
             ViewModel.MainViewModel.GetInstance().ShowInviteCall = uiCfg.showInviteCall;
-            ViewModel.MainViewModel.GetInstance().ShowWhiteboard = uiCfg.showInviteCall;
+            ViewModel.MainViewModel.GetInstance().ShowWhiteboard = uiCfg.showWhiteboard;
             ViewModel.MainViewModel.GetInstance().ShowImageShare = uiCfg.showImageShare;
             ViewModel.MainViewModel.GetInstance().ShowUserName = uiCfg.showUserName;
             ViewModel.MainViewModel.GetInstance().ShowPassword = uiCfg.showPassword;

@@ -190,8 +190,7 @@ namespace FenmeVex.ViewModel
             else
             {
                 IsViewedConfInteract = true;
-                long duration = mStartSignature.duration > 0 ? mStartSignature.duration : -1;
-                string clickUrl = GetInteractUrl(mStartSignature.newWebViewUrl, mStartSignature.questionnaireId, ConfMgmtVoteSignature.VoteType.LaunchSign, duration);
+                string clickUrl = GetInteractUrl(mStartSignature.newWebViewUrl, mStartSignature.questionnaireId, ConfMgmtVoteSignature.VoteType.Vote, mVoteEndTime);
 
                 view.ShowQuizWindow(clickUrl, interactResult =>
                 {

@@ -274,10 +274,10 @@ namespace FenmeVex.ViewModel {
                     window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                     window.ShowInTaskbar = false;
                     window.Show();
-
-                    CallService.GetService().ChangeCallMode(info.callIndex, info.callMode, CallService.GetService().InCallMicMute, false);
-                    ToEnableCamera();
                 }
+
+                CallService.GetService().ChangeCallMode(info.callIndex, info.callMode, CallService.GetService().InCallMicMute, false);
+                ToEnableCamera();
             }
 
             mlastCallModeReason = info?.reason;

@@ -74,10 +74,10 @@ namespace FenmeVex.ViewModel
                ContentService.GetService().MediaSharingFilePath = MediaFilePlayList[0].mFilePath;
 
                 bool startmediafile = !(ContentService.GetService().UIDualStreamType == UIDualStreamSharingType.MediaLocal);
-                ContentService.GetService().UIDualStreamType = UIDualStreamSharingType.MediaLocal;
                 
                 if (GetDualStreamMode(dlg.FileName, out DualStreamModeManaged mode))
                 {
+                    ContentService.GetService().UIDualStreamType = UIDualStreamSharingType.MediaLocal;
                     bool needrestart = (ContentService.GetService().DualStreamMode != mode);
                     ContentService.GetService().DualStreamMode = mode;
 

@@ -27,6 +27,8 @@ namespace FenmeVex
         private System.Net.Sockets.Socket mToClientSocket = null;
 
         private int bufferSize = 1048576;
+        private string mRecvPending = string.Empty;
+        private Decoder mRecvDecoder = Encoding.UTF8.GetDecoder();
 
         private System.Net.IPEndPoint localEP = null;
         private TcpSocket() { }
@@ -114,6 +116,7 @@ namespace FenmeVex
                         mDataSocket.Listen(1);
                         mDataSocket.BeginAccept(new AsyncCallback(AcceptAsyncCallback), mDataSocket);
                         acceptEvent.WaitOne();
+                        ResetReceive();
 
                         while (mThreadRun)
                         {
@@ -132,11 +135,9 @@ namespace FenmeVex
                                 break;
                             }
 
-                            byte[] recvBytes = new byte[bufferSize];
-                            int nrecv = mToClientSocket.Receive(recvBytes);
-                            if (nrecv > 0)
+                            string recvStr = ReceiveMessage(mToClientSocket);
+                            if (recvStr != null)
                             {
-                                string recvStr = Encoding.UTF8.GetString(recvBytes, 0, nrecv);
                                 log.Info("---Tcp Socket---: server recv data: " + recvStr);
 
                                 NamedPipeProtocol msg = (NamedPipeProtocol)JsonUtil.toObject2(recvStr.ToString(), typeof(NamedPipeProtocol));
@@ -205,16 +206,15 @@ namespace FenmeVex
 
                         //connect to server
                         mDataSocket.Connect(localEP);
+                        ResetReceive();
 
                         if (mThreadRun && mDataSocket.Connected)
                         {
                             while (mThreadRun && mDataSocket.Connected)
                             {
-                                byte[] recvBytes = new byte[bufferSize];
-                                int nrecv = mDataSocket.Receive(recvBytes);
-                                if (nrecv > 0)
+                                string recvStr = ReceiveMessage(mDataSocket);
+                                if (recvStr != null)
                                 {
-                                    string recvStr = Encoding.UTF8.GetString(recvBytes, 0, nrecv);
                                     log.Info("---Tcp Socket---: client recv data: " + recvStr);
 
                                     NamedPipeProtocol msg = (NamedPipeProtocol)JsonUtil.toObject2(recvStr.ToString(), typeof(NamedPipeProtocol));
@@ -250,6 +250,59 @@ namespace FenmeVex
                 }
 
                 
+            }
+        }
+
+        // 消息是首尾相接的 JSON 对象，一次接收可能只有半条或不止一条：按括号配对取出一条完整消息，余下的留到下一条
+        private void ResetReceive()
+        {
+            mRecvPending = string.Empty;
+            mRecvDecoder.Reset();
+        }
+
+        private string ReceiveMessage(System.Net.Sockets.Socket socket)
+        {
+            byte[] recvBytes = new byte[bufferSize];
+            while (true)
+            {
+                int depth = 0;
+                bool inString = false;
+                bool escaped = false;
+                for (int i = 0; i < mRecvPending.Length; i++)
+                {
+                    char c = mRecvPending[i];
+                    if (escaped)
+                    {
+                        escaped = false;
+                    }
+                    else if (inString && c == '\\')
+                    {
+                        escaped = true;
+                    }
+                    else if (c == '"')
+                    {
+                        inString = !inString;
+                    }
+                    else if (!inString && c == '{')
+                    {
+                        depth++;
+                    }
+                    else if (!inString && c == '}' && --depth == 0)
+                    {
+                        string message = mRecvPending.Substring(0, i + 1).Trim();
+                        mRecvPending = mRecvPending.Substring(i + 1);
+                        return message;
+                    }
+                }
+
+                int nrecv = socket.Receive(recvBytes);
+                if (nrecv <= 0)
+                {
+                    return null;
+                }
+                char[] chars = new char[mRecvDecoder.GetCharCount(recvBytes, 0, nrecv)];
+                mRecvDecoder.GetChars(recvBytes, 0, nrecv, chars, 0);
+                mRecvPending += new string(chars);
             }
         }
 

@@ -14,7 +14,8 @@ using Xunit;
 namespace BrinoVo.Tests
 {
     // The program's own rules that run without WPF: the start link (AppService/LinkStart and the token-login
-    // parameters App hands to AppUIState), the dialed number of a call URL, UpgradeService's version comparison.
+    // parameters App hands to AppUIState), the dialed number of a call URL, the annotation switch of a share,
+    // UpgradeService's version comparison.
     public class ProgramRulesTests
     {
         [Fact]
